@@ -5,7 +5,8 @@ public class BaseLayer : MonoBehaviour {
         NONE = 0,
         CANCEL,
 		SHOW,
-        DONE
+        DONE,
+        START
 	}
     public STATE_LAYER m_state {get; set;}
 

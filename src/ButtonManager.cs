@@ -7,6 +7,12 @@ using DG.Tweening;
 ////</summary>
 public class ButtonManager : MonoBehaviour
 {
+	public enum DASH_BTN_STATE
+	{
+		SUPER = 0,
+		HOME = 1,
+	}
+
 	[SerializeField]
 	CharaBase m_player;
 
@@ -167,7 +173,7 @@ public class ButtonManager : MonoBehaviour
         Island island = GameCommonManager.GetInstance().m_islandManager.GetPlayerIsland();
     	// Near a sword stone the attack button plants the sword instead of swinging, so the game
     	// is paused and the confirmation flow opens.
-    	bool isNearSwordStone = (SwordStone.NEAR_SWORD_STATE.IN == island.IsNearSwordStone());
+    	bool isNearSwordStone = ((int)SwordStone.NEAR_SWORD_STATE.IN == island.IsNearSwordStone());
         if (isNearSwordStone) {
 			GameCommonManager.GetInstance().Pause();
 			OpenIsSwordSetPopup();

@@ -375,7 +375,7 @@ public class CharaBase : ObjectBase
             PlayAnimForce(STATE_PLAYER.IDLE, false, false);
             return;
         }
-        _controller.CheckMove(isForce:true);
+        _controller.CheckMove(notStateCheck:true);
     }
 
     /// <summary>
@@ -773,7 +773,7 @@ public class CharaBase : ObjectBase
         yield return new WaitForSeconds(0.4f);
 
         //フっと消える
-        EffectManager.PlayEffectNew(this.gameObject, EffectManager.PARTICLE.ENEMY_DEATH, new Vector3(0f,3f,0f)  + _boneObj - transform.transform.position, scale : 0.8f);
+        EffectManager.PlayEffectNew(this.gameObject, EffectManager.PARTICLE.ENEMY_DEATH, new Vector3(0f,3f,0f)  + _boneObj - transform.transform.position, _scaleVec : new Vector3(0.8f, 0.8f, 0.8f));
 
         //死亡時ドロップ
         this.gameObject.transform.DOScale(0f, 0.2f);
@@ -1356,7 +1356,7 @@ public class CharaBase : ObjectBase
             }
             GameCommonManager.GetInstance().m_ItemPopManager.
                     PopObj(_island, _type, Item.TYPE_WEAPON.NONE, true, false,
-                    pos : _nowPos + _offset , isProb:true);
+                    _pos : _nowPos + _offset);
 
 
             GameCommonManager.GetInstance().m_audioManager.PlaySE(GameCommonManager.GetInstance().GetMainCamera().transform.position,
@@ -1447,7 +1447,7 @@ public class CharaBase : ObjectBase
     }
 
     //アニメーションが切り替わるタイミングを合わせる.
-    public void PlayAnimForce(STATE_PLAYER _anim, bool _isThrowIdle, bool _isForce)
+    public void PlayAnimForce(STATE_PLAYER _anim, bool _isThrowIdle = false, bool _isForce = true)
     {
         // Only the player drives the animator through this path; for enemies the call does
         // nothing.

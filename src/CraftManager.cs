@@ -318,13 +318,13 @@ public class CraftManager : MonoBehaviour
                 _outType = Item.TYPE_ITEM.STONE_BLOCK;
                 _outWeapon = Item.TYPE_WEAPON.NONE;
                 break;
-            case Item.TYPE_ITEM.WARA | Item.TYPE_ITEM.PLANK:
+            case Item.TYPE_ITEM.WARA | Item.TYPE_ITEM.WOOD:
                 Debug.Log("たき火完成");
                 _outType = Item.TYPE_ITEM.FIRE_PLACE;
                 _outWeapon = Item.TYPE_WEAPON.NONE;
                 break;
-            case Item.TYPE_ITEM.PLANK | Item.TYPE_ITEM.STONE:
-            case Item.TYPE_ITEM.PLANK | Item.TYPE_ITEM.STONE_BLOCK:
+            case Item.TYPE_ITEM.WOOD | Item.TYPE_ITEM.STONE:
+            case Item.TYPE_ITEM.WOOD | Item.TYPE_ITEM.STONE_BLOCK:
                 Debug.Log("落とし穴完成");
                 _outType = Item.TYPE_ITEM.PITFALLS;
                 _outWeapon = Item.TYPE_WEAPON.NONE;
@@ -702,7 +702,7 @@ public class CraftManager : MonoBehaviour
         itemInfo.m_particle.SetActive(true);
 
         // 合成後に分析窓開く
-        itemInfo.m_buttons[4].onClick.AddListener(OnClick_openWordCreateLayer);
+        itemInfo.m_buttons[4].onClick.AddListener(() => OnClick_openWordCreateLayer(_targetItem));
 
         // 聖剣の時ボタンを押せるようにするために
         m_nowPopupItemUIInfo = itemInfo;
@@ -788,9 +788,9 @@ public class CraftManager : MonoBehaviour
             GameCommonManager.GetInstance().m_audioManager.PlaySE(GameCommonManager.GetInstance().GetMainCamera().transform.position, AudioManager.ID_SE.ITEM_GET, 1.0f, 0.5f);
         }
 
-        yield return KurukuruUp(m_itemComp, itemInfo, _addPointDic);
+        yield return KurukuruUp(_targetItem, itemInfo, _addPointDic);
 
-        if (m_itemComp.GetItemType() == Item.TYPE_ITEM.FIRE_PLACE
+        if (_targetItem.GetItemType() == Item.TYPE_ITEM.FIRE_PLACE
              && GameCommonManager.s_gameMode != GameCommonManager.GAME_MODE.DAYS_LIMIT)
         {
             if (FlgManager.InputFlg("Prefab/UI/Tutorial_firePlace"))
@@ -1074,7 +1074,7 @@ public class CraftManager : MonoBehaviour
     /// <summary>
     /// 文章作成窓を開くボタン
     /// </summary>
-    public void OnClick_openWordCreateLayer()
+    public void OnClick_openWordCreateLayer(Item _targetItem)
     {
         m_nowPopupItemUIInfo.OpenWordCreateLayer(m_nowPopupItemUIInfo);
 
@@ -1082,12 +1082,12 @@ public class CraftManager : MonoBehaviour
         // is open.
         if (!m_isWaiting)
         {
-            StartCoroutine(WaitSettedExplainText());
+            StartCoroutine(WaitSettedExplainText(_targetItem));
         }
 
     }
 
-    private IEnumerator WaitSettedExplainText()
+    private IEnumerator WaitSettedExplainText(Item _targetItem)
     {
         m_isWaiting = true;
         WordCreateLayer wordCreateLayer = GameCommonManager.GetInstance().m_wordCreateLayer;
@@ -1107,7 +1107,7 @@ public class CraftManager : MonoBehaviour
         }
 
         string expString = wordCreateLayer.compTextSb.ToString();
-        m_itemComp.m_swordExplainText = expString;
+        _targetItem.m_swordExplainText = expString;
         ItemLayer itemLayer = GameCommonManager.GetInstance().GetItemLayer();
         // The text is also set on the item selected in the item layer and on the owned copy, so
         // all three references stay in step.
@@ -1118,7 +1118,7 @@ public class CraftManager : MonoBehaviour
         {
             saveItem.m_swordExplainText = expString;
         }
-        SaveLoad.SaveWeaponInfo(m_itemComp, 1);
+        SaveLoad.SaveWeaponInfo(_targetItem, 1);
 
         m_isWaiting = false;
     }
@@ -1140,7 +1140,7 @@ public class CraftManager : MonoBehaviour
         var specialInfo = _item.m_itemSpecialInfoOne;
 
         // 装備強化がなかったら鬼強化チェックもやらなくていい
-        if (specialInfo.num <= 0 || specialInfo.color == Item.COLOR.NONE)
+        if (specialInfo.num <= 0 || specialInfo.color == Weapon.COLOR.NONE)
         {
             yield break;
         }

@@ -45,7 +45,7 @@ public class FoodManager : MonoBehaviour
         if(MAX_NUM_STOCK < m_stockNumFloat)
         {
             m_stockNumFloat = MAX_NUM_STOCK;
-            GameUtility.ShowPopupNoneBtnAtConstPos(GameUtility.PopupType.G_POPUP, GameUtility.SearchNormalText((GameUtility.NORMAL_TEXT_ID)86), 3);
+            GameUtility.ShowPopupNoneBtnAtConstPos((int)GameCommonManager.ID_PLATE_SIZE.SIZE_3, GameUtility.SearchNormalText((int)GameCommonManager.ID_FIELD_TEXT.TEXT_86), 3);
         }
         UpdateGageAndText();
     }
@@ -84,7 +84,7 @@ public class FoodManager : MonoBehaviour
         float baseValue = 0;
         if(m_stockNumFloat <= 0.0f)
         {
-            baseValue = 0.0f;
+            baseValue = 0.9f;
         }
         else
         {

@@ -121,7 +121,7 @@ public class GageManager : MonoBehaviour
         if (GameCommonManager.GetInstance().m_gageManager.IsNeedRedFlash() == false)
         {
             //点滅中だったらもとのBGMに戻す
-            if(GameCommonManager.GetInstance().m_audioManager.GetPlayBGMID() == (int)AudioManager.ID_BGM.HOSPITAL)
+            if(GameCommonManager.GetInstance().m_audioManager.GetPlayBGMID() == (int)AudioManager.ID_BGM.BGM4)
             {
                 // Passing NUM asks for the music that matches the day, replacing the warning
                 // track.

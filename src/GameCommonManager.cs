@@ -108,6 +108,43 @@ public class GameCommonManager : MonoBehaviour
 		BLOCK_BG_FRONT_1000 = 2,
 	}
 
+	// Slot ids of ConstPosManager
+	public enum ID_PLATE_SIZE
+	{
+		SIZE_3 = 3,
+		SIZE_6 = 6,
+		SIZE_7 = 7,
+		SIZE_9 = 9,
+		SIZE_12 = 12,
+	}
+
+	// Ids of word_table
+	public enum ID_FIELD_TEXT
+	{
+		TEXT_79 = 79,
+		TEXT_80 = 80,
+		TEXT_81 = 81,
+		TEXT_82 = 82,
+		TEXT_83 = 83,
+		TEXT_84 = 84,
+		TEXT_85 = 85,
+		TEXT_86 = 86,
+		TEXT_97 = 97,
+		TEXT_100 = 100,
+	}
+
+	// Craft slots
+	public enum ID_PUT
+	{
+		PUT_1 = 0,
+		PUT_2 = 1,
+	}
+
+	public const char SPACE_ZENKAKU = '　';
+	public const char SPACE_HANKAKU = ' ';
+	public const string STR_NEWLINE = "\n";
+	public const string STR_LV = "Lv.";
+
 	//背景が会えばそれを返す
 	public GameObject GetBlockBG(ID_BLOCK_BG _id)
 	{
@@ -1113,19 +1150,19 @@ public class GameCommonManager : MonoBehaviour
             //HPバー満タン後、ボタンがあるよの表示
             {
                 Vector3 p = GetPlayer().transform.position + new Vector3(-5, 10, 6);
-                m_ItemPopManager.PopObj(island, Item.TYPE_ITEM.STONE, Item.TYPE_WEAPON.NONE, true, invokeRecord: true, postion: p, setLifeTime: true);
+                m_ItemPopManager.PopObj(island, Item.TYPE_ITEM.STONE, Item.TYPE_WEAPON.NONE, true, false, _isAddManager: true, _pos: p);
                 p = GetPlayer().transform.position + new Vector3(-10, 10, 8);
-                m_ItemPopManager.PopObj(island, Item.TYPE_ITEM.BLANCH, Item.TYPE_WEAPON.NONE, true, invokeRecord: true, postion: p, setLifeTime: true);
+                m_ItemPopManager.PopObj(island, Item.TYPE_ITEM.BLANCH, Item.TYPE_WEAPON.NONE, true, false, _isAddManager: true, _pos: p);
 
                 p = GetPlayer().transform.position + new Vector3(-15, 10, 9);
-                m_ItemPopManager.PopObj(island, Item.TYPE_ITEM.HOME_MEATS, Item.TYPE_WEAPON.NONE, true, invokeRecord: true, postion: p, setLifeTime: true);
+                m_ItemPopManager.PopObj(island, Item.TYPE_ITEM.HOME_MEATS, Item.TYPE_WEAPON.NONE, true, false, _isAddManager: true, _pos: p);
 
 
                 //何か食べてる最中にザッコ投げ解消になる
                 p = GetPlayer().transform.position + new Vector3(-16, 10, 10);
-                m_ItemPopManager.PopObj(island, Item.TYPE_ITEM.HOME_MEATS, Item.TYPE_WEAPON.NONE, true, invokeRecord: true, postion: p, setLifeTime: true);
+                m_ItemPopManager.PopObj(island, Item.TYPE_ITEM.HOME_MEATS, Item.TYPE_WEAPON.NONE, true, false, _isAddManager: true, _pos: p);
                 p = GetPlayer().transform.position + new Vector3(-13, 10, 10);
-                m_ItemPopManager.PopObj(island, Item.TYPE_ITEM.MEAT, Item.TYPE_WEAPON.NONE, true, invokeRecord: true, postion: p, setLifeTime: true);
+                m_ItemPopManager.PopObj(island, Item.TYPE_ITEM.MEAT, Item.TYPE_WEAPON.NONE, true, false, _isAddManager: true, _pos: p);
 
             }
 
@@ -1273,13 +1310,13 @@ public class GameCommonManager : MonoBehaviour
 					lang = (int)LoadCSV.LOCALIZE_TYPE.JAPANESE;
 					break;
 				case SystemLanguage.ChineseSimplified:
-					lang = (int)LoadCSV.LOCALIZE_TYPE.TYU;
+					lang = (int)LoadCSV.LOCALIZE_TYPE.CHINESE;
 					break;
 				case SystemLanguage.ChineseTraditional:
-					lang = (int)LoadCSV.LOCALIZE_TYPE.TYU;
+					lang = (int)LoadCSV.LOCALIZE_TYPE.CHINESE;
 					break;
 				case SystemLanguage.Chinese:
-					lang = (int)LoadCSV.LOCALIZE_TYPE.TYU;
+					lang = (int)LoadCSV.LOCALIZE_TYPE.CHINESE;
 					break;
 				// Every system language besides Japanese and the Chinese variants maps to English.
 				default: // 日本語以外での初回起動はすべて英語

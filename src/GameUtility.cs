@@ -339,7 +339,7 @@ public class GameUtility : MonoBehaviour
     /// _startScale below, so the original size is the target. The grow takes _time and the settle
     /// takes half as long.
     /// </summary>
-    public static void Boyon(GameObject _obj, float _time, float _bigScaleRate, float _startScale, float delay = 0f, float _defaultScale = 0)
+    public static void Boyon(GameObject _obj, float _time, float _bigScaleRate = 1.2f, float _startScale = 1f, float delay = 0f, float _defaultScale = 0)
     {
         float defaultScale = 0f;
         if (_defaultScale == 0f)
@@ -370,7 +370,7 @@ public class GameUtility : MonoBehaviour
     /// <summary>
     /// _targetObjがサイズ0になったら
     /// </summary>
-    public static void Shun(GameObject _targetObj, float _time, float _endSize = 0f, bool _dontDestroy = false)
+    public static void Shun(GameObject _targetObj, float _time = 0.2f, float _endSize = 0f, bool _dontDestroy = true)
     {
         Sequence seq = DOTween.Sequence();
         seq.Append(_targetObj.transform.DOScale(_endSize, _time));
@@ -525,7 +525,7 @@ public class GameUtility : MonoBehaviour
         return ret;
     }
 
-    public static void ShowPopup(string _str, string _title, UnityAction _eventA, UnityAction _eventB, bool _isOneBtn = true, Vector3? _position = null)
+    public static void ShowPopup(string _str, string _title = "", UnityAction _eventA = null, UnityAction _eventB = null, bool _isOneBtn = true, Vector3? _position = null)
     {
         GameObject popup;
         if (_isOneBtn)
@@ -604,7 +604,7 @@ public class GameUtility : MonoBehaviour
     /// An empty _flgKey skips the flag check. A slot already in use drops the popup instead of
     /// queueing it. The slot is reserved for _time + _offset.
     /// </summary>
-    public static void ShowPopupNoneBtnAtConstPos(int _constID, string _str, float _time, float _offset = 0, int _colorIdx = 0,string _flgKey="")
+    public static void ShowPopupNoneBtnAtConstPos(int _constID, string _str, float _time = 3f, float _offset = 0, int _colorIdx = 0,string _flgKey="")
     {
         if(!string.IsNullOrEmpty(_flgKey) && !FlgManager.InputFlg(_flgKey))
         {
@@ -914,7 +914,7 @@ public class GameUtility : MonoBehaviour
                     //キノコ演出処理
                     _showCircle = 1.5f * _getNum;
                     EffectManager.PlayEffectNew(setItem.gameObject, EffectManager.PARTICLE.MUSHROOM_MISC,
-                        scaleMag: new Vector3(2f, 2f, 2f), _endTime: _showCircle, isLoop: false);
+                        _scaleVec: new Vector3(2f, 2f, 2f), _destroyTime: _showCircle);
                     Destroy(setItem.GetComponent<Rigidbody>());
                     GameCommonManager.GetInstance().m_audioManager.PlaySE(GameCommonManager.GetInstance().GetMainCamera().transform.position, AudioManager.ID_SE.WIND, 1f, 0.5f);
 
@@ -969,7 +969,7 @@ public class GameUtility : MonoBehaviour
                     //キノコ演出処理
                     _showCircle = 3f;
                     EffectManager.PlayEffectNew(setItem.gameObject, EffectManager.PARTICLE.MUSHROOM_MISC,
-                        scaleMag: new Vector3(2f, 2f, 2f), _endTime: _showCircle, isLoop: false);
+                        _scaleVec: new Vector3(2f, 2f, 2f), _destroyTime: _showCircle);
                     Destroy(setItem.GetComponent<Rigidbody>());
 
                     Sequence getNearSeq = DOTween.Sequence();
@@ -1362,7 +1362,7 @@ public class GameUtility : MonoBehaviour
         FadeOutInImage(GameCommonManager.GetInstance().GetBlockBG(_id), 0.2f, false, 0f, 0.5f);
     }
 
-    public static void ShowFlavorText(string _text, float _time)
+    public static void ShowFlavorText(string _text, float _time = 2f)
     {
         GameCommonManager.GetInstance().m_flavorText.text = _text;
         ShowCanvasObjAndFadeOut(GameCommonManager.GetInstance().m_flavorText.transform.parent.gameObject, _time, "FlavorText");

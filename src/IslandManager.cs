@@ -6,6 +6,11 @@ using DG.Tweening;
 
 public class IslandManager : MonoBehaviour
 {
+    public enum IslandID
+    {
+        IslandID_11 = 11,
+    }
+
     static public int NUM_DEFAULT_ENEMY = 3;
     static public int LEVEL_DEFAULT_ENEMY = 0;
 

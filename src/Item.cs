@@ -43,6 +43,9 @@ public class Item : MonoBehaviour
 
         PITFALLS = 1 << 24,
         HOME_MEATS = 1 << 25,
+        MUSHROOM_REPAIR = 1 << 26,
+        MAGNET = 1 << 27,
+        MACHINE = 1 << 28,
 
         FOOD  = MUSHROOM | MEAT | FRUIT,
         ELEMENT_MUSHROOM  = MUSHROOM_RED | MUSHROOM_YELLOW,

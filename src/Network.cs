@@ -183,7 +183,7 @@ public class Network : MonoBehaviour
     }
 
     //武器最大のポイント、実際の武器、武器クラスタイプ（０：エンドレスモード、１：タイムアタックモード）
-    public static void SendWeaponInfo(int _totalPoint, Item _item,int _classType)
+    public static void SendWeaponInfo(int _totalPoint, Item _item,int _classType = 0)
     {
         string itemName = _item.m_name;
         if (string.IsNullOrEmpty(itemName))
@@ -505,7 +505,7 @@ public class Network : MonoBehaviour
         });
     }
 
-    public static void GetWeaponRank(int _potentialTotalScore, int _classType)
+    public static void GetWeaponRank(int _potentialTotalScore, int _classType = 0)
     {
 
         if(_potentialTotalScore <= 0)

@@ -217,7 +217,7 @@ public class NextDayInfoLayer : MonoBehaviour
             // ending.
             if (GameCommonManager.GetInstance().m_passDay >= 9)
             {
-                if (EndingFlgManager.JudgeEndingSwordLevel() == EndingFlgManager.ENDING_PATTERN.TRUE)
+                if (EndingFlgManager.JudgeEndingSwordLevel(0) == EndingFlgManager.ENDING_PATTERN.TRUE)
                 {
 					typeID = 1;
 				}
@@ -281,8 +281,8 @@ public class NextDayInfoLayer : MonoBehaviour
 
 			Debug.Log("エンディングチェック");
 			//エンディング開始フラグが立ってたらエンディング
-			EndingFlgManager.ENDING_PATTERN endingID = EndingFlgManager.JudgeEnding();
-			if (endingID != EndingFlgManager.ENDING_PATTERN.FALSE)
+			EndingFlgManager.ENDING_PATTERN endingID = EndingFlgManager.JudgeEnding(0);
+			if (endingID != EndingFlgManager.ENDING_PATTERN.NONE)
 			{
 				// Leaving home first and waiting one second gives the exit time to finish before
 				// the ending starts.

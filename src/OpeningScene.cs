@@ -7,6 +7,15 @@ using DG.Tweening;
 
 public class OpeningScene : MonoBehaviour
 {
+    public enum OPENING_LAYER
+    {
+        WEAPON,
+        RANKING,
+        SETTING,
+        CREDIT,
+        PURCHASE,
+    }
+
     /// <summary>
     /// Static, so the first recorded screen size stays for the whole run; 0 means Init has not
     /// recorded it yet.

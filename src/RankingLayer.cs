@@ -844,7 +844,7 @@ public class RankingLayer : MonoBehaviour
 	{
 		// An Item with type NONE is ignored before the sound plays, so empty selections neither
 		// make a sound nor clear the panel.
-		if(ItemType.NONE == _item.m_weaponType)
+		if(Item.TYPE_WEAPON.NONE == _item.m_weaponType)
 		{
 			return;
 		}

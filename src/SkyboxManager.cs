@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.Rendering;
+using DG.Tweening;
 
 /// <summary>
 /// Tweens the scene light's colour and brightness toward one of three presets selected by index.

@@ -10,6 +10,15 @@ using System.Collections.Generic;
 //==============================================
 public class SwordStone : MonoBehaviour
 {
+    // What Island.IsNearSwordStone returns
+    public enum NEAR_SWORD_STATE
+    {
+        FAR = 0,
+        NEAR = 1,
+        IN = 2,
+        NONE = 3,
+    }
+
     //目標の大きさに届いた時、剣を抜いた時の演出を再生中か？
     private bool                    m_isEffecting = false;
 

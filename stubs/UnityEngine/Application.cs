@@ -1,0 +1,106 @@
+// Stand-in for UnityEngine's Application, Screen, Debug and QualitySettings: paths and language from the environment, the log on standard error.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+	public enum SystemLanguage { Chinese, English, Japanese, ChineseSimplified, ChineseTraditional, Unknown }
+
+	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
+	public static class Application
+	{
+		static string s_dataDirSetting, s_dataDir;
+
+		// GAME_DATA_DIR if set, else a folder under the system temp folder; created on first use.
+		public static string persistentDataPath
+		{
+			get
+			{
+				string setting = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+				if (s_dataDir != null && setting == s_dataDirSetting && Directory.Exists(s_dataDir)) return s_dataDir;
+				string dir = string.IsNullOrEmpty(setting) ? Path.Combine(Path.GetTempPath(), "game-data") : setting;
+				dir = Path.GetFullPath(dir).TrimEnd(Path.DirectorySeparatorChar);
+				Directory.CreateDirectory(dir);
+				s_dataDirSetting = setting;
+				return s_dataDir = dir;
+			}
+		}
+
+		// The program's own folder (Unity's Assets folder in the editor).
+		public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar); } }
+
+		// GAME_LANGUAGE (a SystemLanguage name, e.g. Japanese) if set and valid, else English.
+		public static SystemLanguage systemLanguage
+		{
+			get
+			{
+				string s = Environment.GetEnvironmentVariable("GAME_LANGUAGE");
+				return !string.IsNullOrEmpty(s) && Enum.TryParse(s.Trim(), true, out SystemLanguage lang) && Enum.IsDefined(typeof(SystemLanguage), lang)
+					? lang : SystemLanguage.English;
+			}
+		}
+
+		// The in-process server is always reachable.
+		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+
+		public static int targetFrameRate = -1;
+
+		public static void Quit() { EngineHost.QuitRequested = true; }
+
+		public static void OpenURL(string url) { Console.WriteLine("OpenURL " + url); }
+	}
+
+	public static class Screen
+	{
+		const int DefaultWidth = 750, DefaultHeight = 1334;
+
+		static Screen() { EngineHost.OnReset += () => { width = DefaultWidth; height = DefaultHeight; }; }
+
+		public static int width { get; private set; } = DefaultWidth;
+		public static int height { get; private set; } = DefaultHeight;
+
+		public static void SetResolution(int width, int height, bool fullscreen)
+		{
+			Screen.width = width;
+			Screen.height = height;
+		}
+		public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate) { SetResolution(width, height, fullscreen); }
+	}
+
+	public enum ShadowQuality { Disable, HardOnly, All }
+
+	public static class QualitySettings
+	{
+		public static ShadowQuality shadows = ShadowQuality.All;
+	}
+
+	public interface ILogger
+	{
+		bool logEnabled { get; set; }
+	}
+
+	public static class Debug
+	{
+		sealed class StandardErrorLogger : ILogger
+		{
+			public bool logEnabled { get; set; } = true;
+		}
+
+		public static ILogger unityLogger { get; } = new StandardErrorLogger();
+
+		static Debug() { EngineHost.OnReset += () => unityLogger.logEnabled = true; }
+
+		static void Write(string prefix, object message)
+		{
+			if (unityLogger.logEnabled) Console.Error.WriteLine(prefix + (message == null ? "Null" : message.ToString()));
+		}
+
+		public static void Log(object message) { Write("", message); }
+		public static void LogWarning(object message) { Write("Warning: ", message); }
+		public static void LogError(object message) { Write("Error: ", message); }
+
+		// Pauses the editor in Unity; nothing to pause here.
+		public static void Break() { }
+	}
+}

@@ -1,0 +1,86 @@
+// Stand-in for Unity's UnityEngine.EventSystems: UIBehaviour, event data and EventTrigger.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+
+namespace UnityEngine.EventSystems
+{
+    /// <summary>Base of the UI components, like Unity's.</summary>
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        /// <summary>True when the component is enabled and its object active in the hierarchy.</summary>
+        public bool IsActive()
+        {
+            return this != null && enabled && gameObject.activeInHierarchy;
+        }
+    }
+
+    public class BaseEventData
+    {
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        /// <summary>Screen position of the pointer, in pixels.</summary>
+        public Vector2 position { get; set; }
+
+        public PointerEventData() { }
+        public PointerEventData(Vector2 position) { this.position = position; }
+    }
+
+    public enum EventTriggerType
+    {
+        PointerDown = 2,
+        PointerUp = 3,
+        Drag = 5,
+    }
+
+    /// <summary>
+    /// Calls the entries registered for an event type. The host raises events with HostRaise,
+    /// standing in for the event system.
+    /// </summary>
+    public class EventTrigger : MonoBehaviour
+    {
+        [Serializable]
+        public class TriggerEvent : UnityEvent<BaseEventData>
+        {
+        }
+
+        [Serializable]
+        public class Entry
+        {
+            public EventTriggerType eventID;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+
+        [SerializeField] private List<Entry> m_Delegates;
+
+        public List<Entry> triggers
+        {
+            get { return m_Delegates ??= new List<Entry>(); }
+            set { m_Delegates = value; }
+        }
+
+        private void Execute(EventTriggerType id, BaseEventData eventData)
+        {
+            var list = triggers;
+            for (int i = 0, imax = list.Count; i < imax && i < list.Count; ++i)
+            {
+                var entry = list[i];
+                if (entry != null && entry.eventID == id && entry.callback != null)
+                    entry.callback.Invoke(eventData);
+            }
+        }
+
+        /// <summary>
+        /// Host API: raise an event on this trigger as the event system would. Does nothing (and
+        /// returns false) when the component is disabled or its object inactive, as in Unity.
+        /// </summary>
+        public bool HostRaise(EventTriggerType type, PointerEventData data)
+        {
+            if (this == null || !enabled || !gameObject.activeInHierarchy) return false;
+            Execute(type, data ?? new PointerEventData());
+            return true;
+        }
+    }
+}

@@ -1,0 +1,337 @@
+// Stand-in for Unity's UnityEngine.UI: the graphics, controls and layout components that the game uses.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public abstract class Graphic : UIBehaviour
+    {
+        [SerializeField] private Color m_Color = Color.white;
+
+        public virtual Color color
+        {
+            get { return m_Color; }
+            set { m_Color = value; }
+        }
+    }
+
+    public abstract class MaskableGraphic : Graphic
+    {
+    }
+
+    public class Text : MaskableGraphic
+    {
+        [SerializeField] protected string m_Text = string.Empty;
+        [SerializeField] private TextAnchor m_Alignment = TextAnchor.UpperLeft;
+
+        /// <summary>The shown string; null is stored as "", like Unity.</summary>
+        public virtual string text
+        {
+            get { return m_Text; }
+            set { m_Text = value ?? string.Empty; }
+        }
+
+        public TextAnchor alignment
+        {
+            get { return m_Alignment; }
+            set { m_Alignment = value; }
+        }
+    }
+
+    public class Image : MaskableGraphic
+    {
+        [SerializeField] private Sprite m_Sprite;
+        [SerializeField] private float m_FillAmount = 1.0f;
+
+        public Sprite sprite
+        {
+            get { return m_Sprite; }
+            set { m_Sprite = value; }
+        }
+
+        /// <summary>Kept within 0..1, like Unity.</summary>
+        public float fillAmount
+        {
+            get { return m_FillAmount; }
+            set { m_FillAmount = Mathf.Clamp01(value); }
+        }
+    }
+
+    public class Selectable : UIBehaviour
+    {
+        [SerializeField] private bool m_Interactable = true;
+
+        public bool interactable
+        {
+            get { return m_Interactable; }
+            set { m_Interactable = value; }
+        }
+
+        /// <summary>interactable, and no enabled CanvasGroup on this object or above it forbids interaction.</summary>
+        public virtual bool IsInteractable()
+        {
+            if (!m_Interactable) return false;
+            for (Transform t = transform; t != null; t = t.parent)
+            {
+                foreach (var group in t.GetComponents<CanvasGroup>())
+                {
+                    if (group.enabled && !group.interactable) return false;
+                }
+            }
+            return true;
+        }
+
+        // What a tap on screen needs to reach this control: it is active and enabled, and no
+        // enabled CanvasGroup on it or above it stops raycasts.
+        internal bool CanBeTapped()
+        {
+            if (!IsActive()) return false;
+            for (Transform t = transform; t != null; t = t.parent)
+            {
+                foreach (var group in t.GetComponents<CanvasGroup>())
+                {
+                    if (group.enabled && !group.blocksRaycasts) return false;
+                }
+            }
+            return true;
+        }
+    }
+
+    public class Button : Selectable
+    {
+        [Serializable]
+        public class ButtonClickedEvent : UnityEvent
+        {
+        }
+
+        [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+
+        public ButtonClickedEvent onClick
+        {
+            get { return m_OnClick ??= new ButtonClickedEvent(); }
+            set { m_OnClick = value; }
+        }
+
+        /// <summary>
+        /// Host API: a tap on the button. Invokes onClick when the button is active, enabled,
+        /// interactable and reachable (no CanvasGroup blocking raycasts); returns whether it did.
+        /// </summary>
+        public bool HostClick()
+        {
+            if (!CanBeTapped() || !IsInteractable()) return false;
+            onClick.Invoke();
+            return true;
+        }
+    }
+
+    public class Toggle : Selectable
+    {
+        [Serializable]
+        public class ToggleEvent : UnityEvent<bool>
+        {
+        }
+
+        [SerializeField] private bool m_IsOn;
+        [SerializeField] private ToggleGroup m_Group;
+        public ToggleEvent onValueChanged = new ToggleEvent();
+
+        /// <summary>Setting a new value invokes onValueChanged; inside a group, turning on turns the others off.</summary>
+        public bool isOn
+        {
+            get { return m_IsOn; }
+            set { Set(value, true); }
+        }
+
+        public ToggleGroup group
+        {
+            get { return m_Group; }
+            set { SetToggleGroup(value, true); }
+        }
+
+        private void OnEnable()
+        {
+            SetToggleGroup(m_Group, false);
+        }
+
+        private void OnDisable()
+        {
+            SetToggleGroup(null, false);
+        }
+
+        private void SetToggleGroup(ToggleGroup newGroup, bool setMemberValue)
+        {
+            if (m_Group != null) m_Group.UnregisterToggle(this);
+            if (setMemberValue) m_Group = newGroup;
+            if (newGroup != null && IsActive()) newGroup.RegisterToggle(this);
+            if (newGroup != null && m_IsOn && IsActive()) newGroup.NotifyToggleOn(this);
+        }
+
+        internal void Set(bool value, bool sendCallback)
+        {
+            if (m_IsOn == value) return;
+            m_IsOn = value;
+            if (m_Group != null && m_Group.IsActive() && IsActive())
+            {
+                if (m_IsOn || (!m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff))
+                {
+                    m_IsOn = true;
+                    m_Group.NotifyToggleOn(this, sendCallback);
+                }
+            }
+            if (sendCallback) (onValueChanged ??= new ToggleEvent()).Invoke(m_IsOn);
+        }
+
+        /// <summary>
+        /// Host API: a tap on the toggle. Flips isOn when the toggle is active, enabled, interactable
+        /// and reachable; returns whether it did.
+        /// </summary>
+        public bool HostClick()
+        {
+            if (!CanBeTapped() || !IsInteractable()) return false;
+            isOn = !isOn;
+            return true;
+        }
+    }
+
+    public class ToggleGroup : UIBehaviour
+    {
+        [SerializeField] private bool m_AllowSwitchOff = false;
+        private List<Toggle> m_Toggles = new List<Toggle>();
+
+        private List<Toggle> Toggles => m_Toggles ??= new List<Toggle>();
+
+        public bool allowSwitchOff
+        {
+            get { return m_AllowSwitchOff; }
+            set { m_AllowSwitchOff = value; }
+        }
+
+        private void OnEnable()
+        {
+            EnsureValidState();
+        }
+
+        private void Start()
+        {
+            EnsureValidState();
+        }
+
+        internal void RegisterToggle(Toggle toggle)
+        {
+            if (!Toggles.Contains(toggle)) Toggles.Add(toggle);
+        }
+
+        internal void UnregisterToggle(Toggle toggle)
+        {
+            Toggles.Remove(toggle);
+        }
+
+        internal void NotifyToggleOn(Toggle toggle, bool sendCallback = true)
+        {
+            foreach (var other in Toggles.ToArray())
+            {
+                if (other == toggle) continue;
+                other.Set(false, sendCallback);
+            }
+        }
+
+        internal bool AnyTogglesOn()
+        {
+            return Toggles.Exists(t => t != null && t.isOn);
+        }
+
+        // Without allowSwitchOff one toggle must be on; with several on, only the first stays on.
+        private void EnsureValidState()
+        {
+            var toggles = Toggles;
+            if (!m_AllowSwitchOff && !AnyTogglesOn() && toggles.Count != 0)
+            {
+                toggles[0].isOn = true;
+                NotifyToggleOn(toggles[0]);
+            }
+            var on = toggles.FindAll(t => t != null && t.isOn);
+            for (int i = 1; i < on.Count; i++) on[i].isOn = false;
+        }
+    }
+
+    public class Slider : Selectable
+    {
+        [Serializable]
+        public class SliderEvent : UnityEvent<float>
+        {
+        }
+
+        [SerializeField] private float m_MinValue = 0f;
+        [SerializeField] private float m_MaxValue = 1f;
+        [SerializeField] private float m_Value;
+        [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
+
+        public float minValue
+        {
+            get { return m_MinValue; }
+            set { m_MinValue = value; Set(m_Value, true); }
+        }
+
+        public float maxValue
+        {
+            get { return m_MaxValue; }
+            set { m_MaxValue = value; Set(m_Value, true); }
+        }
+
+        /// <summary>Kept within minValue..maxValue; a change invokes onValueChanged.</summary>
+        public float value
+        {
+            get { return m_Value; }
+            set { Set(value, true); }
+        }
+
+        public SliderEvent onValueChanged
+        {
+            get { return m_OnValueChanged ??= new SliderEvent(); }
+            set { m_OnValueChanged = value; }
+        }
+
+        private void Set(float input, bool sendCallback)
+        {
+            float num = Mathf.Clamp(input, m_MinValue, m_MaxValue);
+            if (m_Value == num) return;
+            m_Value = num;
+            if (sendCallback) onValueChanged.Invoke(num);
+        }
+    }
+
+    public class ScrollRect : UIBehaviour
+    {
+        [SerializeField] private RectTransform m_Content;
+        [SerializeField] private RectTransform m_Viewport;
+
+        public RectTransform content
+        {
+            get { return m_Content; }
+            set { m_Content = value; }
+        }
+
+        public RectTransform viewport
+        {
+            get { return m_Viewport; }
+            set { m_Viewport = value; }
+        }
+    }
+
+    public class GridLayoutGroup : UIBehaviour
+    {
+    }
+
+    public class CanvasScaler : UIBehaviour
+    {
+        [SerializeField] private float m_MatchWidthOrHeight = 0f;
+
+        public float matchWidthOrHeight
+        {
+            get { return m_MatchWidthOrHeight; }
+            set { m_MatchWidthOrHeight = value; }
+        }
+    }
+}
