@@ -300,6 +300,11 @@ public class Host
 		Transform canvas = gcm.m_mainCanvas.transform;
 		sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "=== screen: {0}{1}, day {2}, time {3:0.0} s ===",
 			gcm.m_nowScene, gcm.IsGamePause() ? " (paused)" : "", gcm.m_passDay, Time.time));
+		CharaBase player = gcm.GetPlayer();
+		if (gcm.m_nowScene != GameCommonManager.NOW_SCENE.TITLE && player != null && player.status != null)
+			sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "player: island {0}, at ({1:0.0}, {2:0.0}, {3:0.0}), HP {4:0.#}/{5:0.#}, STA {6:0.#}/{7:0.#}{8}",
+				player.status.IslandID, player.transform.position.x, player.transform.position.y, player.transform.position.z,
+				player.status.HP, player.status.MaxHP, player.status.STA, player.status.MaxSTA, player.m_isDeath ? ", dead" : ""));
 		var layers = canvas.GetComponentsInChildren<Transform>(false)
 			.Where(t => t != canvas && Visible(t) && (t.name.EndsWith("Layer") || t.name.EndsWith("objects") || t.name.StartsWith("BlockBG")
 				|| t.name == "LoadingImage"))

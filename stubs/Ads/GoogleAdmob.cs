@@ -11,10 +11,15 @@ public static class GoogleAdmob
         System.Console.WriteLine("[Ad] banner hidden");
     }
 
-    // True: an interstitial was shown.
+    static bool s_interstitialLoaded = true;
+
+    // True: an interstitial was shown. As with a real ad network, a shown one must load again,
+    // so the call after a shown one finds none ready.
     public static bool ShowInterStitial()
     {
-        System.Console.WriteLine("[Ad] interstitial shown");
-        return true;
+        bool shown = s_interstitialLoaded;
+        s_interstitialLoaded = !shown;
+        System.Console.WriteLine(shown ? "[Ad] interstitial shown" : "[Ad] interstitial not ready");
+        return shown;
     }
 }

@@ -18,6 +18,9 @@ namespace NCMB
         private static string s_path;
         private static readonly System.Random s_random = new System.Random();
 
+        // The host's reset between runs makes the next request read the file again.
+        static NCMBStore() { EngineHost.OnReset += Reset; }
+
         public static void Reset()
         {
             s_data = null;

@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -9,9 +7,7 @@ public class SaveLoadTests
 {
 	public SaveLoadTests()
 	{
-		string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(dir);
-		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+		Play.NewDataDir();
 	}
 
 	[Fact]
