@@ -1,5 +1,9 @@
 using System;
 using System.IO;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 
 // Boots the game through the start's host on a fresh data folder, like a first launch.
 public static class Play
@@ -12,10 +16,39 @@ public static class Play
 		return dir;
 	}
 
+	// The game's static fields as a new launch of the app has them, taken before any test plays.
+	static readonly List<(FieldInfo field, object value)> s_initialStatics = TakeStatics();
+
+	static List<(FieldInfo, object)> TakeStatics()
+	{
+		var statics = new List<(FieldInfo, object)>();
+		foreach (Type t in typeof(GameCommonManager).Assembly.GetTypes())
+		{
+			if (t.ContainsGenericParameters) continue;
+			RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				if (!f.IsLiteral && !f.IsInitOnly) statics.Add((f, Copy(f.GetValue(null))));
+		}
+		return statics;
+	}
+
+	static object Copy(object value)
+	{
+		if (value is Array a) return a.Clone();
+		if (value is ICollection && value.GetType().IsGenericType) return Activator.CreateInstance(value.GetType(), value);
+		return value;
+	}
+
+	static void Relaunch()
+	{
+		foreach (var (field, value) in s_initialStatics) field.SetValue(null, Copy(value));
+	}
+
 	public static Host Boot(string dataDir = null)
 	{
 		if (dataDir == null) NewDataDir();
 		else Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+		Relaunch();
 		var host = new Host();
 		host.Boot();
 		return host;
