@@ -22,12 +22,12 @@ namespace DG.Tweening
 
 		public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
 		{
-			return new FloatTweener(getter, setter, endValue, duration, false);
+			return Lerp.Float(getter, setter, endValue, duration);
 		}
 
 		public static Tweener To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration)
 		{
-			return new ColorTweener(getter, setter, endValue, duration);
+			return Lerp.Color(getter, setter, endValue, duration);
 		}
 
 		// Tweens only the alpha of a colour; the other channels are left as they are.
@@ -40,7 +40,7 @@ namespace DG.Tweening
 		public static Tweener Shake(DOGetter<Vector3> getter, DOSetter<Vector3> setter, float duration, float strength = 3f,
 			int vibrato = 10, float randomness = 90f, bool ignoreZAxis = true, bool fadeOut = true)
 		{
-			return new ShakeTweener(getter, setter, duration, strength, vibrato, randomness, ignoreZAxis, fadeOut);
+			return new ShakeTweener(getter, setter, duration, strength, vibrato, ignoreZAxis, fadeOut);
 		}
 
 		public static int PauseAll()

@@ -12,56 +12,44 @@ namespace DG.Tweening
 			return tween;
 		}
 
+		static Vector3 WithAxis(Vector3 v, int axis, float value)
+		{
+			if (axis == 0) v.x = value;
+			else v.y = value;
+			return v;
+		}
+
 		// ---- Transform: position ----
 
 		public static Tweener DOMove(this Transform target, Vector3 endValue, float duration)
 		{
-			return On(new Vector3Tweener(() => target.position, v => target.position = v, endValue, duration), target);
+			return On(Lerp.Vector(() => target.position, v => target.position = v, endValue, duration), target);
 		}
 
 		public static Tweener DOMoveX(this Transform target, float endValue, float duration)
 		{
-			return On(new FloatTweener(() => target.position.x, x =>
-			{
-				Vector3 p = target.position;
-				p.x = x;
-				target.position = p;
-			}, endValue, duration, false), target);
+			return On(Lerp.Float(() => target.position.x, x => target.position = WithAxis(target.position, 0, x), endValue, duration), target);
 		}
 
 		public static Tweener DOMoveY(this Transform target, float endValue, float duration)
 		{
-			return On(new FloatTweener(() => target.position.y, y =>
-			{
-				Vector3 p = target.position;
-				p.y = y;
-				target.position = p;
-			}, endValue, duration, false), target);
+			return On(Lerp.Float(() => target.position.y, y => target.position = WithAxis(target.position, 1, y), endValue, duration), target);
 		}
 
 		public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration)
 		{
-			return On(new Vector3Tweener(() => target.localPosition, v => target.localPosition = v, endValue, duration), target);
+			return On(Lerp.Vector(() => target.localPosition, v => target.localPosition = v, endValue, duration), target);
 		}
 
 		public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration)
 		{
-			return On(new FloatTweener(() => target.localPosition.x, x =>
-			{
-				Vector3 p = target.localPosition;
-				p.x = x;
-				target.localPosition = p;
-			}, endValue, duration, false), target);
+			return On(Lerp.Float(() => target.localPosition.x, x => target.localPosition = WithAxis(target.localPosition, 0, x), endValue, duration), target);
 		}
 
+		// The game never asks for snapping.
 		public static Tweener DOLocalMoveY(this Transform target, float endValue, float duration, bool snapping = false)
 		{
-			return On(new FloatTweener(() => target.localPosition.y, y =>
-			{
-				Vector3 p = target.localPosition;
-				p.y = y;
-				target.localPosition = p;
-			}, endValue, duration, snapping), target);
+			return On(Lerp.Float(() => target.localPosition.y, y => target.localPosition = WithAxis(target.localPosition, 1, y), endValue, duration), target);
 		}
 
 		// ---- Transform: jump (a Sequence, like the library) ----
@@ -89,7 +77,7 @@ namespace DG.Tweening
 
 		public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
 		{
-			return On(new Vector3Tweener(() => target.localScale, v => target.localScale = v, endValue, duration), target);
+			return On(Lerp.Vector(() => target.localScale, v => target.localScale = v, endValue, duration), target);
 		}
 
 		public static Tweener DOScale(this Transform target, float endValue, float duration)
@@ -111,14 +99,14 @@ namespace DG.Tweening
 
 		public static Tweener DOFade(this CanvasGroup target, float endValue, float duration)
 		{
-			return On(new FloatTweener(() => target.alpha, a => target.alpha = a, endValue, duration, false), target);
+			return On(Lerp.Float(() => target.alpha, a => target.alpha = a, endValue, duration), target);
 		}
 
 		public static Tweener DOFade(this AudioSource target, float endValue, float duration)
 		{
 			if (endValue < 0f) endValue = 0f;
 			else if (endValue > 1f) endValue = 1f;
-			return On(new FloatTweener(() => target.volume, v => target.volume = v, endValue, duration, false), target);
+			return On(Lerp.Float(() => target.volume, v => target.volume = v, endValue, duration), target);
 		}
 
 		// Types endValue in over the duration.

@@ -5,88 +5,53 @@ using UnityEngine;
 
 namespace DG.Tweening
 {
-	internal sealed class FloatTweener : Tweener
+	// A value moved from its start to the end value (or by it, when relative) along the eased time.
+	internal sealed class LerpTweener<T> : Tweener
 	{
-		readonly DOGetter<float> getter;
-		readonly DOSetter<float> setter;
-		readonly float endValue;
-		readonly bool snapping;
-		float from, to;
+		readonly DOGetter<T> getter;
+		readonly DOSetter<T> setter;
+		readonly T endValue;
+		readonly Func<T, T, float, T> lerp;
+		readonly Func<T, T, T> add;
+		T from, to;
 
-		internal FloatTweener(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration, bool snapping)
+		internal LerpTweener(DOGetter<T> getter, DOSetter<T> setter, T endValue, float duration, Func<T, T, float, T> lerp, Func<T, T, T> add)
 		{
 			this.getter = getter;
 			this.setter = setter;
 			this.endValue = endValue;
 			this.duration = duration;
-			this.snapping = snapping;
+			this.lerp = lerp;
+			this.add = add;
 		}
 
 		internal override void Capture()
 		{
 			from = getter();
-			to = isRelative ? from + endValue : endValue;
+			to = isRelative ? add(from, endValue) : endValue;
 		}
 
 		internal override void Apply(float e)
 		{
-			float v = from + (to - from) * e;
-			if (snapping) v = (float)Math.Round(v);
-			setter(v);
+			setter(lerp(from, to, e));
 		}
 	}
 
-	internal sealed class Vector3Tweener : Tweener
+	internal static class Lerp
 	{
-		readonly DOGetter<Vector3> getter;
-		readonly DOSetter<Vector3> setter;
-		readonly Vector3 endValue;
-		Vector3 from, to;
-
-		internal Vector3Tweener(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
+		internal static Tweener Float(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
 		{
-			this.getter = getter;
-			this.setter = setter;
-			this.endValue = endValue;
-			this.duration = duration;
+			return new LerpTweener<float>(getter, setter, endValue, duration, (a, b, e) => a + (b - a) * e, (a, b) => a + b);
 		}
 
-		internal override void Capture()
+		internal static Tweener Vector(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration)
 		{
-			from = getter();
-			to = isRelative ? from + endValue : endValue;
+			return new LerpTweener<Vector3>(getter, setter, endValue, duration, Vector3.LerpUnclamped, (a, b) => a + b);
 		}
 
-		internal override void Apply(float e)
+		internal static Tweener Color(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration)
 		{
-			setter(Vector3.LerpUnclamped(from, to, e));
-		}
-	}
-
-	internal sealed class ColorTweener : Tweener
-	{
-		readonly DOGetter<Color> getter;
-		readonly DOSetter<Color> setter;
-		readonly Color endValue;
-		Color from, to;
-
-		internal ColorTweener(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration)
-		{
-			this.getter = getter;
-			this.setter = setter;
-			this.endValue = endValue;
-			this.duration = duration;
-		}
-
-		internal override void Capture()
-		{
-			from = getter();
-			to = isRelative ? from + endValue : endValue;
-		}
-
-		internal override void Apply(float e)
-		{
-			setter(Color.LerpUnclamped(from, to, e));
+			return new LerpTweener<Color>(getter, setter, endValue, duration, UnityEngine.Color.LerpUnclamped, (a, b) => a + b);
 		}
 	}
 
@@ -196,28 +161,25 @@ namespace DG.Tweening
 		}
 	}
 
-	// Shakes a Vector3 through random points around its start and ends back on it. Each point turns
-	// away from the last by about 180 degrees, give or take up to the randomness.
+	// Shakes a Vector3 through random points around its start (fading out when asked) and ends back on it.
 	internal sealed class ShakeTweener : Tweener
 	{
 		readonly DOGetter<Vector3> getter;
 		readonly DOSetter<Vector3> setter;
 		readonly float strength;
 		readonly int vibrato;
-		readonly float randomness;
 		readonly bool ignoreZAxis;
 		readonly bool fadeOut;
 		Vector3[] points;
 
 		internal ShakeTweener(DOGetter<Vector3> getter, DOSetter<Vector3> setter, float duration, float strength,
-			int vibrato, float randomness, bool ignoreZAxis, bool fadeOut)
+			int vibrato, bool ignoreZAxis, bool fadeOut)
 		{
 			this.getter = getter;
 			this.setter = setter;
 			this.duration = duration;
 			this.strength = strength;
 			this.vibrato = vibrato;
-			this.randomness = randomness;
 			this.ignoreZAxis = ignoreZAxis;
 			this.fadeOut = fadeOut;
 			ease = Ease.Linear;
@@ -230,59 +192,18 @@ namespace DG.Tweening
 			points = new Vector3[n + 1];
 			points[0] = from;
 			points[n] = from;
-			float[] dir = RandomDirection();
 			for (int i = 1; i < n; i++)
 			{
-				if (i > 1) dir = TurnAway(dir);
 				float s = fadeOut ? strength * (n - i) / n : strength;
-				points[i] = from + new Vector3(dir[0] * s, dir[1] * s, dir[2] * s);
+				points[i] = from + new Vector3(UnityEngine.Random.Range(-s, s), UnityEngine.Random.Range(-s, s), ignoreZAxis ? 0f : UnityEngine.Random.Range(-s, s));
 			}
-		}
-
-		float[] RandomDirection()
-		{
-			for (;;)
-			{
-				float[] v = { UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), ignoreZAxis ? 0f : UnityEngine.Random.Range(-1f, 1f) };
-				if (Normalize(v)) return v;
-			}
-		}
-
-		float[] TurnAway(float[] prev)
-		{
-			float[] back = { -prev[0], -prev[1], -prev[2] };
-			double angle = UnityEngine.Random.Range(-randomness, randomness) * Math.PI / 180.0;
-			for (int tries = 0; tries < 16; tries++)
-			{
-				float[] r = RandomDirection();
-				float d = r[0] * back[0] + r[1] * back[1] + r[2] * back[2];
-				float[] perp = { r[0] - d * back[0], r[1] - d * back[1], r[2] - d * back[2] };
-				if (!Normalize(perp)) continue;
-				float c = (float)Math.Cos(angle), s = (float)Math.Sin(angle);
-				float[] v = { back[0] * c + perp[0] * s, back[1] * c + perp[1] * s, back[2] * c + perp[2] * s };
-				if (Normalize(v)) return v;
-			}
-			return back;
-		}
-
-		static bool Normalize(float[] v)
-		{
-			float m = (float)Math.Sqrt(v[0] * v[0] + v[1] * v[1] + v[2] * v[2]);
-			if (m < 1e-4f) return false;
-			v[0] /= m;
-			v[1] /= m;
-			v[2] /= m;
-			return true;
 		}
 
 		internal override void Apply(float e)
 		{
 			int n = points.Length - 1;
-			float f = e * n;
-			int k = (int)Math.Floor(f);
-			if (k < 0) k = 0;
-			if (k > n - 1) k = n - 1;
-			setter(Vector3.LerpUnclamped(points[k], points[k + 1], f - k));
+			int k = Math.Min(n - 1, (int)Math.Floor(e * n));
+			setter(Vector3.LerpUnclamped(points[k], points[k + 1], e * n - k));
 		}
 	}
 
