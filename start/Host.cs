@@ -202,6 +202,7 @@ public class Host
 	static object Arg(string s, Type t)
 	{
 		if (t == typeof(string)) return s;
+		if (s == "null" && !t.IsValueType) return null;
 		if (t.IsEnum) return int.TryParse(s, out int n) ? Enum.ToObject(t, n) : Enum.Parse(t, s, true);
 		if (t == typeof(bool)) return s == "1" || s.Equals("true", StringComparison.OrdinalIgnoreCase);
 		Type under = Nullable.GetUnderlyingType(t) ?? t;
@@ -219,9 +220,19 @@ public class Host
 		return found;
 	}
 
+	// NAME#N names the Nth (from 0, in screen order) of several objects named alike that have a T (the bag's cards, the words).
+	static List<GameObject> Named<T>(string name) where T : Component
+	{
+		int hash = name.LastIndexOf('#'), nth = 0;
+		if (hash <= 0 || !int.TryParse(name.Substring(hash + 1), out nth)) return Named(name);
+		List<GameObject> found = Named(name.Substring(0, hash));
+		found.Reverse();
+		return found.Where(go => go.GetComponent<T>() != null).Skip(nth).Take(1).ToList();
+	}
+
 	void Click(string name, TextWriter o)
 	{
-		foreach (GameObject go in Named(name))
+		foreach (GameObject go in Named<Selectable>(name))
 		{
 			Button button = go.GetComponent<Button>();
 			if (button != null && button.enabled)
@@ -246,7 +257,7 @@ public class Host
 			: w[1].ToLowerInvariant() == "up" ? EventTriggerType.PointerUp : EventTriggerType.Drag;
 		var pos = new Vector2(Num(w[3]), Num(w[4]));
 		Input.SetMouse(pos, 0, kind != EventTriggerType.PointerUp);
-		foreach (GameObject go in Named(w[2]))
+		foreach (GameObject go in Named<EventTrigger>(w[2]))
 		{
 			EventTrigger trigger = go.GetComponent<EventTrigger>();
 			if (trigger != null && trigger.HostRaise(kind, new PointerEventData(pos))) return;

@@ -46,6 +46,14 @@ public static class Prefabs
 		Parts.Go("Roulette", complete, typeof(Roulette));
 		Parts.Fill(complete);
 		complete.GetComponent<ItemUIInfo>().m_buttons[3].gameObject.AddComponent<CustomButton>();
+		var completeInfo = complete.GetComponent<ItemUIInfo>();
+		completeInfo.m_editNameButton.GetComponent<Button>().onClick.AddPersistentListener(completeInfo.OnClick_editName);
+		completeInfo.m_setNameRandomButton.GetComponent<Button>().onClick.AddPersistentListener(completeInfo.OnClick_changeName);
+		// The ore bonus texts fade in and out.
+		completeInfo.m_colorRaiseText.gameObject.AddComponent<CanvasGroup>();
+		// The inscription is written on the stone board (m_objects[1]), in its text (m_objects[2]).
+		completeInfo.m_objects[2].transform.SetParent(completeInfo.m_objects[1].transform, false);
+		completeInfo.m_objects[2].SetActive(true);
 		Add("Prefab/UI/ItemInfo_complete", complete);
 		GameObject word = Parts.Go("WordObj", null, typeof(Image), typeof(EventTrigger), typeof(WordObj));
 		word.GetComponent<WordObj>().m_eventTrigger = word.GetComponent<EventTrigger>();
@@ -92,7 +100,7 @@ public static class Prefabs
 		}
 
 		// ---- weapons ----
-		GameObject cube = Parts.Go("ColiderCube", null, typeof(BoxCollider));
+		GameObject cube = Parts.Go("ColiderCube", null, typeof(BoxCollider), typeof(TrailRenderer));
 		cube.GetComponent<BoxCollider>().isTrigger = true;
 		cube.transform.localPosition = new Vector3(0, 0, 1);
 		Add("Prefab/Weapon/ColiderCube", cube);
