@@ -166,7 +166,8 @@ namespace UnityEngine
 				foreach (GameObject go in child.gameObject.Hierarchy(includeInactive)) yield return go;
 		}
 
-		public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
+		// The object itself is searched whether active or not, as in Unity.
+		public T GetComponentInChildren<T>(bool includeInactive = false) { return Alive().OfType<T>().Concat(GetComponentsInChildren<T>(includeInactive)).FirstOrDefault(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
 			var result = new List<T>();
