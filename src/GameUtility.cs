@@ -337,9 +337,9 @@ public class GameUtility : MonoBehaviour
     /// <summary>
     /// _defaultScale 0 means "use the current x scale". That is read before the scale is set to
     /// _startScale below, so the original size is the target. The grow takes _time and the settle
-    /// takes half as long.
+    /// takes half as long. Left out, it is 1, so a button that Shun shrank to 0 comes back.
     /// </summary>
-    public static void Boyon(GameObject _obj, float _time, float _bigScaleRate = 1.2f, float _startScale = 1f, float delay = 0f, float _defaultScale = 0)
+    public static void Boyon(GameObject _obj, float _time, float _bigScaleRate = 1.2f, float _startScale = 1f, float delay = 0f, float _defaultScale = 1f)
     {
         float defaultScale = 0f;
         if (_defaultScale == 0f)

@@ -92,7 +92,7 @@ public static class Prefabs
 		}
 
 		// ---- weapons ----
-		GameObject cube = Parts.Go("ColiderCube", null, typeof(BoxCollider));
+		GameObject cube = Parts.Go("ColiderCube", null, typeof(BoxCollider), typeof(TrailRenderer));
 		cube.GetComponent<BoxCollider>().isTrigger = true;
 		cube.transform.localPosition = new Vector3(0, 0, 1);
 		Add("Prefab/Weapon/ColiderCube", cube);

@@ -1,0 +1,107 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Home, next day, halfway save and resume, warp pads, sword stones.
+public class HomeTests
+{
+	static Transform Player { get { return Host.Find<PlayerController>().transform; } }
+
+	// A free run from the title, past the intro and the HP tutorial.
+	static Host StartRun(string dir = null)
+	{
+		Host host = Play.Boot(dir);
+		host.Do("wait 1", "tap OpeningScene.StartGame 0", "wait 15", "click Tutorial_HP(Clone)/m_buttonA", "wait 1");
+		return host;
+	}
+
+	// Picks up the two home meats the intro drops and walks into the house (the home tutorial is up).
+	static string GoHomeWithMeats(Host host)
+	{
+		foreach (Item meat in Object.FindObjectsOfType<Item>().Where(i => i.GetItemType() == Item.TYPE_ITEM.HOME_MEATS).ToList())
+		{
+			Player.position = meat.transform.position;
+			host.Do("wait 0.5");
+		}
+		host.Do("click Tutorial_meat(Clone)/m_buttonA");
+		Player.position = GameCommonManager.GetInstance().m_homeManager.transform.position + new Vector3(4, 0, 0);
+		return host.Do("key LeftArrow 0.5", "wait 1", "screen");
+	}
+
+	static int HomeMeatsInBag()
+	{
+		return GameCommonManager.GetInstance().m_itemManager.GetHaveItemList().Count(i => i.GetItemType() == Item.TYPE_ITEM.HOME_MEATS);
+	}
+
+	[Fact]
+	public void TheHouseOpensTheHomeWhereAStoredMeatIsEaten()
+	{
+		Host host = StartRun();
+		string screen = GoHomeWithMeats(host);
+		Assert.Contains("(paused)", screen);
+		Assert.Contains("BlockBG_1000", screen);
+		Assert.Contains("popup Tutorial_home(Clone)", screen);
+		Assert.Contains("m_sleepButton m_meatButton m_exitButton", screen);
+		Assert.Contains("ButtonManager/m_remainMeatsTextUnder: 2", screen);
+
+		screen = host.Do("click Tutorial_home(Clone)/m_buttonA", "tap ButtonManager.OnClick_homeMeats", "wait 1", "screen");
+		Assert.Contains("ButtonManager/m_remainMeatsTextUnder: 1", screen);
+		Assert.Equal(1, HomeMeatsInBag());
+
+		screen = host.Do("tap ButtonManager.OnClick_exitHome", "wait 1", "screen");
+		Assert.DoesNotContain("(paused)", screen);
+		Assert.DoesNotContain("BlockBG_1000", screen);
+		Assert.DoesNotContain("m_sleepButton", screen);
+		Assert.Empty(host.Errors);
+	}
+
+	[Fact]
+	public void SleepingSavesAndRollsIntoTheNextMorning()
+	{
+		Host host = StartRun();
+		GoHomeWithMeats(host);
+		host.Do("click Tutorial_home(Clone)/m_buttonA", "tap ButtonManager.OnClick_homeMeats");
+		string screen = host.Do("tap ButtonManager.OnClick_sleep", "wait 3", "screen");
+		Assert.Contains("NextDayInfoLayer/m_saveDoneText: Saved", screen);
+		Assert.Contains("You lost stamina during the night.", screen);
+		Assert.True(SaveLoad.Load<bool>(SaveLoad.SAVE_KEY.IS_HALFWAY_DATA));
+		Assert.Equal(1, SaveLoad.Load<int>(SaveLoad.SAVE_KEY.HALFWAY_PASS_DAY));
+
+		screen = host.Do("wait 5", "screen");
+		Assert.Contains("NextDayInfoLayer/TextRoll/m_nowText: 2", screen);
+		Assert.Contains("TextScript/textField: I woke up on an island.", screen);
+
+		screen = host.Do("click m_skipButton", "wait 3", "screen");
+		Assert.Contains("day 2", screen);
+		Assert.Contains("AgeText/Text_value: 2", screen);
+		Assert.DoesNotContain("NextDayInfoLayer", screen);
+		Assert.DoesNotContain("(paused)", screen);
+		Assert.Empty(host.Errors);
+	}
+
+	[Fact]
+	public void ANewLaunchResumesTheSavedRunOrDiscardsIt()
+	{
+		string dir = Play.NewDataDir();
+		Host host = StartRun(dir);
+		host.Do("tap DebugManager.OnClick_weapon_sword");
+		GoHomeWithMeats(host);
+		host.Do("click Tutorial_home(Clone)/m_buttonA", "tap ButtonManager.OnClick_homeMeats", "tap ButtonManager.OnClick_sleep", "wait 3");
+
+		host = Play.Boot(dir);
+		string screen = host.Do("wait 1", "tap OpeningScene.StartGameWithSavePopup", "screen");
+		Assert.Contains("popup HalfwayStartPopup", screen);
+		screen = host.Do("click HalfwayStartPopup/m_buttonA", "wait 12", "click m_skipButton", "wait 3", "screen");
+		Assert.Contains("day 2", screen);
+		Assert.Contains("ButtonManager/m_remainMeatsTextUnder: 1", screen);
+		ItemManager items = GameCommonManager.GetInstance().m_itemManager;
+		Assert.Equal(1, HomeMeatsInBag());
+		Assert.Equal(Item.TYPE_WEAPON.SWORD_HOLY_001, items.GetPlayerEquipItem().m_weaponType);
+		Assert.Empty(host.Errors);
+
+		host = Play.Boot(dir);
+		screen = host.Do("wait 1", "tap OpeningScene.StartGameWithSavePopup", "click HalfwayStartPopup/m_buttonB", "wait 15", "screen");
+		Assert.Contains("day 1", screen);
+		Assert.False(SaveLoad.Load<bool>(SaveLoad.SAVE_KEY.IS_HALFWAY_DATA));
+	}
+}
