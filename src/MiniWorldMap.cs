@@ -15,13 +15,13 @@ public class MiniWorldMap : MonoBehaviour
 	[SerializeField]
 	private List<IslandUIInfo> m_islandCells = new List<IslandUIInfo>();	//島のマス（島ID順）
 	[SerializeField]
-	private IslandArrowUI m_arrowUp;		//ID+5
+	private IslandArrowUI m_arrowUp;		//ID-5
 	[SerializeField]
-	private IslandArrowUI m_arrowLeft;		//ID+1
+	private IslandArrowUI m_arrowLeft;		//ID-1
 	[SerializeField]
-	private IslandArrowUI m_arrowRight;		//ID-1
+	private IslandArrowUI m_arrowRight;		//ID+1
 	[SerializeField]
-	private IslandArrowUI m_arrowDown;		//ID-5
+	private IslandArrowUI m_arrowDown;		//ID+5
 
 	private bool m_isActiveArrows = true;
 	private int m_arrowIslandID = -1;
@@ -59,11 +59,12 @@ public class MiniWorldMap : MonoBehaviour
 	{
 		m_arrowIslandID = _islandID;
 
-		UpdateArrow(m_arrowUp, _islandID + NUM_ISLAND_LINE);
-		UpdateArrow(m_arrowDown, _islandID - NUM_ISLAND_LINE);
-		// Left and right stay in the row, as in WarpSystem.IsConnectIsland.
-		UpdateArrow(m_arrowLeft, (_islandID + 1) % NUM_ISLAND_LINE == 0 ? -1 : _islandID + 1);
-		UpdateArrow(m_arrowRight, _islandID % NUM_ISLAND_LINE == 0 ? -1 : _islandID - 1);
+		// Rows run toward -Z (down the screen) and columns toward +X, as IslandManager.CreateIsland
+		// places them. Left and right stay in the row, as in WarpSystem.IsConnectIsland.
+		UpdateArrow(m_arrowUp, _islandID - NUM_ISLAND_LINE);
+		UpdateArrow(m_arrowDown, _islandID + NUM_ISLAND_LINE);
+		UpdateArrow(m_arrowLeft, _islandID % NUM_ISLAND_LINE == 0 ? -1 : _islandID - 1);
+		UpdateArrow(m_arrowRight, (_islandID + 1) % NUM_ISLAND_LINE == 0 ? -1 : _islandID + 1);
 	}
 
 	public void ActiveArrows()

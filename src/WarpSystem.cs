@@ -335,25 +335,27 @@ public class WarpSystem : MonoBehaviour
         // ワープ先の方向に見合う島のIDを探す
         switch (m_dir)
         {
-            case DIR_WARP_SYSTEM.UP:
+            case DIR_WARP_SYSTEM.DOWN:
+                // IslandManager.CreateIsland puts id+5 one row toward -Z and id+1 toward +X, and
+                // MoveCol dashes UP toward +Z and LEFT toward -X: DOWN is id+5, UP id-5.
                 // UP and DOWN step a whole row of 5; results outside 0–24 are cleared to -1 below,
                 // e.g. 22 + 5 = 27.
                 tmpConID = m_islandID + 5;
                 break;
 
-            case DIR_WARP_SYSTEM.DOWN:
+            case DIR_WARP_SYSTEM.UP:
                 tmpConID = m_islandID - 5;
                 break;
 
-            case DIR_WARP_SYSTEM.LEFT:
-                // IDs form a 5-wide grid (0–24); LEFT is id+1, so an id whose next value is a
+            case DIR_WARP_SYSTEM.RIGHT:
+                // IDs form a 5-wide grid (0–24); RIGHT is id+1, so an id whose next value is a
                 // multiple of 5 sits on the row's edge and has no neighbour, e.g. 9 → 10 is
                 // rejected.
                 tmpConID = (m_islandID + 1) % 5 == 0 ? -1 : m_islandID + 1;
                 break;
 
-            case DIR_WARP_SYSTEM.RIGHT:
-                // RIGHT is id-1; ids that are multiples of 5 start a row, so 10 → 9 would wrap
+            case DIR_WARP_SYSTEM.LEFT:
+                // LEFT is id-1; ids that are multiples of 5 start a row, so 10 → 9 would wrap
                 // onto the previous row and is rejected.
                 tmpConID = m_islandID % 5 == 0 ? -1 : m_islandID - 1;
                 break;

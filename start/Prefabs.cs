@@ -204,8 +204,8 @@ public static class Prefabs
 		ground.transform.localPosition = new Vector3(0, -0.5f, 0);
 		var pads = new (string name, int dir, Vector3 at)[]
 		{
-			("Warp_up", 0, new Vector3(0, 0, 40)), ("Warp_left", 1, new Vector3(40, 0, 0)),
-			("Warp_right", 2, new Vector3(-40, 0, 0)), ("Warp_down", 3, new Vector3(0, 0, -40)),
+			("Warp_up", 0, new Vector3(0, 0, 40)), ("Warp_left", 1, new Vector3(-40, 0, 0)),
+			("Warp_right", 2, new Vector3(40, 0, 0)), ("Warp_down", 3, new Vector3(0, 0, -40)),
 		};
 		foreach (var (pad, dir, at) in pads)
 		{

@@ -104,4 +104,20 @@ public class HomeTests
 		Assert.Contains("day 1", screen);
 		Assert.False(SaveLoad.Load<bool>(SaveLoad.SAVE_KEY.IS_HALFWAY_DATA));
 	}
+
+	[Fact]
+	public void WarpPadsDashToTheNextIslandOrHome()
+	{
+		Host host = StartRun();
+		IslandManager islands = GameCommonManager.GetInstance().m_islandManager;
+		// Every layout holds island 7 above home, and one of 2, 6 and 8 around 7 is missing.
+		Player.position = islands.GetIsland(12).transform.Find("Warp_up").position;
+		Assert.Contains(" m_dashButton ", host.Do("wait 1", "screen"));
+		Assert.Contains("player: island 7,", host.Do("tap ButtonManager.OnClickDashButton", "wait 2", "screen"));
+
+		Player.position = islands.GetIsland(7).GetComponentsInChildren<WarpSystem>().First(w => !w.IsConnectIsland()).transform.position;
+		Assert.Contains(" m_dashHomeButton ", host.Do("wait 1", "screen"));
+		Assert.Contains("player: island 12,", host.Do("tap ButtonManager.OnClickDashButton", "wait 6", "screen"));
+		Assert.Empty(host.Errors);
+	}
 }
