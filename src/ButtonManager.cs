@@ -379,7 +379,9 @@ public class ButtonManager : MonoBehaviour
 	public void ActiveSwordBtn()
 	{
 		m_swordInButton.GetComponent<CanvasGroup>().alpha = 1.0f;
-		m_swordInButton.GetComponentInChildren<Button>().enabled = true;
+		// IslandManager calls this while the button is still inactive (Boyon shows it after), so
+		// inactive objects are searched too.
+		m_swordInButton.GetComponentInChildren<Button>(true).enabled = true;
 	}
 
 	public void DeactiveSwordBtn()

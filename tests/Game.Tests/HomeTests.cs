@@ -120,4 +120,44 @@ public class HomeTests
 		Assert.Contains("player: island 12,", host.Do("tap ButtonManager.OnClickDashButton", "wait 6", "screen"));
 		Assert.Empty(host.Errors);
 	}
+
+	[Fact]
+	public void TheStoneTakesTheHolySwordAndHandsOverItsOwnAndIslandEventsRun()
+	{
+		// About one layout in twelve has no item island (so no stone): start again then.
+		Host host = null;
+		Island island = null;
+		for (int i = 0; i < 5 && island == null; i++)
+		{
+			host = StartRun();
+			island = GameCommonManager.GetInstance().m_islandManager.m_createIslandList.FirstOrDefault(a => a.m_swordStone != null);
+		}
+		host.Do("tap DebugManager.OnClick_weapon_sword", "wait 1");
+		Item oldSword = new Item();
+		oldSword.Setup(Item.TYPE_ITEM.WEAPON, Item.TYPE_WEAPON.SWORD_HOLY_001);
+		oldSword.m_holyResID = 5;
+		oldSword.m_name = "Old Blade";
+		// Another player's sword stands in the stone, as a stone loaded from the collection holds one.
+		island.m_swordStone.SetSword(oldSword);
+		Player.position = island.GetPosition() + new Vector3(0, 0.2f, -2);
+		Assert.Contains(" m_swordInButton ", host.Do("wait 1", "screen"));
+
+		string screen = host.Do("tap ButtonManager.OnClick_attack", "wait 1.5", "screen");
+		Assert.Contains("You took back Old Blade!", screen);
+		Assert.Contains("ItemLayer", host.Do("wait 2", "screen"));
+		Assert.Equal(123, island.m_islandInfo.m_holySword.m_holyResID);
+		Assert.Equal(Network.s_userName, island.m_islandInfo.m_islandMasterName);
+		Assert.Contains(GameCommonManager.GetInstance().m_itemManager.GetHaveItemList(), i => i.m_holyResID == 5);
+
+		// The apple-land and monster-house events start near an island's centre, once.
+		var others = GameCommonManager.GetInstance().m_islandManager.m_createIslandList.Where(a => a.m_islandInfo.m_isLandID != 12).ToList();
+		host.Do("tap ButtonManager.OnClickCloseItemLayer");
+		others[0].m_islandInfo.m_islandType = IslandInfo.IslandType.APPLE_LAND;
+		Player.position = others[0].GetPosition() + new Vector3(0, 0.2f, 10);
+		Assert.Contains("FlavorText/m_flavorText: A fruit festival!", host.Do("wait 1", "screen"));
+		others[1].m_islandInfo.m_islandType = IslandInfo.IslandType.MONSTER_HOUSE;
+		Player.position = others[1].GetPosition() + new Vector3(0, 0.2f, 10);
+		Assert.Contains("FlavorText/m_flavorText: A monster den!", host.Do("wait 1", "screen"));
+		Assert.Empty(host.Errors);
+	}
 }
