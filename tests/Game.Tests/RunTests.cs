@@ -90,7 +90,7 @@ public class RunTests
 		Host host = StartRun(0);
 		string screen = host.Do("click Tutorial_HP(Clone)/m_buttonA", "key UpArrow 7.5", "screen");
 		Assert.Contains("player: island 7", screen);
-		Assert.Contains("m_arrowUp/m_text: 3C", screen);
+		Assert.Contains("m_arrowDown/m_text: 3C", screen);
 		Assert.Equal(0f, Player.transform.eulerAngles.y, 1);
 		screen = host.Do("key DownArrow 7.5", "key RightArrow 7", "screen");
 		Assert.Contains("player: island 12", screen);
