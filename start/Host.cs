@@ -305,6 +305,17 @@ public class Host
 			sb.AppendLine(string.Format(CultureInfo.InvariantCulture, "player: island {0}, at ({1:0.0}, {2:0.0}, {3:0.0}), HP {4:0.#}/{5:0.#}, STA {6:0.#}/{7:0.#}{8}",
 				player.status.IslandID, player.transform.position.x, player.transform.position.y, player.transform.position.z,
 				player.status.HP, player.status.MaxHP, player.status.STA, player.status.MaxSTA, player.m_isDeath ? ", dead" : ""));
+		var enemies = gcm.m_enemyManager == null ? new List<EnemyAI>() : gcm.m_enemyManager.GetEnemyList().Where(e => e != null).ToList();
+		if (enemies.Count > 0)
+			sb.AppendLine("enemies: " + string.Join("; ", enemies.Select(e => string.Format(CultureInfo.InvariantCulture,
+				"{0} on island {1} at ({2:0.0}, {3:0.0}, {4:0.0}), HP {5:0.#}/{6:0.#}{7}{8}", e.m_enemyType, e.GetIslandID(),
+				e.transform.position.x, e.transform.position.y, e.transform.position.z, e.m_myCharaBase.status.HP, e.m_myCharaBase.status.MaxHP,
+				e.GetHpGageCtrl() != null ? string.Format(CultureInfo.InvariantCulture, ", gauge {0:0%}", e.GetHpGageCtrl().GetGageRate()) : "",
+				e.IsDeath() ? ", dead" : e.m_isPitfalls ? ", in a pit" : ""))));
+		// Texts shown in the world: damage numbers and shouts.
+		var worldTexts = UnityEngine.Object.FindObjectsOfType<TMPro.TextMeshPro>()
+			.Where(t => t.gameObject.activeInHierarchy && !string.IsNullOrEmpty(t.text) && !Under(t.transform, canvas)).Select(t => t.text);
+		if (worldTexts.Any()) sb.AppendLine("world texts: " + string.Join(", ", worldTexts));
 		var layers = canvas.GetComponentsInChildren<Transform>(false)
 			.Where(t => t != canvas && Visible(t) && (t.name.EndsWith("Layer") || t.name.EndsWith("objects") || t.name.StartsWith("BlockBG")
 				|| t.name == "LoadingImage"))

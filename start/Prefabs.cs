@@ -92,7 +92,8 @@ public static class Prefabs
 		}
 
 		// ---- weapons ----
-		GameObject cube = Parts.Go("ColiderCube", null, typeof(BoxCollider));
+		GameObject cube = Parts.Go("ColiderCube", null, typeof(BoxCollider), typeof(TrailRenderer));
+		cube.tag = "WEAPON";
 		cube.GetComponent<BoxCollider>().isTrigger = true;
 		cube.transform.localPosition = new Vector3(0, 0, 1);
 		Add("Prefab/Weapon/ColiderCube", cube);
@@ -134,11 +135,15 @@ public static class Prefabs
 
 	static GameObject Weapon(string name, Item.TYPE_WEAPON type)
 	{
-		GameObject go = Parts.Go(name, null, typeof(MeshRenderer), typeof(Rigidbody), typeof(BoxCollider), typeof(Item), typeof(Weapon));
-		go.GetComponent<BoxCollider>().isTrigger = true;
+		// No collider of its own: Weapon.InitColider takes the first one, the ColiderCube put under ColiderParent.
+		GameObject go = Parts.Go(name, null, typeof(MeshRenderer), typeof(Rigidbody), typeof(Item), typeof(Weapon));
 		go.GetComponent<Item>().m_itemType = Item.TYPE_ITEM.WEAPON;
 		go.GetComponent<Item>().m_weaponType = type;
-		Parts.Go("ColiderParent", go);
+		GameObject colliderParent = Parts.Go("ColiderParent", go);
+		// A held sword gets ItemPopManager's grip pose; its collider parent turns back from it so the blade's box lies in
+		// front of the player, where the swing would sweep it.
+		if (type != Item.TYPE_WEAPON.SPEAR_001)
+			colliderParent.transform.localRotation = Quaternion.Inverse(Quaternion.Euler(-67.2f, -123.61f, 0.0f));
 		return go;
 	}
 
@@ -156,12 +161,16 @@ public static class Prefabs
 		var status = go.GetComponent<CharaStatus>();
 		status.MaxHP = status.HP = boss ? 200 : 5 + 5 * rank;
 		status.Speed = 1.5f;
+		status.RunSpeed = 4;
 		status.Power = calm ? 0 : 1 + rank;
 		status.Score = 10 * (rank + 1);
+		status.MeatsNum = 1 + rank / 3;
+		status.m_nockBackDir = 2;
 		var chara = go.GetComponent<CharaBase>();
 		Parts.Set(chara, "m_charaType", 1);
 		Parts.Set(chara, "POS_Y_SEA_DAMAGE", -100f);
 		GameObject weapon = Parts.Go("Weapon", go, typeof(BoxCollider), typeof(Weapon));
+		weapon.tag = "ENEMY_WEAPON";
 		weapon.GetComponent<BoxCollider>().isTrigger = true;
 		weapon.transform.localPosition = new Vector3(0, 0.75f, 1);
 		Parts.Set(chara, "m_weapon", weapon.GetComponent<Weapon>());
@@ -169,22 +178,25 @@ public static class Prefabs
 		ai.m_enemyType = type;
 		ai.BASE_LEVEL = rank;
 		Parts.Set(ai, "m_weapon", weapon.GetComponent<Weapon>());
-		Parts.Set(ai, "DIR_FAR", 15f);
-		Parts.Set(ai, "DIR_NEAR", 3f);
+		// Squared distances: it notices the player within 10 and fights within 2.
+		Parts.Set(ai, "DIR_FAR", 100f);
+		Parts.Set(ai, "DIR_NEAR", 4f);
 		Parts.Set(ai, "OFFSET_GAGE_Y", 3f);
 		Parts.Set(ai, "m_addHPGage", true);
 		Parts.Set(ai, "m_atkTiming", new[] { 0.3f, 0.3f });
-		Parts.Set(ai, "TIME_RECAST", Enumerable.Repeat(1f, 11).ToArray());
-		// ID_ACTION: WALK 0, RUN 1, ATTACK 2, DIVE 3, RUN_AWAY 4, STAY 5, RUN_ATTACK 6.
+		// Moves go on every frame; an attack starts again after its recast.
+		Parts.Set(ai, "TIME_RECAST", new[] { 0f, 0f, 1.2f, 2f, 0f, 0f, 2f, 0f, 2f, 2f, 2f });
+		// ID_ACTION: WALK 0, RUN 1, ATTACK 2, DIVE 3, RUN_AWAY 4, STAY 5, RUN_ATTACK 6. Each list: from, seconds, to.
+		int near = calm ? 4 : 1;
 		Parts.Set(ai, "ai_action_seq_WALK_AROUND", new[] { 0, 5 });
-		Parts.Set(ai, "ai_time_seq_WALK_AROUND", new[] { 3f, 2f });
+		Parts.Set(ai, "ai_time_seq_WALK_AROUND", new[] { 0f, 3f });
 		Parts.Set(ai, "ai_next_action_seq_WALK_AROUND", new[] { 5, 0 });
-		Parts.Set(ai, "ai_find_action_seq", calm ? new[] { 4 } : new[] { 1 });
-		Parts.Set(ai, "ai_find_time_seq", new[] { 2f });
-		Parts.Set(ai, "ai_find_next_action_seq", calm ? new[] { 5 } : new[] { 2 });
-		Parts.Set(ai, "ai_battle_action_seq", calm ? new[] { 4, 5 } : new[] { 2, 5 });
-		Parts.Set(ai, "ai_battle_time_seq", new[] { 1.5f, 1f });
-		Parts.Set(ai, "ai_battle_next_action_seq", calm ? new[] { 5, 4 } : new[] { 5, 1 });
+		Parts.Set(ai, "ai_find_action_seq", new[] { 0, 5, 2, near });
+		Parts.Set(ai, "ai_find_time_seq", new[] { 0.5f, 0.5f, 0.5f, 3f });
+		Parts.Set(ai, "ai_find_next_action_seq", new[] { near, near, near, 5 });
+		Parts.Set(ai, "ai_battle_action_seq", calm ? new[] { 0, 5, 4 } : new[] { 0, 1, 2, 5 });
+		Parts.Set(ai, "ai_battle_time_seq", calm ? new[] { 0f, 0f, 2f } : new[] { 0f, 0f, 1.5f, 1f });
+		Parts.Set(ai, "ai_battle_next_action_seq", calm ? new[] { 4, 4, 5 } : new[] { 2, 2, 5, 2 });
 		return go;
 	}
 
