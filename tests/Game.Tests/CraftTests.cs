@@ -120,16 +120,18 @@ public class CraftTests
 		player.status.TRD = 50;
 		int enemies = Object.FindObjectsOfType<EnemyAI>().Length;
 
-		host.Do("click MushroomManager/m_buttonObjs_0", "wait 2", "click PitfallsButtonManager/m_buttonObjs_0", "wait 2",
-			"click FirePlaceManager/m_buttonObjs_0", "wait 2", "click WaraManager/m_buttonObjs_0", "wait 4");
+		host.Do("click PitfallsButtonManager/m_buttonObjs_0", "wait 2", "click FirePlaceManager/m_buttonObjs_0", "wait 2",
+			"click WaraManager/m_buttonObjs_0", "wait 4");
 		List<Item> world = gcm.m_itemManager.GetWorldItemList();
-		Assert.Empty(gcm.m_itemManager.GetHaveItemList());
-		Assert.True(Object.FindObjectsOfType<EnemyAI>().Length > enemies);
 		Assert.Contains(world, i => i.GetItemType() == TYPE_ITEM.PITFALLS && i.m_activePotential);
 		Assert.Contains(world, i => i.GetItemType() == TYPE_ITEM.FIRE_PLACE && i.m_activePotential);
 		Assert.Equal(0f, player.status.TRD);
 		Assert.True(meat == null);
 		Assert.Contains(world, i => i.GetItemType() == TYPE_ITEM.HOME_MEATS && (i.transform.position - at).magnitude < 0.1f);
+		// The lure mushroom last, as the enemies it calls may hit the player.
+		host.Do("click MushroomManager/m_buttonObjs_0", "wait 2");
+		Assert.Empty(gcm.m_itemManager.GetHaveItemList());
+		Assert.True(Object.FindObjectsOfType<EnemyAI>().Length > enemies);
 
 		// The fire place burns 20 s, the pitfall stays 30 s.
 		host.Do("wait 16");

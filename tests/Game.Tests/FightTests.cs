@@ -163,7 +163,10 @@ public class FightTests
 		Assert.Contains("m_createMeetsButton", screen);
 
 		int meats = Game.m_itemManager.GetWorldItemList().Count(i => i.GetItemType() == Item.TYPE_ITEM.MEAT);
-		host.Do("tap ButtonManager.OnClick_createMeets", "wait 1.5");
+		host.Do("tap ButtonManager.OnClick_createMeets");
+		// Stepped away so that the player does not eat the meat as it drops.
+		Player.transform.position = pit.transform.position + new Vector3(15, 0, 0);
+		host.Do("wait 1.5");
 		Assert.True(rabbit.IsDeath());
 		Assert.Equal(meats + 2, Game.m_itemManager.GetWorldItemList().Count(i => i.GetItemType() == Item.TYPE_ITEM.MEAT));
 		Assert.DoesNotContain(rabbit, Game.m_enemyManager.GetEnemyList());
