@@ -42,6 +42,8 @@ public class Host
 			m_roots = Scene.Build();
 		}
 		finally { EngineHost.Building = false; }
+		// The folder beside the project where the developer's screenshot tool saves (Nordavik.SS.ScreenShot).
+		Directory.CreateDirectory(Path.Combine(Application.dataPath, "..", "..", "Pict", "ScreenShot"));
 		EngineHost.Load(m_roots);
 		Debug.unityLogger.logEnabled = m_log;
 		Frame();
@@ -121,11 +123,21 @@ public class Host
 				return;
 			case "key":
 			{
-				if (w.Length < 2) throw new ArgumentException("key KEY [S]");
-				var key = (KeyCode)Enum.Parse(typeof(KeyCode), w[1], true);
-				Input.SetKey(key, true);
+				// KEY may be a chord, e.g. LeftShift+S: the keys go down together.
+				if (w.Length < 2) throw new ArgumentException("key KEY[+KEY] [S]");
+				var keys = w[1].Split('+').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k, true)).ToList();
+				foreach (KeyCode key in keys) Input.SetKey(key, true);
 				if (w.Length > 2) Wait(Num(w[2])); else Frame();
-				Input.SetKey(key, false);
+				foreach (KeyCode key in keys) Input.SetKey(key, false);
+				Frame();
+				return;
+			}
+			case "slide":
+			{
+				if (w.Length < 3) throw new ArgumentException("slide NAME VALUE");
+				Slider slider = Named(w[1]).Select(go => go.GetComponent<Slider>()).FirstOrDefault(s => s != null && s.enabled);
+				if (slider == null) { o.WriteLine("slide: no slider " + w[1] + " on the screen"); return; }
+				slider.value = Num(w[2]);
 				Frame();
 				return;
 			}
@@ -156,7 +168,7 @@ public class Host
 				Ended = true;
 				return;
 			default:
-				o.WriteLine("unknown command: " + w[0] + " (wait, tap, click, key, stick, pointer, type, screen, quit)");
+				o.WriteLine("unknown command: " + w[0] + " (wait, tap, click, key, stick, slide, pointer, type, screen, quit)");
 				return;
 		}
 	}

@@ -19,6 +19,13 @@ public static class Prefabs
 			GameObject node = Scene.ItemUIInfo(null, n).gameObject;
 			node.AddComponent<Button>();
 			if (n != "RankingNode") node.AddComponent<Item>();
+			// A sword past the stone slots is marked by its first object.
+			if (n == "ItemNode_weapon")
+			{
+				GameObject mark = Parts.Off(Parts.Go("NoStoneMark", node, typeof(Image), typeof(Text)));
+				mark.GetComponent<Text>().text = "[no stone]";
+				Parts.Set(node.GetComponent<ItemUIInfo>(), "m_objects", new[] { mark, null, null, null });
+			}
 			Add("Prefab/UI/" + n, node);
 		}
 		foreach (string n in new[] { "ItemNodeCanvas", "ItemNodeCanvasFood" })
@@ -92,7 +99,7 @@ public static class Prefabs
 		}
 
 		// ---- weapons ----
-		GameObject cube = Parts.Go("ColiderCube", null, typeof(BoxCollider));
+		GameObject cube = Parts.Go("ColiderCube", null, typeof(BoxCollider), typeof(TrailRenderer));
 		cube.GetComponent<BoxCollider>().isTrigger = true;
 		cube.transform.localPosition = new Vector3(0, 0, 1);
 		Add("Prefab/Weapon/ColiderCube", cube);

@@ -41,8 +41,11 @@ namespace UnityEngine
 			}
 		}
 
-		// The in-process server is always reachable.
-		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+		// The in-process server is reachable unless GAME_OFFLINE=1 plays a phone without a network.
+		public static NetworkReachability internetReachability
+		{
+			get { return Environment.GetEnvironmentVariable("GAME_OFFLINE") == "1" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork; }
+		}
 
 		public static int targetFrameRate = -1;
 
@@ -53,12 +56,18 @@ namespace UnityEngine
 
 	public static class Screen
 	{
-		const int DefaultWidth = 750, DefaultHeight = 1334;
+		static Screen() { EngineHost.OnReset += () => { width = DefaultSize(0); height = DefaultSize(1); }; }
 
-		static Screen() { EngineHost.OnReset += () => { width = DefaultWidth; height = DefaultHeight; }; }
+		// GAME_SCREEN (WIDTHxHEIGHT, e.g. 1920x1080) if set and valid, else a 750x1334 phone held upright.
+		static int DefaultSize(int axis)
+		{
+			string[] s = (Environment.GetEnvironmentVariable("GAME_SCREEN") ?? "").Split('x');
+			return s.Length == 2 && int.TryParse(s[0], out int w) && int.TryParse(s[1], out int h) && w > 0 && h > 0
+				? (axis == 0 ? w : h) : (axis == 0 ? 750 : 1334);
+		}
 
-		public static int width { get; private set; } = DefaultWidth;
-		public static int height { get; private set; } = DefaultHeight;
+		public static int width { get; private set; } = DefaultSize(0);
+		public static int height { get; private set; } = DefaultSize(1);
 
 		public static void SetResolution(int width, int height, bool fullscreen)
 		{

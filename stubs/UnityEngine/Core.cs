@@ -167,11 +167,13 @@ namespace UnityEngine
 		}
 
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
+		// includeInactive is about the children: the object asked is searched even while it is inactive (a node built
+		// under a hidden layer finds its own Button, as the game expects).
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
 			var result = new List<T>();
 			foreach (Component c in Hierarchy(true).SelectMany(go => go.Alive()))
-				if (c is T t && (includeInactive || c.gameObject.activeInHierarchy)) result.Add(t);
+				if (c is T t && (includeInactive || c.gameObject == this || c.gameObject.activeInHierarchy)) result.Add(t);
 			return result.ToArray();
 		}
 		public T GetComponentInParent<T>()

@@ -221,7 +221,7 @@ namespace UnityEngine
 
 		internal static void Disable(Behaviour c)
 		{
-			if (c is MonoBehaviour b && b.m_gameObject.m_live && b.m_awoken) Message(b, "OnDisable");
+			if (c is MonoBehaviour b && b.m_gameObject != null && b.m_gameObject.m_live && b.m_awoken) Message(b, "OnDisable");
 		}
 
 		internal static List<Behaviour> ActiveBehaviours(GameObject root)
@@ -271,7 +271,7 @@ namespace UnityEngine
 
 		static void DestroyComponent(Component c)
 		{
-			if (c is MonoBehaviour b && b.m_gameObject.m_live && b.m_awoken && !b.m_destroyed)
+			if (c is MonoBehaviour b && b.m_gameObject != null && b.m_gameObject.m_live && b.m_awoken && !b.m_destroyed)
 			{
 				if (b.isActiveAndEnabled) Message(b, "OnDisable");
 				Message(b, "OnDestroy");

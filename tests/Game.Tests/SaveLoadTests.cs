@@ -8,6 +8,8 @@ public class SaveLoadTests
 	public SaveLoadTests()
 	{
 		Play.NewDataDir();
+		// A test that played before leaves the sword list and the bestiary in memory.
+		SaveLoad.LoadDictionaryData();
 	}
 
 	[Fact]
