@@ -38,8 +38,8 @@ public class MenuTests
 		Assert.Contains("m_nameText: Blade1", screen);
 		Assert.Contains("Text_name: Blade5", screen);
 		Assert.DoesNotContain("Blade6", screen);
-		host.Do("tap WeaponListLayer.OnClick_inputExplain", "click m_buttonA", "wait 1", "pointer down WordObj(Clone) 375 667",
-			"pointer drag WordObj(Clone) 375 667", "pointer up WordObj(Clone) 375 667", "tap WordCreateLayer.CloseCreateWordLayer", "wait 3");
+		host.Do("tap WeaponListLayer.OnClick_inputExplain", "click m_buttonA", "wait 1", "pointer down WordObj(Clone) 135 217",
+			"pointer drag WordObj(Clone) 135 217", "pointer up WordObj(Clone) 135 217", "tap WordCreateLayer.CloseCreateWordLayer", "wait 3");
 		Assert.NotEmpty(SaveLoad.GetWeaponInfo(1, SaveLoad.WEAPON_STR_KEY.EXPLAIN).Trim());
 		screen = host.Do("click ItemNode_weapon(Clone)", "tap WeaponListLayer.OnClick_deleteWeapon", "wait 0.5", "screen");
 		Assert.Contains("Delete this sword?", screen);
