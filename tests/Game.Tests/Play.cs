@@ -49,6 +49,8 @@ public static class Play
 		if (dataDir == null) NewDataDir();
 		else Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
 		Relaunch();
+		// The same random layout on every run, so a test plays the same game each time.
+		UnityEngine.Random.InitState(1);
 		var host = new Host();
 		host.Boot();
 		return host;
