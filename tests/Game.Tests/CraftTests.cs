@@ -7,14 +7,6 @@ using static Item;
 
 public class CraftTests
 {
-	// A free run started from the title, past the intro and the HP tutorial.
-	static Host Run()
-	{
-		Host host = Play.Boot();
-		host.Do("wait 1", "click AgreementPopup/m_buttonA", "wait 1", "tap OpeningScene.StartGame 0", "wait 15", "click Tutorial_HP(Clone)/m_buttonA", "wait 1");
-		return host;
-	}
-
 	// Puts an item into the bag through the game's ItemPopManager.CreateHaveItem (a fresh id) and refreshes the
 	// placing buttons, as a pick-up does.
 	static Item Give(TYPE_ITEM type, int level = 0, int power = 0, TYPE_WEAPON weapon = TYPE_WEAPON.NONE)
@@ -33,7 +25,7 @@ public class CraftTests
 	[Fact]
 	public void BagShowsTheCardsSortsAndEquipsTheSelectedWeapon()
 	{
-		Host host = Run();
+		Host host = Play.StartRun();
 		Item stone = Give(TYPE_ITEM.STONE, 2);
 		Item wara = Give(TYPE_ITEM.WARA);
 		Item spear = Give(TYPE_ITEM.WEAPON, 1, 3, TYPE_WEAPON.SPEAR_001);
@@ -58,7 +50,7 @@ public class CraftTests
 	[Fact]
 	public void PotMergesTwoOresByTheRouletteWithTheOreBonus()
 	{
-		Host host = Run();
+		Host host = Play.StartRun();
 		Give(TYPE_ITEM.ORE_RED, 0, 6);
 		Give(TYPE_ITEM.ORE_RED, 0, 4);
 		string screen = host.Do(OpenBag, "wait 1", "click Tutorial_item_1(Clone)/m_buttonA",
@@ -79,7 +71,7 @@ public class CraftTests
 	[Fact]
 	public void HolySwordIsNamedInscribedAndSaved()
 	{
-		Host host = Run();
+		Host host = Play.StartRun();
 		Give(TYPE_ITEM.WEAPON, 2, 2, TYPE_WEAPON.SPEAR_001);
 		Give(TYPE_ITEM.STONE, 2, 3);
 		string screen = host.Do(OpenBag, "wait 1", "click Tutorial_item_1(Clone)/m_buttonA",
@@ -109,7 +101,7 @@ public class CraftTests
 	[Fact]
 	public void PlacedItemsLeaveTheBagAndTakeEffect()
 	{
-		Host host = Run();
+		Host host = Play.StartRun();
 		GameCommonManager gcm = GameCommonManager.GetInstance();
 		foreach (TYPE_ITEM type in new[] { TYPE_ITEM.MUSHROOM_COMEON, TYPE_ITEM.PITFALLS, TYPE_ITEM.FIRE_PLACE, TYPE_ITEM.WARA }) Give(type);
 		CharaBase player = gcm.GetPlayer();
@@ -145,7 +137,7 @@ public class CraftTests
 	[Fact]
 	public void PotRecipesAndRefusals()
 	{
-		Host host = Run();
+		Host host = Play.StartRun();
 		host.Do(OpenBag, "wait 1");
 		CraftManager craft = GameCommonManager.GetInstance().m_craftManager;
 		CraftLayer layer = GameCommonManager.GetInstance().GetCraftLayer();
@@ -182,7 +174,7 @@ public class CraftTests
 	[Fact]
 	public void AWeaponReachingLevelThreeBecomesAHolySword()
 	{
-		Run().Do(OpenBag, "wait 1");
+		Play.StartRun().Do(OpenBag, "wait 1");
 		CraftManager craft = GameCommonManager.GetInstance().m_craftManager;
 		CraftLayer layer = GameCommonManager.GetInstance().GetCraftLayer();
 		var cases = new (TYPE_ITEM, int, TYPE_WEAPON, TYPE_ITEM, int, TYPE_WEAPON, int)[]
@@ -211,7 +203,7 @@ public class CraftTests
 	[Fact]
 	public void MergeAllTakesOnlyTheKindsItsSettingBitsAllow()
 	{
-		Host host = Run();
+		Host host = Play.StartRun();
 		// Bits: 1 straw, 2 lure mushrooms, 3 machines, 4 rainbow ore, 5 pitfalls, 6 fire places.
 		SaveLoad.Save(SaveLoad.SAVE_KEY.ALL_MERGE_SETTING, (1 << 1) | (1 << 5));
 		var kinds = new[] { TYPE_ITEM.WARA, TYPE_ITEM.PITFALLS, TYPE_ITEM.STONE, TYPE_ITEM.MUSHROOM_COMEON, TYPE_ITEM.RAINBOW_ORE, TYPE_ITEM.FIRE_PLACE };

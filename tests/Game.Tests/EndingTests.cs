@@ -9,15 +9,6 @@ public class EndingTests : IDisposable
 	// The SaveLoad tests run without a boot and count the listed swords these tests leave.
 	public void Dispose() { SaveLoad.m_saveInfo_weaponList.Clear(); }
 
-	// A new run in the given mode (0 free run, 2 score attack), past the intro and the HP tutorial.
-	static Host StartRun(int mode)
-	{
-		Host host = Play.Boot();
-		host.Do("wait 1", "click AgreementPopup/m_buttonA", "wait 1", "tap OpeningScene.StartGame " + mode, "wait 15");
-		if (mode == 0) host.Do("click Tutorial_HP(Clone)/m_buttonA", "wait 1");
-		return host;
-	}
-
 	// A holy sword in the bag, listed in the collection; its potentials add up to power.
 	static Item HolySword(int power, int id)
 	{
@@ -44,7 +35,7 @@ public class EndingTests : IDisposable
 	[Fact]
 	public void TrueEndingOnDayElevenBringsTheBossAndItsDeathTheAfterEnding()
 	{
-		Host host = StartRun(0);
+		Host host = Play.StartRun(0);
 		GameCommonManager gcm = GameCommonManager.GetInstance();
 		for (int i = 1; i <= 4; i++) HolySword(10, i);
 		Equip(host, HolySword(61, 5));
@@ -77,7 +68,7 @@ public class EndingTests : IDisposable
 	[Fact]
 	public void ScoreAttackLastDayPlantingAtTheStoneClearsTheRun()
 	{
-		Host host = StartRun(2);
+		Host host = Play.StartRun(2);
 		GameCommonManager gcm = GameCommonManager.GetInstance();
 		Equip(host, HolySword(45, 7));
 		gcm.m_passDay = 9;
@@ -102,7 +93,7 @@ public class EndingTests : IDisposable
 	[Fact]
 	public void JudgeEndingPicksThePatternByDayScoreSwordsAndPlace()
 	{
-		Host host = StartRun(0);
+		Host host = Play.StartRun(0);
 		GameCommonManager gcm = GameCommonManager.GetInstance();
 		Equip(host, HolySword(0, 1));
 		for (int i = 2; i <= 4; i++) HolySword(0, i);

@@ -9,15 +9,6 @@ public class FightTests
 	static GameCommonManager Game { get { return GameCommonManager.GetInstance(); } }
 	static CharaBase Player { get { return Game.GetPlayer(); } }
 
-	// A new free run, past the intro and the HP tutorial.
-	static Host StartRun()
-	{
-		Host host = Play.Boot();
-		host.Do("wait 1", "click AgreementPopup/m_buttonA", "wait 1", "tap OpeningScene.StartGame 0", "wait 12",
-			"click Tutorial_HP(Clone)/m_buttonA", "wait 1");
-		return host;
-	}
-
 	// An enemy put down by EnemyPopManager right in front of the player.
 	static EnemyAI PopInFront(EnemyAI.TYPE_ENEMY type, float distance)
 	{
@@ -35,7 +26,7 @@ public class FightTests
 	[Fact]
 	public void AttackingKillsAnEnemyForMeatScoreAndTheHolySwordRecord()
 	{
-		Host host = StartRun();
+		Host host = Play.StartRun();
 		host.Do("tap DebugManager.OnClick_weapon_sword", "wait 0.5");
 		PopInFront(EnemyAI.TYPE_ENEMY.WOLF, 2);
 		float score = Game.m_score;
@@ -57,7 +48,7 @@ public class FightTests
 	[Fact]
 	public void ALureMushroomCallsEnemiesThatFindThePlayer()
 	{
-		Host host = StartRun();
+		Host host = Play.StartRun();
 		DropAtFeet(Item.TYPE_ITEM.MUSHROOM_COMEON);
 		host.Do("wait 1");
 		Assert.Contains(Game.m_itemManager.GetHaveItemList(), i => i.GetItemType() == Item.TYPE_ITEM.MUSHROOM_COMEON);
@@ -75,7 +66,7 @@ public class FightTests
 	[Fact]
 	public void DeathShowsTheResultAndLeadsToTheCollectionAndTheTitle()
 	{
-		Host host = StartRun();
+		Host host = Play.StartRun();
 		host.Do("tap DebugManager.OnClick_damage", "wait 0.1");
 		Assert.Equal(0.4f, Time.timeScale);
 
@@ -106,7 +97,7 @@ public class FightTests
 	[Fact]
 	public void WeaponDamageComesFromItsPotentialsAndWearsItOut()
 	{
-		Host host = StartRun();
+		Host host = Play.StartRun();
 		Item sword = Game.m_ItemPopManager.CreateHaveItem(Item.TYPE_ITEM.WEAPON, Item.TYPE_WEAPON.SWORD_001,
 			new Dictionary<string, int> { { "power", 8 }, { "attackSpeed", 0 }, { "attackRange", 0 }, { "nockBack", 4 }, { "strong", 1 } });
 		Game.StartCoroutine(Game.m_itemManager.EquipWeapon(sword));
@@ -128,7 +119,7 @@ public class FightTests
 	[Fact]
 	public void EnemyHitsRaiseThePlayersTiredness()
 	{
-		Host host = StartRun();
+		Host host = Play.StartRun();
 		PopInFront(EnemyAI.TYPE_ENEMY.WOLF, 6);
 		host.Do("wait 4");
 		Assert.True(Player.status.TRD > 0);
@@ -140,7 +131,7 @@ public class FightTests
 	[Fact]
 	public void APitfallHoldsOnlyEnemiesUnderItsPotentialAndTheirMeatIsMadeThere()
 	{
-		Host host = StartRun();
+		Host host = Play.StartRun();
 		// Potential 1 (total 1 * 1.5) holds a rabbit (total 1) and not a cow (total 3).
 		Game.m_ItemPopManager.CreateHaveItem(Item.TYPE_ITEM.PITFALLS, Item.TYPE_WEAPON.NONE, new Dictionary<string, int> { { "power", 1 } });
 		Game.m_pitfallsBtnManager.UpdateMushroomInfo();
@@ -176,7 +167,7 @@ public class FightTests
 	[Fact]
 	public void AMonsterDenCallsEightAndTheBossEndingBringsTheTRex()
 	{
-		Host host = StartRun();
+		Host host = Play.StartRun();
 		// The event island that 4 in 100 islands become.
 		Island den = Game.m_islandManager.m_createIslandList.First(i => i.m_islandInfo.m_islandType != IslandInfo.IslandType.HOME);
 		den.m_islandInfo.m_islandType = IslandInfo.IslandType.MONSTER_HOUSE;
@@ -195,7 +186,7 @@ public class FightTests
 	[Fact]
 	public void EnemiesAreClearedWhenThePlayerDiesAndOnANewDay()
 	{
-		Host host = StartRun();
+		Host host = Play.StartRun();
 		PopInFront(EnemyAI.TYPE_ENEMY.COW, 8);
 		DropAtFeet(Item.TYPE_ITEM.MEAT);
 		host.Do("wait 1", "tap ButtonManager.OnClick_sleep", "wait 5", "key Space", "wait 1", "key Space", "wait 1", "key Space", "wait 1");
@@ -211,7 +202,7 @@ public class FightTests
 	[Fact]
 	public void TheReviewIsAskedWhenNoInterstitialShowsAfterANewWeaponRecord()
 	{
-		Host host = StartRun();
+		Host host = Play.StartRun();
 		// A crafted holy sword of total 60 is this run's best weapon.
 		var sword = new Item();
 		sword.Setup(Item.TYPE_ITEM.WEAPON, Item.TYPE_WEAPON.SWORD_HOLY_001);

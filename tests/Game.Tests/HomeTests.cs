@@ -7,14 +7,6 @@ public class HomeTests
 {
 	static Transform Player { get { return Host.Find<PlayerController>().transform; } }
 
-	// A free run from the title, past the intro and the HP tutorial.
-	static Host StartRun(string dir = null)
-	{
-		Host host = Play.Boot(dir);
-		host.Do("wait 1", "tap OpeningScene.StartGame 0", "wait 15", "click Tutorial_HP(Clone)/m_buttonA", "wait 1");
-		return host;
-	}
-
 	// Picks up the two home meats the intro drops and walks into the house (the home tutorial is up).
 	static string GoHomeWithMeats(Host host)
 	{
@@ -36,7 +28,7 @@ public class HomeTests
 	[Fact]
 	public void TheHouseOpensTheHomeWhereAStoredMeatIsEaten()
 	{
-		Host host = StartRun();
+		Host host = Play.StartRun();
 		string screen = GoHomeWithMeats(host);
 		Assert.Contains("(paused)", screen);
 		Assert.Contains("BlockBG_1000", screen);
@@ -58,7 +50,7 @@ public class HomeTests
 	[Fact]
 	public void SleepingSavesAndRollsIntoTheNextMorning()
 	{
-		Host host = StartRun();
+		Host host = Play.StartRun();
 		GoHomeWithMeats(host);
 		host.Do("click Tutorial_home(Clone)/m_buttonA", "tap ButtonManager.OnClick_homeMeats");
 		string screen = host.Do("tap ButtonManager.OnClick_sleep", "wait 3", "screen");
@@ -83,7 +75,7 @@ public class HomeTests
 	public void ANewLaunchResumesTheSavedRunOrDiscardsIt()
 	{
 		string dir = Play.NewDataDir();
-		Host host = StartRun(dir);
+		Host host = Play.StartRun(0, dir);
 		host.Do("tap DebugManager.OnClick_weapon_sword");
 		GoHomeWithMeats(host);
 		host.Do("click Tutorial_home(Clone)/m_buttonA", "tap ButtonManager.OnClick_homeMeats", "tap ButtonManager.OnClick_sleep", "wait 3");
@@ -108,7 +100,7 @@ public class HomeTests
 	[Fact]
 	public void WarpPadsDashToTheNextIslandOrHome()
 	{
-		Host host = StartRun();
+		Host host = Play.StartRun();
 		IslandManager islands = GameCommonManager.GetInstance().m_islandManager;
 		// Every layout holds island 7 above home, and one of 2, 6 and 8 around 7 is missing.
 		Player.position = islands.GetIsland(12).transform.Find("Warp_up").position;
@@ -129,7 +121,7 @@ public class HomeTests
 		Island island = null;
 		for (int i = 0; i < 5 && island == null; i++)
 		{
-			host = StartRun();
+			host = Play.StartRun();
 			island = GameCommonManager.GetInstance().m_islandManager.m_createIslandList.FirstOrDefault(a => a.m_swordStone != null);
 		}
 		host.Do("tap DebugManager.OnClick_weapon_sword", "wait 1");

@@ -56,6 +56,15 @@ public static class Play
 		return host;
 	}
 
+	// A new run from the title, past the consent and (in a free run) the HP tutorial.
+	public static Host StartRun(int mode = 0, string dataDir = null)
+	{
+		Host host = Boot(dataDir);
+		host.Do("wait 1", "click AgreementPopup/m_buttonA", "wait 1", "tap OpeningScene.StartGame " + mode, "wait 15");
+		if (mode == 0) host.Do("click Tutorial_HP(Clone)/m_buttonA", "wait 1");
+		return host;
+	}
+
 	// Runs command lines and returns what the last one printed.
 	public static string Do(this Host host, params string[] lines)
 	{
