@@ -33,7 +33,6 @@ public class Host
 	public void Boot()
 	{
 		EngineHost.Reset();
-		Debug.unityLogger.logEnabled = m_log;
 		EngineHost.SceneLoader = name => m_pendingScene = name;
 		EngineHost.Building = true;
 		try
@@ -75,8 +74,6 @@ public class Host
 	{
 		Component live = UnityEngine.Object.FindObjectOfType(type) as Component;
 		if (live != null) return live;
-		GameCommonManager gcm = GameCommonManager.GetInstance();
-		if (gcm == null) return null;
 		foreach (Transform root in SceneRoots())
 			foreach (Component c in root.GetComponentsInChildren<Component>(true))
 				if (type.IsInstanceOfType(c) && c != null) return c;
@@ -164,7 +161,6 @@ public class Host
 				o.Write(Screen());
 				return;
 			case "quit":
-			case "exit":
 				Ended = true;
 				return;
 			default:
@@ -247,17 +243,11 @@ public class Host
 		foreach (GameObject go in Named<Selectable>(name))
 		{
 			Button button = go.GetComponent<Button>();
-			if (button != null && button.enabled)
-			{
-				if (!button.HostClick()) o.WriteLine("click: " + name + " cannot be pressed now");
-				return;
-			}
 			Toggle toggle = go.GetComponent<Toggle>();
-			if (toggle != null && toggle.enabled)
-			{
-				if (!toggle.HostClick()) o.WriteLine("click: " + name + " cannot be pressed now");
-				return;
-			}
+			bool? pressed = button != null && button.enabled ? button.HostClick() : toggle != null && toggle.enabled ? toggle.HostClick() : (bool?)null;
+			if (pressed == null) continue;
+			if (pressed == false) o.WriteLine("click: " + name + " cannot be pressed now");
+			return;
 		}
 		o.WriteLine("click: no button " + name + " on the screen");
 	}
@@ -368,13 +358,11 @@ public class Host
 
 public static class Program
 {
-	// dotnet run --project start [FILE] [--log]: commands from FILE or standard input, one a line.
+	// dotnet run --project start [FILE]: commands from FILE or standard input, one a line.
 	public static int Main(string[] args)
 	{
-		bool log = args.Contains("--log") || Environment.GetEnvironmentVariable("GAME_LOG") == "1";
-		string file = args.FirstOrDefault(a => !a.StartsWith("--"));
-		TextReader input = file != null ? new StreamReader(file) : Console.In;
-		var host = new Host(log);
+		TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
+		var host = new Host(Environment.GetEnvironmentVariable("GAME_LOG") == "1");
 		host.Boot();
 		string line;
 		while (!host.Ended && (line = input.ReadLine()) != null)

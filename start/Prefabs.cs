@@ -52,8 +52,8 @@ public static class Prefabs
 		complete.AddComponent<Popup>();
 		Parts.Go("Roulette", complete, typeof(Roulette));
 		Parts.Fill(complete);
-		complete.GetComponent<ItemUIInfo>().m_buttons[3].gameObject.AddComponent<CustomButton>();
 		var completeInfo = complete.GetComponent<ItemUIInfo>();
+		completeInfo.m_buttons[3].gameObject.AddComponent<CustomButton>();
 		completeInfo.m_editNameButton.GetComponent<Button>().onClick.AddPersistentListener(completeInfo.OnClick_editName);
 		completeInfo.m_setNameRandomButton.GetComponent<Button>().onClick.AddPersistentListener(completeInfo.OnClick_changeName);
 		// The ore bonus texts fade in and out.
@@ -65,12 +65,10 @@ public static class Prefabs
 		GameObject word = Parts.Go("WordObj", null, typeof(Image), typeof(EventTrigger), typeof(WordObj));
 		word.GetComponent<WordObj>().m_eventTrigger = word.GetComponent<EventTrigger>();
 		Add("Prefab/UI/WordObj", word);
-		Add("Prefab/UI/IslandOne", Parts.Go("IslandOne", null, typeof(Image), typeof(IslandUIInfo)));
 		GameObject gage = Parts.Go("EnemyGage_HP", null, typeof(CanvasGroup), typeof(FollowUI), typeof(GageCtrl));
 		Parts.Go("TotalScoreText", Parts.Go("WeaponTotalScore", gage), typeof(Text));
 		Add("Prefab/UI/EnemyGage_HP", gage);
 		Add("Prefab/UI/OreImage", Parts.Go("OreImage", null, typeof(Image)));
-		Add("Prefab/UI/icon_gem", Parts.Go("icon_gem", null, typeof(Image)));
 
 		// ---- items in the world ----
 		var items = new (string path, Item.TYPE_ITEM type, float value)[]
@@ -94,8 +92,7 @@ public static class Prefabs
 			var item = go.AddComponent<Item>();
 			item.m_itemType = type;
 			item.m_value = value;
-			if (value > 0) Parts.Set(item, "m_itemEfficacy", Item.TYPE_EFFICACY.STA_HEAL);
-			else Parts.Set(item, "m_itemEfficacy", Item.TYPE_EFFICACY.NONE);
+			Parts.Set(item, "m_itemEfficacy", value > 0 ? Item.TYPE_EFFICACY.STA_HEAL : Item.TYPE_EFFICACY.NONE);
 			Add(path, go);
 		}
 		Add("Prefab/OtherItem/Pitfalls_broken", Thing("Prefab/OtherItem/Pitfalls_broken"));
