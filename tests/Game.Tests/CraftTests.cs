@@ -4,21 +4,10 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 using static Item;
+using static Play;
 
 public class CraftTests
 {
-	// Puts an item into the bag through the game's ItemPopManager.CreateHaveItem (a fresh id) and refreshes the
-	// placing buttons, as a pick-up does.
-	static Item Give(TYPE_ITEM type, int level = 0, int power = 0, TYPE_WEAPON weapon = TYPE_WEAPON.NONE)
-	{
-		GameCommonManager gcm = GameCommonManager.GetInstance();
-		int holyID = weapon == TYPE_WEAPON.SWORD_HOLY_001 ? 1 : -1;
-		Item item = gcm.m_ItemPopManager.CreateHaveItem(type, weapon, new Dictionary<string, int> { ["power"] = power }, holyID, gcm.m_itemManager.GetUniqID(), level);
-		foreach (MushroomManager m in new[] { gcm.m_mushroomManager, gcm.m_pitfallsBtnManager, gcm.m_firePlaceManager, gcm.m_waraManager })
-			m.UpdateMushroomInfo();
-		return item;
-	}
-
 	const string OpenBag = "tap ButtonManager.OnClickOpenItemLayer";
 	const string Card = "click ItemNode_new(Clone)#";
 

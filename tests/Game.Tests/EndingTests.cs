@@ -1,14 +1,10 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 using PATTERN = EndingFlgManager.ENDING_PATTERN;
 
-public class EndingTests : IDisposable
+public class EndingTests
 {
-	// The SaveLoad tests run without a boot and count the listed swords these tests leave.
-	public void Dispose() { SaveLoad.m_saveInfo_weaponList.Clear(); }
-
 	// A holy sword in the bag, listed in the collection; its potentials add up to power.
 	static Item HolySword(int power, int id)
 	{
@@ -17,13 +13,6 @@ public class EndingTests : IDisposable
 		Item sword = gcm.m_ItemPopManager.CreateHaveItem(Item.TYPE_ITEM.WEAPON, Item.TYPE_WEAPON.SWORD_HOLY_001, potential, id, (uint)(100 + id));
 		gcm.UpdateBestWeaponID(SaveLoad.SaveWeaponInfo(sword, 1));
 		return sword;
-	}
-
-	static void Equip(Host host, Item sword)
-	{
-		GameCommonManager gcm = GameCommonManager.GetInstance();
-		gcm.StartCoroutine(gcm.m_itemManager.EquipWeapon(sword));
-		host.Do("wait 0.5");
 	}
 
 	// Taps through the ending text until the layer is done with it.
@@ -38,7 +27,7 @@ public class EndingTests : IDisposable
 		Host host = Play.StartRun(0);
 		GameCommonManager gcm = GameCommonManager.GetInstance();
 		for (int i = 1; i <= 4; i++) HolySword(10, i);
-		Equip(host, HolySword(61, 5));
+		Play.Equip(host, HolySword(61, 5));
 		gcm.m_passDay = 11;
 
 		// Reaching another island runs the judge (GO_AREA).
@@ -70,7 +59,7 @@ public class EndingTests : IDisposable
 	{
 		Host host = Play.StartRun(2);
 		GameCommonManager gcm = GameCommonManager.GetInstance();
-		Equip(host, HolySword(45, 7));
+		Play.Equip(host, HolySword(45, 7));
 		gcm.m_passDay = 9;
 		gcm.m_homeManager.m_canSleep = true;
 		host.Do("tap ButtonManager.OnClick_sleep", "wait 6", "tap NextDayInfoLayer.Close", "wait 4");
@@ -95,7 +84,7 @@ public class EndingTests : IDisposable
 	{
 		Host host = Play.StartRun(0);
 		GameCommonManager gcm = GameCommonManager.GetInstance();
-		Equip(host, HolySword(0, 1));
+		Play.Equip(host, HolySword(0, 1));
 		for (int i = 2; i <= 4; i++) HolySword(0, i);
 		CharaStatus player = gcm.GetPlayer().status;
 		player.IslandID = 7;

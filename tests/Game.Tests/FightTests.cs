@@ -100,7 +100,7 @@ public class FightTests
 		Host host = Play.StartRun();
 		Item sword = Game.m_ItemPopManager.CreateHaveItem(Item.TYPE_ITEM.WEAPON, Item.TYPE_WEAPON.SWORD_001,
 			new Dictionary<string, int> { { "power", 8 }, { "attackSpeed", 0 }, { "attackRange", 0 }, { "nockBack", 4 }, { "strong", 1 } });
-		Game.StartCoroutine(Game.m_itemManager.EquipWeapon(sword));
+		Play.Equip(host, sword);
 		EnemyAI bear = PopInFront(EnemyAI.TYPE_ENEMY.BEAR2, 2);
 
 		// A sword's best stat counts 1.5 times: power 12 + total 12 / 2 = 18. The last point of durability goes and
@@ -133,8 +133,7 @@ public class FightTests
 	{
 		Host host = Play.StartRun();
 		// Potential 1 (total 1 * 1.5) holds a rabbit (total 1) and not a cow (total 3).
-		Game.m_ItemPopManager.CreateHaveItem(Item.TYPE_ITEM.PITFALLS, Item.TYPE_WEAPON.NONE, new Dictionary<string, int> { { "power", 1 } });
-		Game.m_pitfallsBtnManager.UpdateMushroomInfo();
+		Play.Give(Item.TYPE_ITEM.PITFALLS, 0, 1);
 		Game.m_pitfallsBtnManager.UseMushroom(0);
 		host.Do("wait 2");
 		Item pit = Game.m_itemManager.GetWorldItemList().Single(i => i.GetItemType() == Item.TYPE_ITEM.PITFALLS);

@@ -65,6 +65,26 @@ public static class Play
 		return host;
 	}
 
+	// Puts an item into the bag through the game's ItemPopManager.CreateHaveItem (a fresh id) and refreshes the
+	// placing buttons, as a pick-up does.
+	public static Item Give(Item.TYPE_ITEM type, int level = 0, int power = 0, Item.TYPE_WEAPON weapon = Item.TYPE_WEAPON.NONE)
+	{
+		GameCommonManager gcm = GameCommonManager.GetInstance();
+		int holyID = weapon == Item.TYPE_WEAPON.SWORD_HOLY_001 ? 1 : -1;
+		Item item = gcm.m_ItemPopManager.CreateHaveItem(type, weapon, new Dictionary<string, int> { ["power"] = power }, holyID, gcm.m_itemManager.GetUniqID(), level);
+		foreach (MushroomManager m in new[] { gcm.m_mushroomManager, gcm.m_pitfallsBtnManager, gcm.m_firePlaceManager, gcm.m_waraManager })
+			m.UpdateMushroomInfo();
+		return item;
+	}
+
+	// Equips a weapon from the bag, as the bag's equip button does.
+	public static void Equip(Host host, Item weapon)
+	{
+		GameCommonManager gcm = GameCommonManager.GetInstance();
+		gcm.StartCoroutine(gcm.m_itemManager.EquipWeapon(weapon));
+		host.Do("wait 0.5");
+	}
+
 	// Runs command lines and returns what the last one printed.
 	public static string Do(this Host host, params string[] lines)
 	{

@@ -6,14 +6,6 @@ using Xunit;
 
 public class RunTests
 {
-	// Boots, accepts the consent and starts a run from the title (0 free run, 2 score attack), up to the first input.
-	static Host StartRun(int mode)
-	{
-		Host host = Play.Boot();
-		host.Do("wait 1", "click AgreementPopup/m_buttonA", "wait 1", "tap OpeningScene.StartGame " + mode, "wait 10");
-		return host;
-	}
-
 	static CharaBase Player { get { return GameCommonManager.GetInstance().GetPlayer(); } }
 
 	// Holds the stick toward a point until the player (speed 10) has walked there.
@@ -38,8 +30,8 @@ public class RunTests
 	[Fact]
 	public void NewFreeRunPlacesThePlayerOnTheHomeIslandAndShowsTheHpTutorial()
 	{
-		Host host = StartRun(0);
-		string screen = host.Do("screen");
+		Host host = Play.Boot();
+		string screen = host.Do("wait 1", "click AgreementPopup/m_buttonA", "wait 1", "tap OpeningScene.StartGame 0", "wait 10", "screen");
 		Assert.Contains("(paused)", screen);
 		Assert.Contains("popup Tutorial_HP(Clone)", screen);
 		Assert.Contains("player: island 12", screen);
@@ -58,8 +50,8 @@ public class RunTests
 	[Fact]
 	public void ScoreAttackRunsInTheDaysLimitModeWithItsOwnRates()
 	{
-		Host host = StartRun(2);
-		string screen = host.Do("wait 1", "screen");
+		Host host = Play.StartRun(2);
+		string screen = host.Do("screen");
 		Assert.Equal(GameCommonManager.GAME_MODE.DAYS_LIMIT, GameCommonManager.s_gameMode);
 		Assert.DoesNotContain("Tutorial_HP", screen);
 		Assert.Contains("PlayerFollowGage/m_subRateText: 0.14", screen);
@@ -69,8 +61,8 @@ public class RunTests
 	[Fact]
 	public void TheDayClockCountsTheScoreAndBringsEveningAndNight()
 	{
-		Host host = StartRun(0);
-		string screen = host.Do("click Tutorial_HP(Clone)/m_buttonA", "wait 10", "screen");
+		Host host = Play.StartRun();
+		string screen = host.Do("wait 9", "screen");
 		Assert.Contains("m_text_score: 100", screen);
 		screen = host.Do("wait 61", "screen");
 		Assert.Contains("The sun is setting.", screen);
@@ -87,8 +79,8 @@ public class RunTests
 	[Fact]
 	public void MovingChangesIslandAndTheSeaDrowns()
 	{
-		Host host = StartRun(0);
-		string screen = host.Do("click Tutorial_HP(Clone)/m_buttonA", "key UpArrow 7.5", "screen");
+		Host host = Play.StartRun();
+		string screen = host.Do("key UpArrow 7.5", "screen");
 		Assert.Contains("player: island 7", screen);
 		Assert.Contains("m_arrowDown/m_text: 3C", screen);
 		Assert.Equal(0f, Player.transform.eulerAngles.y, 1);
@@ -103,8 +95,7 @@ public class RunTests
 	[Fact]
 	public void WalkingOntoItemsPutsThemInTheBagOrEatsThem()
 	{
-		Host host = StartRun(0);
-		host.Do("click Tutorial_HP(Clone)/m_buttonA");
+		Host host = Play.StartRun();
 		ItemManager items = GameCommonManager.GetInstance().m_itemManager;
 		WalkTo(host, WorldItem(Item.TYPE_ITEM.STONE).transform.position);
 		Assert.Contains(items.GetHaveItemList(), i => i.GetItemType() == Item.TYPE_ITEM.STONE);
@@ -121,8 +112,8 @@ public class RunTests
 	[Fact]
 	public void StaminaFallsFromTheFoodStockFirstUntilStarvation()
 	{
-		Host host = StartRun(0);
-		string screen = host.Do("click Tutorial_HP(Clone)/m_buttonA", "wait 30", "screen");
+		Host host = Play.StartRun();
+		string screen = host.Do("wait 29", "screen");
 		Assert.Contains("STA 100/100", screen);
 		Assert.Contains("FoodStock/text_stockNum: 0.6", screen);
 		host.Do("wait 46", "click Tutorial_go_home(Clone)/m_buttonA");
