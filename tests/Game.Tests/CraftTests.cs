@@ -124,27 +124,37 @@ public class CraftTests
 	// ---- the rules ----
 
 	[Fact]
-	public void PotRecipesAndRefusals()
+	public void PotRecipesLevelsHolySwordsAndRefusals()
 	{
 		Host host = Play.StartRun();
 		host.Do(OpenBag, "wait 1");
 		CraftManager craft = GameCommonManager.GetInstance().m_craftManager;
 		CraftLayer layer = GameCommonManager.GetInstance().GetCraftLayer();
-		var recipes = new (TYPE_ITEM, TYPE_ITEM, TYPE_ITEM, TYPE_WEAPON)[]
+		// The recipes, and the levels adding up: a weapon reaching level 3 becomes a holy sword.
+		var cases = new (TYPE_ITEM, int, TYPE_WEAPON, TYPE_ITEM, int, TYPE_ITEM, TYPE_WEAPON, int)[]
 		{
-			(TYPE_ITEM.STONE, TYPE_ITEM.WARA, TYPE_ITEM.WEAPON, TYPE_WEAPON.SPEAR_001),
-			(TYPE_ITEM.WARA, TYPE_ITEM.STONE_BLOCK, TYPE_ITEM.WEAPON, TYPE_WEAPON.SWORD_001),
-			(TYPE_ITEM.STONE, TYPE_ITEM.STONE, TYPE_ITEM.STONE_BLOCK, TYPE_WEAPON.NONE),
-			(TYPE_ITEM.WOOD, TYPE_ITEM.WARA, TYPE_ITEM.FIRE_PLACE, TYPE_WEAPON.NONE),
-			(TYPE_ITEM.STONE_BLOCK, TYPE_ITEM.WOOD, TYPE_ITEM.PITFALLS, TYPE_WEAPON.NONE),
-			(TYPE_ITEM.BLANCH, TYPE_ITEM.STONE, TYPE_ITEM.BLANCH, TYPE_WEAPON.NONE),
+			(TYPE_ITEM.STONE, 0, TYPE_WEAPON.NONE, TYPE_ITEM.WARA, 0, TYPE_ITEM.WEAPON, TYPE_WEAPON.SPEAR_001, 1),
+			(TYPE_ITEM.WARA, 0, TYPE_WEAPON.NONE, TYPE_ITEM.STONE_BLOCK, 0, TYPE_ITEM.WEAPON, TYPE_WEAPON.SWORD_001, 1),
+			(TYPE_ITEM.STONE, 0, TYPE_WEAPON.NONE, TYPE_ITEM.STONE, 0, TYPE_ITEM.STONE_BLOCK, TYPE_WEAPON.NONE, 1),
+			(TYPE_ITEM.WOOD, 0, TYPE_WEAPON.NONE, TYPE_ITEM.WARA, 0, TYPE_ITEM.FIRE_PLACE, TYPE_WEAPON.NONE, 1),
+			(TYPE_ITEM.STONE_BLOCK, 0, TYPE_WEAPON.NONE, TYPE_ITEM.WOOD, 0, TYPE_ITEM.PITFALLS, TYPE_WEAPON.NONE, 1),
+			(TYPE_ITEM.BLANCH, 0, TYPE_WEAPON.NONE, TYPE_ITEM.STONE, 0, TYPE_ITEM.BLANCH, TYPE_WEAPON.NONE, 1),
+			(TYPE_ITEM.WEAPON, 1, TYPE_WEAPON.SPEAR_001, TYPE_ITEM.STONE, 2, TYPE_ITEM.WEAPON, TYPE_WEAPON.SPEAR_001, 2),
+			(TYPE_ITEM.WEAPON, 2, TYPE_WEAPON.SPEAR_001, TYPE_ITEM.STONE, 2, TYPE_ITEM.WEAPON, TYPE_WEAPON.SWORD_HOLY_001, 3),
+			(TYPE_ITEM.STONE_BLOCK, 2, TYPE_WEAPON.NONE, TYPE_ITEM.WARA, 4, TYPE_ITEM.WEAPON, TYPE_WEAPON.SWORD_HOLY_001, 3),
+			(TYPE_ITEM.STONE, 2, TYPE_WEAPON.NONE, TYPE_ITEM.STONE, 2, TYPE_ITEM.STONE_BLOCK, TYPE_WEAPON.NONE, 3),
 		};
-		foreach (var (a, b, type, weapon) in recipes)
+		foreach (var (a, levelA, weaponA, b, levelB, type, weapon, level) in cases)
 		{
-			craft.PutItem(Give(a));
-			craft.PutItem(Give(b));
+			Item first = Give(a, levelA, 1, weaponA);
+			craft.PutItem(first);
+			craft.PutItem(Give(b, levelB, 1));
 			Item result = craft.GetPreMargeItemInfo();
-			Assert.Equal((type, weapon, 1), (result.GetItemType(), result.m_weaponType, result.m_level));
+			Assert.Equal((type, weapon, level), (result.GetItemType(), result.m_weaponType, result.m_level));
+			// A new holy sword draws a look (its holy id) and a name.
+			bool holy = weapon == TYPE_WEAPON.SWORD_HOLY_001;
+			Assert.Equal(holy, 1 <= result.m_holyResID && result.m_holyResID <= GameCommonManager.NUM_HOLY_SWORD);
+			if (holy) Assert.NotEqual(first.m_name, result.m_name);
 			layer.OnClick_cancelPut1();
 			layer.OnClick_cancelPut2();
 		}
@@ -158,35 +168,6 @@ public class CraftTests
 		Assert.Contains("This sword can only go in the second slot.", host.Do("wait 0.5", "screen"));
 		Assert.Equal(1, craft.PutItem(Give(TYPE_ITEM.STONE)));
 		Assert.Equal(2, craft.PutItem(rusted));
-	}
-
-	[Fact]
-	public void AWeaponReachingLevelThreeBecomesAHolySword()
-	{
-		Play.StartRun().Do(OpenBag, "wait 1");
-		CraftManager craft = GameCommonManager.GetInstance().m_craftManager;
-		CraftLayer layer = GameCommonManager.GetInstance().GetCraftLayer();
-		var cases = new (TYPE_ITEM, int, TYPE_WEAPON, TYPE_ITEM, int, TYPE_WEAPON, int)[]
-		{
-			(TYPE_ITEM.WEAPON, 1, TYPE_WEAPON.SPEAR_001, TYPE_ITEM.STONE, 2, TYPE_WEAPON.SPEAR_001, 2),
-			(TYPE_ITEM.WEAPON, 2, TYPE_WEAPON.SPEAR_001, TYPE_ITEM.STONE, 2, TYPE_WEAPON.SWORD_HOLY_001, 3),
-			(TYPE_ITEM.STONE_BLOCK, 2, TYPE_WEAPON.NONE, TYPE_ITEM.WARA, 4, TYPE_WEAPON.SWORD_HOLY_001, 3),
-			(TYPE_ITEM.STONE, 2, TYPE_WEAPON.NONE, TYPE_ITEM.STONE, 2, TYPE_WEAPON.NONE, 3),
-		};
-		foreach (var (a, levelA, weaponA, b, levelB, weapon, level) in cases)
-		{
-			Item first = Give(a, levelA, 1, weaponA);
-			craft.PutItem(first);
-			craft.PutItem(Give(b, levelB, 1));
-			Item result = craft.GetPreMargeItemInfo();
-			Assert.Equal((weapon, level), (result.m_weaponType, result.m_level));
-			// A new holy sword draws a look (its holy id) and a name.
-			bool holy = weapon == TYPE_WEAPON.SWORD_HOLY_001;
-			Assert.Equal(holy, 1 <= result.m_holyResID && result.m_holyResID <= GameCommonManager.NUM_HOLY_SWORD);
-			if (holy) Assert.NotEqual(first.m_name, result.m_name);
-			layer.OnClick_cancelPut1();
-			layer.OnClick_cancelPut2();
-		}
 	}
 
 	[Fact]

@@ -14,17 +14,7 @@ public class TitleTests
 	}
 
 	[Fact]
-	public void AcceptingConsentSavesItAndOpensTheNameSetting()
-	{
-		Host host = Play.Boot();
-		string screen = host.Do("wait 1", "click AgreementPopup/m_buttonA", "wait 1", "screen");
-		Assert.True(SaveLoad.Load<bool>(SaveLoad.SAVE_KEY.IS_NETWORK_AGREE));
-		Assert.Contains("SettingLayer", screen);
-		Assert.DoesNotContain("Do you agree?", screen);
-	}
-
-	[Fact]
-	public void DecliningConsentShowsTheSecondPopupThatLeadsBack()
+	public void DecliningConsentShowsTheSecondPopupThatLeadsBackAndAcceptingSavesItAndOpensTheNameSetting()
 	{
 		Host host = Play.Boot();
 		string screen = host.Do("wait 1", "click AgreementPopup/m_buttonB", "wait 1", "screen");
@@ -32,5 +22,10 @@ public class TitleTests
 		screen = host.Do("click AgreementPopup2/m_buttonA", "wait 1", "screen");
 		Assert.Contains("Do you agree?", screen);
 		Assert.False(SaveLoad.Load<bool>(SaveLoad.SAVE_KEY.IS_NETWORK_AGREE));
+
+		screen = host.Do("click AgreementPopup/m_buttonA", "wait 1", "screen");
+		Assert.True(SaveLoad.Load<bool>(SaveLoad.SAVE_KEY.IS_NETWORK_AGREE));
+		Assert.Contains("SettingLayer", screen);
+		Assert.DoesNotContain("Do you agree?", screen);
 	}
 }
