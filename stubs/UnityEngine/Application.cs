@@ -4,7 +4,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-	public enum SystemLanguage { Chinese, English, Japanese, ChineseSimplified, ChineseTraditional, Unknown }
+	public enum SystemLanguage { Chinese, English, Japanese, ChineseSimplified, ChineseTraditional }
 
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
@@ -69,34 +69,28 @@ namespace UnityEngine
 		public static int width { get; private set; } = DefaultSize(0);
 		public static int height { get; private set; } = DefaultSize(1);
 
-		public static void SetResolution(int width, int height, bool fullscreen)
+		public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
 		{
 			Screen.width = width;
 			Screen.height = height;
 		}
-		public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate) { SetResolution(width, height, fullscreen); }
 	}
 
-	public enum ShadowQuality { Disable, HardOnly, All }
+	public enum ShadowQuality { Disable, HardOnly }
 
 	public static class QualitySettings
 	{
-		public static ShadowQuality shadows = ShadowQuality.All;
+		public static ShadowQuality shadows;
 	}
 
-	public interface ILogger
+	public sealed class Logger
 	{
-		bool logEnabled { get; set; }
+		public bool logEnabled { get; set; } = true;
 	}
 
 	public static class Debug
 	{
-		sealed class StandardErrorLogger : ILogger
-		{
-			public bool logEnabled { get; set; } = true;
-		}
-
-		public static ILogger unityLogger { get; } = new StandardErrorLogger();
+		public static Logger unityLogger { get; } = new Logger();
 
 		static Debug() { EngineHost.OnReset += () => unityLogger.logEnabled = true; }
 

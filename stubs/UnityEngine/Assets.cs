@@ -10,13 +10,12 @@ namespace UnityEngine
 	{
 		readonly string m_text;
 
-		public TextAsset() : this("") { }
-		public TextAsset(string text) { m_text = text ?? ""; }
+		public TextAsset(string text) { m_text = text; }
 
 		public string text { get { return m_text; } }
 	}
 
-	public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum TextureFormat { ARGB32 = 5 }
 
 	public class Texture : Object
 	{
@@ -114,12 +113,9 @@ namespace UnityEngine
 	{
 		Sprite() { }
 
-		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
-
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
 		{
-			return new Sprite { texture = texture, rect = rect, name = texture != null ? texture.name : "" };
+			return new Sprite { name = texture != null ? texture.name : "" };
 		}
 	}
 
@@ -147,7 +143,6 @@ namespace UnityEngine
 	{
 		readonly Shader m_shader;
 		readonly Dictionary<string, Color> m_colors = new Dictionary<string, Color>();
-		readonly Dictionary<string, Texture> m_textures = new Dictionary<string, Texture>();
 
 		public Material(Shader shader)
 		{
@@ -160,15 +155,11 @@ namespace UnityEngine
 			m_shader = source.m_shader;
 			name = source.name;
 			m_colors = new Dictionary<string, Color>(source.m_colors);
-			m_textures = new Dictionary<string, Texture>(source.m_textures);
 		}
 
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-		public Texture mainTexture
-		{
-			get { return m_textures.TryGetValue("_MainTex", out Texture t) ? t : null; }
-			set { m_textures["_MainTex"] = value; }
-		}
+		// Nothing here gives a material a texture.
+		public Texture mainTexture { get { return null; } }
 
 		public void SetColor(string name, Color value) { m_colors[name] = value; }
 		Color GetColor(string name) { return m_colors.TryGetValue(name, out Color c) ? c : Color.white; }

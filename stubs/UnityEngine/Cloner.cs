@@ -9,7 +9,7 @@ namespace UnityEngine
 {
 	static class Cloner
 	{
-		internal static Object Instantiate(Object original, Transform parent, bool worldPositionStays, Vector3? position, Quaternion? rotation)
+		internal static Object Instantiate(Object original, Vector3? position, Quaternion? rotation)
 		{
 			GameObject source = original is Component comp ? comp.gameObject : (GameObject)original;
 			var map = new Dictionary<Object, Object>();
@@ -20,7 +20,6 @@ namespace UnityEngine
 			copy.name = source.name + "(Clone)";
 			foreach (var pair in map.Where(p => p.Key is Component).ToList())
 				CopyFields(pair.Key, pair.Value, map);
-			if (parent != null) copy.transform.SetParent(parent, worldPositionStays);
 			if (position.HasValue) copy.transform.position = position.Value;
 			if (rotation.HasValue) copy.transform.rotation = rotation.Value;
 			if (!building) EngineHost.Load(copy);

@@ -22,20 +22,14 @@ namespace UnityEngine
 		[SerializeField] float m_Volume = 1.0f;
 		[SerializeField] float m_Pitch = 1.0f;
 		[SerializeField] bool m_Loop;
-		[SerializeField] bool m_Mute;
-		bool m_playing;
 
 		public AudioClip clip { get { return m_audioClip; } set { m_audioClip = value; } }
 		public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
 		public float pitch { get { return m_Pitch; } set { m_Pitch = value; } }
 		public bool loop { get { return m_Loop; } set { m_Loop = value; } }
-		public bool mute { get { return m_Mute; } set { m_Mute = value; } }
-		// Playing from Play() until Stop(); there is no sound to run out.
-		public bool isPlaying { get { return m_playing && m_audioClip != null; } }
 
-		public void Play() { m_playing = true; }
-		public void Stop() { m_playing = false; }
-		public void PlayOneShot(AudioClip clip) { }
+		public void Play() { }
+		public void Stop() { }
 		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 	}
 
@@ -54,8 +48,6 @@ namespace UnityEngine
 		static Camera s_main;
 
 		[SerializeField] float m_FieldOfView = 60.0f;
-
-		public float fieldOfView { get { return m_FieldOfView; } set { m_FieldOfView = value; } }
 
 		// The first enabled camera tagged "MainCamera" in the scene.
 		public static Camera main
@@ -119,13 +111,11 @@ namespace UnityEngine
 
 	public class Renderer : Component
 	{
-		[SerializeField] bool m_Enabled = true;
 		[SerializeField] Material m_Material;
 		[SerializeField] int m_SortingOrder;
 		// The copy that .material made for this renderer alone.
 		Material m_instance;
 
-		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 		public int sortingOrder { get { return m_SortingOrder; } set { m_SortingOrder = value; } }
 		public Material sharedMaterial { get { return m_Material; } set { m_Material = value; } }
 
@@ -142,7 +132,6 @@ namespace UnityEngine
 				}
 				return m_instance;
 			}
-			set { m_Material = m_instance = value; }
 		}
 	}
 
@@ -150,10 +139,8 @@ namespace UnityEngine
 
 	public class SpriteRenderer : Renderer
 	{
-		[SerializeField] Sprite m_Sprite;
 		[SerializeField] Color m_Color = Color.white;
 
-		public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
 		public Color color { get { return m_Color; } set { m_Color = value; } }
 	}
 
@@ -168,11 +155,7 @@ namespace UnityEngine
 
 	public class ParticleSystem : Component
 	{
-		bool m_playing;
-
-		public bool isPlaying { get { return m_playing; } }
-
-		public void Play() { m_playing = true; }
-		public void Stop() { m_playing = false; }
+		public void Play() { }
+		public void Stop() { }
 	}
 }

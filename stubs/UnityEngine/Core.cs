@@ -34,13 +34,9 @@ namespace UnityEngine
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
 		public static void Destroy(Object obj, float t = 0.0f) { if (!IsNull(obj)) EngineHost.QueueDestroy(obj, t); }
-		public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) EngineHost.DestroyNow(obj); }
 
-		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Instantiate(original, null, false, null, null); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Instantiate(original, parent, false, null, null); }
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Cloner.Instantiate(original, parent, worldPositionStays, null, null); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Cloner.Instantiate(original, null, false, position, rotation); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Cloner.Instantiate(original, parent, false, position, rotation); }
+		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Instantiate(original, null, null); }
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Cloner.Instantiate(original, position, rotation); }
 
 		public static Object FindObjectOfType(Type type) { return EngineHost.LiveComponents(type).FirstOrDefault(); }
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
@@ -53,14 +49,12 @@ namespace UnityEngine
 		public GameObject gameObject { get { return m_gameObject; } }
 		public Transform transform { get { return m_gameObject.transform; } }
 		public override string name { get { return m_gameObject.name; } set { m_gameObject.name = value; } }
-		public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
+		public string tag { get { return m_gameObject.tag; } }
 		public bool CompareTag(string t) { return m_gameObject.CompareTag(t); }
 		public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
 		public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive = false) { return m_gameObject.GetComponentInChildren<T>(includeInactive); }
+		public T GetComponentInChildren<T>() { return m_gameObject.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
-		public T GetComponentInParent<T>() { return m_gameObject.GetComponentInParent<T>(); }
 	}
 
 	public class Behaviour : Component
@@ -86,14 +80,13 @@ namespace UnityEngine
 		internal bool m_awoken, m_started;
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartCoroutine(this, routine); }
-		public Coroutine StartCoroutine(string methodName, object value = null)
+		public Coroutine StartCoroutine(string methodName, object value)
 		{
-			MethodInfo m = EngineHost.FindMethod(GetType(), methodName, value == null ? 0 : 1);
-			return StartCoroutine((IEnumerator)m.Invoke(this, value == null ? null : new[] { value }));
+			MethodInfo m = EngineHost.FindMethod(GetType(), methodName, 1);
+			return StartCoroutine((IEnumerator)m.Invoke(this, new[] { value }));
 		}
 		public void StopCoroutine(Coroutine routine) { EngineHost.StopCoroutine(this, routine, null); }
 		public void StopCoroutine(IEnumerator routine) { EngineHost.StopCoroutine(this, null, routine); }
-		public void StopAllCoroutines() { EngineHost.StopCoroutines(this); }
 		public void Invoke(string methodName, float time) { EngineHost.AddInvoke(this, methodName, time); }
 		public void CancelInvoke(string methodName) { EngineHost.CancelInvoke(this, methodName); }
 	}
@@ -184,11 +177,6 @@ namespace UnityEngine
 				if (c != null) return c;
 			}
 			return default(T);
-		}
-
-		public static GameObject Find(string name)
-		{
-			return EngineHost.s_objects.FirstOrDefault(go => !go.m_destroyed && go.activeInHierarchy && (go.name == name || go.transform.Path().EndsWith("/" + name)));
 		}
 
 		// Calls a message method (OnTriggerEnter, ...) on the MonoBehaviours of this object, as the engine does.

@@ -11,24 +11,16 @@ namespace UnityEngine
 	{
 		public static float timeScale = 1.0f;
 		public static float deltaTime { get; internal set; }
-		public static float unscaledDeltaTime { get; internal set; }
 		public static float time { get; internal set; }
 		public static float unscaledTime { get; internal set; }
 		public static float realtimeSinceStartup { get { return unscaledTime; } }
-		public static int frameCount { get; internal set; }
 	}
 
-	public class YieldInstruction { }
-	public class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForSeconds : YieldInstruction
+	public class WaitForEndOfFrame { }
+	public sealed class WaitForSeconds
 	{
 		internal readonly float m_seconds;
 		public WaitForSeconds(float seconds) { m_seconds = seconds; }
-	}
-	public class WaitForSecondsRealtime
-	{
-		internal readonly float m_seconds;
-		public WaitForSecondsRealtime(float seconds) { m_seconds = seconds; }
 	}
 	public sealed class WaitUntil
 	{
@@ -41,15 +33,7 @@ namespace UnityEngine
 		public WaitWhile(Func<bool> predicate) { m_predicate = predicate; }
 	}
 
-	public class AsyncOperation : YieldInstruction
-	{
-		public bool isDone { get; private set; }
-		public float progress { get { return isDone ? 1.0f : 0.0f; } }
-		public bool allowSceneActivation = true;
-		internal void Complete() { isDone = true; }
-	}
-
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal MonoBehaviour m_owner;
 		internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
@@ -106,11 +90,9 @@ namespace UnityEngine
 
 		public static void Frame(float dt)
 		{
-			Time.unscaledDeltaTime = dt;
 			Time.deltaTime = dt * Time.timeScale;
 			Time.unscaledTime += dt;
 			Time.time += Time.deltaTime;
-			Time.frameCount++;
 
 			var posted = s_posted;
 			s_posted = new List<Action>();
@@ -346,13 +328,9 @@ namespace UnityEngine
 				case WaitForSeconds w:
 					float until = Time.time + w.m_seconds;
 					return () => Time.time >= until;
-				case WaitForSecondsRealtime r:
-					float untilReal = Time.unscaledTime + r.m_seconds;
-					return () => Time.unscaledTime >= untilReal;
 				case WaitUntil u: return u.m_predicate;
 				case WaitWhile w: return () => !w.m_predicate();
 				case Coroutine other: return () => other.m_done;
-				case AsyncOperation op: return () => op.isDone;
 				default: return null;
 			}
 		}

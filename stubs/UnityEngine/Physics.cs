@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's physics (Collider, BoxCollider, SphereCollider, Rigidbody, Physics, Ray, RaycastHit, LayerMask): colliders are world-space boxes; triggers and raycasts, no simulation.
+// Stand-in for UnityEngine's physics (Collider, BoxCollider, Rigidbody, Physics, Ray, RaycastHit, LayerMask): colliders are world-space boxes; triggers and raycasts, no simulation.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -65,66 +65,33 @@ namespace UnityEngine
 		}
 	}
 
-	public class SphereCollider : Collider
-	{
-		[SerializeField] Vector3 m_Center;
-		[SerializeField] float m_Radius = 0.5f;
-
-		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
-		public float radius { get { return m_Radius; } set { m_Radius = value; } }
-
-		internal override void LocalBox(out Vector3 center, out Vector3 halfSize)
-		{
-			center = m_Center;
-			halfSize = Vector3.one * m_Radius;
-		}
-	}
-
-	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+	public enum ForceMode { Impulse = 1 }
 
 	// Holds its values; nothing moves by itself.
 	public class Rigidbody : Component
 	{
 		[SerializeField] float m_Mass = 1.0f;
-		[SerializeField] bool m_IsKinematic;
-		[SerializeField] bool m_UseGravity = true;
 		Vector3 m_velocity, m_angularVelocity;
 
-		public float mass { get { return m_Mass; } set { m_Mass = value; } }
-		public bool isKinematic { get { return m_IsKinematic; } set { m_IsKinematic = value; } }
-		public bool useGravity { get { return m_UseGravity; } set { m_UseGravity = value; } }
+		public float mass { get { return m_Mass; } }
 		public Vector3 velocity { get { return m_velocity; } set { m_velocity = value; } }
 		public Vector3 angularVelocity { get { return m_angularVelocity; } set { m_angularVelocity = value; } }
 
-		// Only the velocity changes, by one fixed step's worth for the continuous modes.
-		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-		{
-			if (m_IsKinematic) return;
-			const float step = 0.02f;
-			float m = m_Mass > 0.0f ? m_Mass : 1.0f;
-			switch (mode)
-			{
-				case ForceMode.Force: m_velocity += force * (step / m); break;
-				case ForceMode.Acceleration: m_velocity += force * step; break;
-				case ForceMode.Impulse: m_velocity += force / m; break;
-				case ForceMode.VelocityChange: m_velocity += force; break;
-			}
-		}
+		// Only the velocity changes: an impulse divided by the mass.
+		public void AddForce(Vector3 force, ForceMode mode) { m_velocity += force / m_Mass; }
 	}
 
 	public struct Ray
 	{
-		Vector3 m_direction;
-
 		public Ray(Vector3 origin, Vector3 direction)
 		{
 			this.origin = origin;
-			m_direction = direction.normalized;
+			this.direction = direction.normalized;
 		}
 
-		public Vector3 origin { get; set; }
-		public Vector3 direction { get { return m_direction; } set { m_direction = value.normalized; } }
-		public Vector3 GetPoint(float distance) { return origin + m_direction * distance; }
+		public Vector3 origin { get; }
+		public Vector3 direction { get; }
+		public Vector3 GetPoint(float distance) { return origin + direction * distance; }
 	}
 
 	public struct RaycastHit
@@ -143,28 +110,13 @@ namespace UnityEngine
 			"Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "",
 		};
 
-		public int value { get; set; }
-
-		public static implicit operator int(LayerMask mask) { return mask.value; }
-		public static implicit operator LayerMask(int intVal) { return new LayerMask { value = intVal }; }
-
-		public static int NameToLayer(string layerName)
-		{
-			if (string.IsNullOrEmpty(layerName)) return -1;
-			int i = s_layers.IndexOf(layerName);
-			if (i >= 0) return i;
-			if (s_layers.Count >= 32) return -1;
-			s_layers.Add(layerName);
-			return s_layers.Count - 1;
-		}
-
 		public static int GetMask(params string[] layerNames)
 		{
 			int mask = 0;
 			foreach (string n in layerNames)
 			{
-				int layer = NameToLayer(n);
-				if (layer >= 0) mask |= 1 << layer;
+				if (!s_layers.Contains(n)) s_layers.Add(n);
+				mask |= 1 << s_layers.IndexOf(n);
 			}
 			return mask;
 		}
@@ -179,11 +131,11 @@ namespace UnityEngine
 
 		static Physics() { EngineHost.OnReset += () => s_touching.Clear(); }
 
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
 		{
 			hitInfo = default(RaycastHit);
 			bool found = false;
-			foreach (RaycastHit hit in RaycastAll(ray, maxDistance, layerMask))
+			foreach (RaycastHit hit in RaycastAll(ray, maxDistance))
 				if (!found || hit.distance < hitInfo.distance)
 				{
 					hitInfo = hit;
@@ -192,7 +144,7 @@ namespace UnityEngine
 			return found;
 		}
 
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask = DefaultRaycastLayers)
 		{
 			var hits = new List<RaycastHit>();
 			foreach (Collider c in LiveColliders())

@@ -80,9 +80,7 @@ namespace UnityEngine
 		public static void SetFloat(string key, float value) { Set(key, value); }
 		public static void SetString(string key, string value) { Set(key, value ?? ""); }
 
-		public static int GetInt(string key) { return Get(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
-		public static float GetFloat(string key) { return Get(key, 0.0f); }
 		public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
 		public static string GetString(string key) { return Get(key, ""); }
 		public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
@@ -92,12 +90,6 @@ namespace UnityEngine
 		public static void DeleteKey(string key)
 		{
 			if (Values.Remove(key)) Write();
-		}
-
-		public static void DeleteAll()
-		{
-			Values.Clear();
-			Write();
 		}
 
 		public static void Save()

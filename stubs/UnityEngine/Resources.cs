@@ -6,14 +6,14 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public class ResourceRequest : AsyncOperation
+	public class ResourceRequest
 	{
+		public bool isDone { get; internal set; }
 		public Object asset { get; internal set; }
 	}
 
 	public static class Resources
 	{
-		static readonly string[] s_textExtensions = { ".csv", ".txt", ".json", ".bytes" };
 		static readonly Dictionary<string, Object> s_registered = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
 		// Unity hands out the same asset for the same path; so do the loaded texts and the placeholders (keyed by lower-case path).
 		static readonly Dictionary<(string, Type), Object> s_loaded = new Dictionary<(string, Type), Object>();
@@ -26,7 +26,7 @@ namespace UnityEngine
 		// ---- Unity API ----
 
 		// The asset at path whatever its type: a registered one, else a text file, else art placeholder named by the folder
-		// (Texture.../Sprite... a Texture2D, Sound.../Audio... an AudioClip, Material... a Material), else null.
+		// (Texture.../Sprite... a Texture2D, Sound.../Audio... an AudioClip), else null.
 		public static Object Load(string path)
 		{
 			path = Normalize(path);
@@ -45,51 +45,32 @@ namespace UnityEngine
 			EngineHost.Post(() =>
 			{
 				request.asset = Load(path, typeof(T));
-				request.Complete();
+				request.isDone = true;
 			});
 			return request;
 		}
 
-		public static AsyncOperation UnloadUnusedAssets()
-		{
-			var op = new AsyncOperation();
-			EngineHost.Post(op.Complete);
-			return op;
-		}
+		// Nothing is held that could be let go.
+		public static void UnloadUnusedAssets() { }
 
 		// ---- lookup ----
 
 		static Object Load(string path, Type type)
 		{
 			path = Normalize(path);
-			if (s_registered.TryGetValue(path, out Object asset) && asset != null)
-			{
-				if (type.IsInstanceOfType(asset)) return asset;
-				// Load<SomeComponent>(prefabPath) gives that component of the prefab, as in Unity.
-				if (asset is GameObject go && typeof(Component).IsAssignableFrom(type)) return go.GetComponent(type);
-			}
-			if (type == typeof(TextAsset))
-			{
-				Object text = LoadText(path);
-				if (text != null) return text;
-			}
-			if (type == typeof(Object)) return Load(path);
-			return IsArt(type) ? Placeholder(path, type) : null;
+			if (s_registered.TryGetValue(path, out Object asset) && type.IsInstanceOfType(asset)) return asset;
+			return type == typeof(Texture2D) || type == typeof(AudioClip) ? Placeholder(path, type) : null;
 		}
 
 		static Object LoadText(string path)
 		{
 			if (s_loaded.TryGetValue((path.ToLowerInvariant(), typeof(TextAsset)), out Object cached) && cached != null) return cached;
 			string root = Path.Combine(AppContext.BaseDirectory, "Resources");
-			foreach (string ext in s_textExtensions)
-			{
-				string file = FindFile(root, path + ext);
-				if (file == null) continue;
-				var text = new TextAsset(File.ReadAllText(file)) { name = Path.GetFileNameWithoutExtension(file) };
-				s_loaded[(path.ToLowerInvariant(), typeof(TextAsset))] = text;
-				return text;
-			}
-			return null;
+			string file = FindFile(root, path + ".csv");
+			if (file == null) return null;
+			var text = new TextAsset(File.ReadAllText(file)) { name = Path.GetFileNameWithoutExtension(file) };
+			s_loaded[(path.ToLowerInvariant(), typeof(TextAsset))] = text;
+			return text;
 		}
 
 		// Unity's Resources paths are not case-sensitive; the file system here may be.
@@ -110,33 +91,20 @@ namespace UnityEngine
 			return dir;
 		}
 
-		static bool IsArt(Type type)
-		{
-			return type == typeof(Texture) || type == typeof(Texture2D) || type == typeof(Sprite) || type == typeof(AudioClip)
-				|| type == typeof(Material) || type == typeof(Shader);
-		}
-
 		static Type ArtTypeOf(string path)
 		{
 			string folder = path.Contains('/') ? path.Substring(0, path.LastIndexOf('/')).ToLowerInvariant() : "";
 			if (folder.Contains("texture") || folder.Contains("sprite") || folder.Contains("image")) return typeof(Texture2D);
 			if (folder.Contains("sound") || folder.Contains("audio") || folder.Contains("bgm")) return typeof(AudioClip);
-			if (folder.Contains("material")) return typeof(Material);
 			return null;
 		}
 
 		// A blank asset of the asked type, named after the last part of its path like a Unity asset.
 		static Object Placeholder(string path, Type type)
 		{
-			if (type == typeof(Texture)) type = typeof(Texture2D);
 			if (s_loaded.TryGetValue((path.ToLowerInvariant(), type), out Object cached) && cached != null) return cached;
 			string name = path.Substring(path.LastIndexOf('/') + 1);
-			Object made;
-			if (type == typeof(Texture2D)) made = new Texture2D(1, 1);
-			else if (type == typeof(Sprite)) made = Sprite.Create((Texture2D)Placeholder(path, typeof(Texture2D)), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
-			else if (type == typeof(AudioClip)) made = new AudioClip(name);
-			else if (type == typeof(Material)) made = new Material((Shader)null);
-			else made = Shader.Find(name);
+			Object made = type == typeof(Texture2D) ? new Texture2D(1, 1) : new AudioClip(name);
 			made.name = name;
 			s_loaded[(path.ToLowerInvariant(), type)] = made;
 			return made;

@@ -3,15 +3,9 @@ namespace UnityEngine.SceneManagement
 {
 	public static class SceneManager
 	{
-		public static AsyncOperation LoadSceneAsync(string sceneName)
+		public static void LoadSceneAsync(string sceneName)
 		{
-			var op = new AsyncOperation();
-			EngineHost.Post(() =>
-			{
-				EngineHost.SceneLoader?.Invoke(sceneName);
-				op.Complete();
-			});
-			return op;
+			EngineHost.Post(() => EngineHost.SceneLoader?.Invoke(sceneName));
 		}
 	}
 }

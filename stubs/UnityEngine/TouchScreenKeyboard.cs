@@ -5,7 +5,7 @@ namespace UnityEngine
 
 	public class TouchScreenKeyboard
 	{
-		public enum Status { Visible, Done, Canceled, LostFocus }
+		public enum Status { Visible, Done }
 
 		static TouchScreenKeyboard s_last;
 
@@ -16,9 +16,8 @@ namespace UnityEngine
 		public string text { get; set; }
 		public int characterLimit { get; set; }
 		public Status status { get; private set; } = Status.Visible;
-		public bool active { get { return status == Status.Visible; } }
 
-		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType = TouchScreenKeyboardType.Default)
+		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType)
 		{
 			return s_last = new TouchScreenKeyboard(text);
 		}

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum Space { World, Self }
-
 	public class Transform : Component, IEnumerable
 	{
 		Transform m_parent;
@@ -15,7 +13,6 @@ namespace UnityEngine
 		public Vector3 localScale = Vector3.one;
 
 		internal List<Transform> Children() { return new List<Transform>(m_children); }
-		internal string Path() { return (m_parent == null ? "" : m_parent.Path()) + "/" + gameObject.name; }
 
 		public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
 		public int childCount { get { return m_children.Count; } }
@@ -98,13 +95,7 @@ namespace UnityEngine
 		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
-		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-		{
-			Quaternion q = Quaternion.Euler(eulers);
-			if (relativeTo == Space.Self) localRotation = localRotation * q;
-			else rotation = q * rotation;
-		}
-		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
+		public void Rotate(Vector3 eulers) { localRotation = localRotation * Quaternion.Euler(eulers); }
 
 		public void RotateAround(Vector3 point, Vector3 axis, float angle)
 		{
@@ -113,7 +104,6 @@ namespace UnityEngine
 			rotation = q * rotation;
 		}
 
-		public void LookAt(Transform target) { LookAt(target.position); }
 		public void LookAt(Vector3 worldPosition)
 		{
 			Vector3 dir = worldPosition - position;
@@ -125,11 +115,5 @@ namespace UnityEngine
 	public class RectTransform : Transform
 	{
 		public Vector2 sizeDelta = new Vector2(100.0f, 100.0f);
-		public Vector2 anchoredPosition
-		{
-			get { return new Vector2(localPosition.x, localPosition.y); }
-			set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
-		}
-		public Rect rect { get { return new Rect(-sizeDelta.x / 2.0f, -sizeDelta.y / 2.0f, sizeDelta.x, sizeDelta.y); } }
 	}
 }

@@ -3,7 +3,6 @@ namespace UnityEngine
 {
     public enum TextAnchor
     {
-        UpperLeft = 0,
         UpperCenter = 1,
     }
 
@@ -18,29 +17,15 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Holds its values; Selectable and Button.HostClick consult interactable and blocksRaycasts.</summary>
+    /// <summary>Holds its alpha, which the host's screen reads to leave faded-out objects unseen.</summary>
     public sealed class CanvasGroup : Behaviour
     {
         [SerializeField] private float m_Alpha = 1f;
-        [SerializeField] private bool m_Interactable = true;
-        [SerializeField] private bool m_BlocksRaycasts = true;
 
         public float alpha
         {
             get { return m_Alpha; }
             set { m_Alpha = value; }
-        }
-
-        public bool interactable
-        {
-            get { return m_Interactable; }
-            set { m_Interactable = value; }
-        }
-
-        public bool blocksRaycasts
-        {
-            get { return m_BlocksRaycasts; }
-            set { m_BlocksRaycasts = value; }
         }
     }
 }

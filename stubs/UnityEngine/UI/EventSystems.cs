@@ -24,7 +24,6 @@ namespace UnityEngine.EventSystems
         /// <summary>Screen position of the pointer, in pixels.</summary>
         public Vector2 position { get; set; }
 
-        public PointerEventData() { }
         public PointerEventData(Vector2 position) { this.position = position; }
     }
 
@@ -58,7 +57,6 @@ namespace UnityEngine.EventSystems
         public List<Entry> triggers
         {
             get { return m_Delegates ??= new List<Entry>(); }
-            set { m_Delegates = value; }
         }
 
         private void Execute(EventTriggerType id, BaseEventData eventData)
@@ -79,7 +77,7 @@ namespace UnityEngine.EventSystems
         public bool HostRaise(EventTriggerType type, PointerEventData data)
         {
             if (this == null || !enabled || !gameObject.activeInHierarchy) return false;
-            Execute(type, data ?? new PointerEventData());
+            Execute(type, data);
             return true;
         }
     }

@@ -7,32 +7,28 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
-    // Like Unity, an event holds two lists. Persistent listeners stand for the ones wired in the
+    // Like Unity, UnityEvent holds two lists. Persistent listeners stand for the ones wired in the
     // editor: they are serialized, so Instantiate copies them (the cloner remaps targets inside the
     // cloned hierarchy); the host adds them with AddPersistentListener. Listeners added by code with
     // AddListener are runtime-only and are not copied by Instantiate. Invoke calls the persistent ones
     // first, then the runtime ones, from a snapshot taken when Invoke starts; a listener whose target
-    // is a destroyed UnityEngine.Object is skipped, as in Unity.
+    // is a destroyed UnityEngine.Object is skipped, as in Unity. UnityEvent<T0> has only runtime ones.
     [Serializable]
     public class UnityEvent
     {
         [SerializeField] private List<UnityAction> m_PersistentCalls = new List<UnityAction>();
-        private List<UnityAction> m_Calls = new List<UnityAction>();
+        private readonly List<UnityAction> m_Calls = new List<UnityAction>();
 
-        private List<UnityAction> Persistent => m_PersistentCalls ??= new List<UnityAction>();
-        private List<UnityAction> Calls => m_Calls ??= new List<UnityAction>();
-
-        public void AddListener(UnityAction call) { Calls.Add(call); }
-        public void RemoveListener(UnityAction call) { Calls.Remove(call); }
-        public void RemoveAllListeners() { Calls.Clear(); }
+        public void AddListener(UnityAction call) { m_Calls.Add(call); }
+        public void RemoveListener(UnityAction call) { m_Calls.Remove(call); }
 
         /// <summary>Host API: adds a listener the way the editor wires one (kept through Instantiate).</summary>
-        public void AddPersistentListener(UnityAction call) { Persistent.Add(call); }
+        public void AddPersistentListener(UnityAction call) { m_PersistentCalls.Add(call); }
 
         public void Invoke()
         {
-            var snapshot = new List<UnityAction>(Persistent);
-            snapshot.AddRange(Calls);
+            var snapshot = new List<UnityAction>(m_PersistentCalls);
+            snapshot.AddRange(m_Calls);
             foreach (var call in snapshot)
             {
                 if (EventUtil.Allowed(call)) call();
@@ -43,23 +39,13 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent<T0>
     {
-        [SerializeField] private List<UnityAction<T0>> m_PersistentCalls = new List<UnityAction<T0>>();
-        private List<UnityAction<T0>> m_Calls = new List<UnityAction<T0>>();
+        private readonly List<UnityAction<T0>> m_Calls = new List<UnityAction<T0>>();
 
-        private List<UnityAction<T0>> Persistent => m_PersistentCalls ??= new List<UnityAction<T0>>();
-        private List<UnityAction<T0>> Calls => m_Calls ??= new List<UnityAction<T0>>();
-
-        public void AddListener(UnityAction<T0> call) { Calls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { Calls.Remove(call); }
-        public void RemoveAllListeners() { Calls.Clear(); }
-
-        /// <summary>Host API: adds a listener the way the editor wires one (kept through Instantiate).</summary>
-        public void AddPersistentListener(UnityAction<T0> call) { Persistent.Add(call); }
+        public void AddListener(UnityAction<T0> call) { m_Calls.Add(call); }
 
         public void Invoke(T0 arg0)
         {
-            var snapshot = new List<UnityAction<T0>>(Persistent);
-            snapshot.AddRange(Calls);
+            var snapshot = new List<UnityAction<T0>>(m_Calls);
             foreach (var call in snapshot)
             {
                 if (EventUtil.Allowed(call)) call(arg0);

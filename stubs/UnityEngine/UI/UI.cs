@@ -10,24 +10,20 @@ namespace UnityEngine.UI
     {
         [SerializeField] private Color m_Color = Color.white;
 
-        public virtual Color color
+        public Color color
         {
             get { return m_Color; }
             set { m_Color = value; }
         }
     }
 
-    public abstract class MaskableGraphic : Graphic
-    {
-    }
-
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         [SerializeField] protected string m_Text = string.Empty;
-        [SerializeField] private TextAnchor m_Alignment = TextAnchor.UpperLeft;
+        [SerializeField] private TextAnchor m_Alignment;
 
         /// <summary>The shown string; null is stored as "", like Unity.</summary>
-        public virtual string text
+        public string text
         {
             get { return m_Text; }
             set { m_Text = value ?? string.Empty; }
@@ -40,7 +36,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         [SerializeField] private Sprite m_Sprite;
         [SerializeField] private float m_FillAmount = 1.0f;
@@ -69,33 +65,10 @@ namespace UnityEngine.UI
             set { m_Interactable = value; }
         }
 
-        /// <summary>interactable, and no enabled CanvasGroup on this object or above it forbids interaction.</summary>
-        public virtual bool IsInteractable()
-        {
-            if (!m_Interactable) return false;
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                foreach (var group in t.GetComponents<CanvasGroup>())
-                {
-                    if (group.enabled && !group.interactable) return false;
-                }
-            }
-            return true;
-        }
-
-        // What a tap on screen needs to reach this control: it is active and enabled, and no
-        // enabled CanvasGroup on it or above it stops raycasts.
+        // What a tap on screen needs to reach this control: it is active, enabled and interactable.
         internal bool CanBeTapped()
         {
-            if (!IsActive()) return false;
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                foreach (var group in t.GetComponents<CanvasGroup>())
-                {
-                    if (group.enabled && !group.blocksRaycasts) return false;
-                }
-            }
-            return true;
+            return IsActive() && m_Interactable;
         }
     }
 
@@ -111,16 +84,15 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick
         {
             get { return m_OnClick ??= new ButtonClickedEvent(); }
-            set { m_OnClick = value; }
         }
 
         /// <summary>
-        /// Host API: a tap on the button. Invokes onClick when the button is active, enabled,
-        /// interactable and reachable (no CanvasGroup blocking raycasts); returns whether it did.
+        /// Host API: a tap on the button. Invokes onClick when the button is active, enabled and
+        /// interactable; returns whether it did.
         /// </summary>
         public bool HostClick()
         {
-            if (!CanBeTapped() || !IsInteractable()) return false;
+            if (!CanBeTapped()) return false;
             onClick.Invoke();
             return true;
         }
@@ -174,7 +146,7 @@ namespace UnityEngine.UI
             m_IsOn = value;
             if (m_Group != null && m_Group.IsActive() && IsActive())
             {
-                if (m_IsOn || (!m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff))
+                if (m_IsOn || !m_Group.AnyTogglesOn())
                 {
                     m_IsOn = true;
                     m_Group.NotifyToggleOn(this, sendCallback);
@@ -184,12 +156,12 @@ namespace UnityEngine.UI
         }
 
         /// <summary>
-        /// Host API: a tap on the toggle. Flips isOn when the toggle is active, enabled, interactable
-        /// and reachable; returns whether it did.
+        /// Host API: a tap on the toggle. Flips isOn when the toggle is active, enabled and
+        /// interactable; returns whether it did.
         /// </summary>
         public bool HostClick()
         {
-            if (!CanBeTapped() || !IsInteractable()) return false;
+            if (!CanBeTapped()) return false;
             isOn = !isOn;
             return true;
         }
@@ -197,16 +169,9 @@ namespace UnityEngine.UI
 
     public class ToggleGroup : UIBehaviour
     {
-        [SerializeField] private bool m_AllowSwitchOff = false;
         private List<Toggle> m_Toggles = new List<Toggle>();
 
         private List<Toggle> Toggles => m_Toggles ??= new List<Toggle>();
-
-        public bool allowSwitchOff
-        {
-            get { return m_AllowSwitchOff; }
-            set { m_AllowSwitchOff = value; }
-        }
 
         private void OnEnable()
         {
@@ -242,11 +207,11 @@ namespace UnityEngine.UI
             return Toggles.Exists(t => t != null && t.isOn);
         }
 
-        // Without allowSwitchOff one toggle must be on; with several on, only the first stays on.
+        // One toggle must be on; with several on, only the first stays on.
         private void EnsureValidState()
         {
             var toggles = Toggles;
-            if (!m_AllowSwitchOff && !AnyTogglesOn() && toggles.Count != 0)
+            if (!AnyTogglesOn() && toggles.Count != 0)
             {
                 toggles[0].isOn = true;
                 NotifyToggleOn(toggles[0]);
@@ -263,42 +228,25 @@ namespace UnityEngine.UI
         {
         }
 
-        [SerializeField] private float m_MinValue = 0f;
-        [SerializeField] private float m_MaxValue = 1f;
         [SerializeField] private float m_Value;
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
 
-        public float minValue
-        {
-            get { return m_MinValue; }
-            set { m_MinValue = value; Set(m_Value, true); }
-        }
-
-        public float maxValue
-        {
-            get { return m_MaxValue; }
-            set { m_MaxValue = value; Set(m_Value, true); }
-        }
-
-        /// <summary>Kept within minValue..maxValue; a change invokes onValueChanged.</summary>
+        /// <summary>Kept within 0..1; a change invokes onValueChanged.</summary>
         public float value
         {
             get { return m_Value; }
-            set { Set(value, true); }
+            set
+            {
+                float num = Mathf.Clamp01(value);
+                if (m_Value == num) return;
+                m_Value = num;
+                onValueChanged.Invoke(num);
+            }
         }
 
         public SliderEvent onValueChanged
         {
             get { return m_OnValueChanged ??= new SliderEvent(); }
-            set { m_OnValueChanged = value; }
-        }
-
-        private void Set(float input, bool sendCallback)
-        {
-            float num = Mathf.Clamp(input, m_MinValue, m_MaxValue);
-            if (m_Value == num) return;
-            m_Value = num;
-            if (sendCallback) onValueChanged.Invoke(num);
         }
     }
 
