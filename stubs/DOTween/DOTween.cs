@@ -36,42 +36,30 @@ namespace DG.Tweening
 			return new AlphaTweener(getter, setter, endValue, duration);
 		}
 
-		// Shakes a Vector3 around its start value and brings it back there at the end.
-		public static Tweener Shake(DOGetter<Vector3> getter, DOSetter<Vector3> setter, float duration, float strength = 3f,
-			int vibrato = 10, float randomness = 90f, bool ignoreZAxis = true, bool fadeOut = true)
+		// Shakes a Vector3 around its start value, fading out, and brings it back there at the end.
+		public static Tweener Shake(DOGetter<Vector3> getter, DOSetter<Vector3> setter, float duration, float strength,
+			int vibrato, float randomness, bool ignoreZAxis)
 		{
-			return new ShakeTweener(getter, setter, duration, strength, vibrato, ignoreZAxis, fadeOut);
+			return new ShakeTweener(getter, setter, duration, strength, vibrato, ignoreZAxis);
 		}
 
-		public static int PauseAll()
+		public static void PauseAll()
 		{
-			int n = 0;
-			foreach (Tween t in TweenManager.Running())
-			{
-				if (t.isPlaying) n++;
-				t.isPlaying = false;
-			}
-			return n;
+			foreach (Tween t in TweenManager.Running()) t.isPlaying = false;
 		}
 
-		public static int PlayAll()
+		public static void PlayAll()
 		{
-			int n = 0;
-			foreach (Tween t in TweenManager.Running())
-			{
-				if (!t.isPlaying) n++;
-				t.isPlaying = true;
-			}
-			return n;
+			foreach (Tween t in TweenManager.Running()) t.isPlaying = true;
 		}
 
 		// The live tweens with that id, or null when there is none.
-		public static List<Tween> TweensById(object id, bool playingOnly = false)
+		public static List<Tween> TweensById(object id)
 		{
 			if (id == null) return null;
 			var list = new List<Tween>();
 			foreach (Tween t in TweenManager.Running())
-				if (Equals(t.id, id) && (!playingOnly || t.isPlaying)) list.Add(t);
+				if (Equals(t.id, id)) list.Add(t);
 			return list.Count == 0 ? null : list;
 		}
 	}
@@ -161,16 +149,10 @@ namespace DG.Tweening
 		}
 
 		// Kills the top-level tweens whose target is that object.
-		internal static int KillByTarget(object target, bool complete)
+		internal static void KillByTarget(object target, bool complete)
 		{
-			int n = 0;
 			foreach (Tween t in Running())
-			{
-				if (!ReferenceEquals(t.target, target) || !t.active) continue;
-				t.Kill(complete);
-				n++;
-			}
-			return n;
+				if (ReferenceEquals(t.target, target) && t.active) t.Kill(complete);
 		}
 	}
 

@@ -118,9 +118,9 @@ namespace DG.Tweening
 		// ---- kill ----
 
 		// Kills the tweens started on this component (not those nested in a sequence, which the sequence drives).
-		public static int DOKill(this Component target, bool complete = false)
+		public static void DOKill(this Component target, bool complete = false)
 		{
-			return TweenManager.KillByTarget(target, complete);
+			TweenManager.KillByTarget(target, complete);
 		}
 	}
 }

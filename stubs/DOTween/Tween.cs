@@ -52,8 +52,6 @@ namespace DG.Tweening
 			TweenManager.Add(this);
 		}
 
-		internal bool IsSequenced { get { return parent != null; } }
-
 		// The outermost sequence holding this tween (or the tween itself).
 		internal Tween Root
 		{

@@ -26,8 +26,6 @@ namespace DG.Tweening
 		public static T SetLoops<T>(this T t, int loops) where T : Tween
 		{
 			if (t == null || !t.active || t.startedUp) return t;
-			if (loops < -1) loops = -1;
-			else if (loops == 0) loops = 1;
 			if (t.parent != null && loops < 0) loops = 1;
 			t.loops = loops;
 			return t;

@@ -161,7 +161,7 @@ namespace DG.Tweening
 		}
 	}
 
-	// Shakes a Vector3 through random points around its start (fading out when asked) and ends back on it.
+	// Shakes a Vector3 through random points around its start, fading out, and ends back on it.
 	internal sealed class ShakeTweener : Tweener
 	{
 		readonly DOGetter<Vector3> getter;
@@ -169,11 +169,10 @@ namespace DG.Tweening
 		readonly float strength;
 		readonly int vibrato;
 		readonly bool ignoreZAxis;
-		readonly bool fadeOut;
 		Vector3[] points;
 
 		internal ShakeTweener(DOGetter<Vector3> getter, DOSetter<Vector3> setter, float duration, float strength,
-			int vibrato, bool ignoreZAxis, bool fadeOut)
+			int vibrato, bool ignoreZAxis)
 		{
 			this.getter = getter;
 			this.setter = setter;
@@ -181,7 +180,6 @@ namespace DG.Tweening
 			this.strength = strength;
 			this.vibrato = vibrato;
 			this.ignoreZAxis = ignoreZAxis;
-			this.fadeOut = fadeOut;
 			ease = Ease.Linear;
 		}
 
@@ -194,7 +192,7 @@ namespace DG.Tweening
 			points[n] = from;
 			for (int i = 1; i < n; i++)
 			{
-				float s = fadeOut ? strength * (n - i) / n : strength;
+				float s = strength * (n - i) / n;
 				points[i] = from + new Vector3(UnityEngine.Random.Range(-s, s), UnityEngine.Random.Range(-s, s), ignoreZAxis ? 0f : UnityEngine.Random.Range(-s, s));
 			}
 		}

@@ -12,7 +12,6 @@ namespace NCMB
         private readonly string m_className;
         private readonly List<Func<JObject, bool>> m_conditions = new List<Func<JObject, bool>>();
         private string m_orderKey;
-        private bool m_orderDescending;
 
         public NCMBQuery(string theClassName)
         {
@@ -50,7 +49,6 @@ namespace NCMB
         public NCMBQuery<T> OrderByDescending(string key)
         {
             m_orderKey = key;
-            m_orderDescending = true;
             return this;
         }
 
@@ -123,16 +121,12 @@ namespace NCMB
             string className = m_className;
             List<Func<JObject, bool>> conditions = new List<Func<JObject, bool>>(m_conditions);
             string orderKey = m_orderKey;
-            bool descending = m_orderDescending;
             return () =>
             {
                 IEnumerable<JObject> rows = NCMBStore.Rows(className).Where(row => conditions.All(c => c(row)));
                 if (orderKey != null)
                 {
-                    Comparer<JToken> comparer = Comparer<JToken>.Create(NCMBStore.Compare);
-                    rows = descending
-                        ? rows.OrderByDescending(row => row[orderKey], comparer)
-                        : rows.OrderBy(row => row[orderKey], comparer);
+                    rows = rows.OrderByDescending(row => row[orderKey], Comparer<JToken>.Create(NCMBStore.Compare));
                 }
                 return rows.ToList();
             };

@@ -1,4 +1,4 @@
-// Stand-in for Unity IAP (UnityEngine.Purchasing): an unpaid store. Initialize reports the configured products without receipts; every purchase fails unless a test switches TestPurchasesSucceed on.
+// Stand-in for Unity IAP (UnityEngine.Purchasing): an unpaid store. Initialize reports the configured products without receipts; every purchase fails.
 using System.Collections.Generic;
 
 namespace UnityEngine.Purchasing
@@ -21,7 +21,6 @@ namespace UnityEngine.Purchasing
 
     public enum InitializationFailureReason
     {
-        PurchasingUnavailable,
     }
 
     public interface IStoreListener
@@ -45,12 +44,10 @@ namespace UnityEngine.Purchasing
     public class ProductDefinition
     {
         public string id { get; }
-        public ProductType type { get; }
 
-        public ProductDefinition(string id, ProductType type)
+        public ProductDefinition(string id)
         {
             this.id = id;
-            this.type = type;
         }
     }
 
@@ -64,9 +61,10 @@ namespace UnityEngine.Purchasing
     {
         public ProductDefinition definition { get; }
         public ProductMetadata metadata { get; } = new ProductMetadata();
+        // Nothing is ever paid for, so no product has a receipt.
         public bool hasReceipt { get { return receipt != null; } }
-        public string receipt { get; internal set; }
-        public string transactionID { get; internal set; }
+        public string receipt { get; }
+        public string transactionID { get; }
 
         public Product(ProductDefinition definition)
         {
@@ -103,19 +101,10 @@ namespace UnityEngine.Purchasing
         }
     }
 
+    // The unpaid store never processes a purchase, so none is made.
     public class PurchaseEventArgs
     {
         public Product purchasedProduct { get; }
-
-        public PurchaseEventArgs(Product purchasedProduct)
-        {
-            this.purchasedProduct = purchasedProduct;
-        }
-
-        public override string ToString()
-        {
-            return "PurchaseEventArgs " + purchasedProduct;
-        }
     }
 
     public class StandardPurchasingModule
@@ -139,20 +128,13 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            m_products.RemoveAll(p => p.id == id);
-            m_products.Add(new ProductDefinition(id, type));
+            m_products.Add(new ProductDefinition(id));
             return this;
         }
     }
 
     public static class UnityPurchasing
     {
-        // Test switch: false (the default) makes every purchase fail as unpaid; a test may set it true so that
-        // purchases succeed. Nothing in the game or the host sets it.
-        public static bool TestPurchasesSucceed = false;
-
-        private static int s_transactionCount = 0;
-
         // Reports the configured products, none with a receipt, on a later frame.
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
@@ -181,21 +163,10 @@ namespace UnityEngine.Purchasing
 
             public ProductCollection products { get; }
 
-            // The answer comes on a later frame: a failure (unpaid), or with the test switch on, a purchase.
+            // The answer comes on a later frame: a failure (unpaid).
             public void InitiatePurchase(Product product)
             {
-                EngineHost.Post(() =>
-                {
-                    if (!TestPurchasesSucceed || product == null)
-                    {
-                        m_listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
-                        return;
-                    }
-                    s_transactionCount++;
-                    product.transactionID = "test-transaction-" + s_transactionCount;
-                    product.receipt = "test-receipt-" + product.definition.id;
-                    m_listener.ProcessPurchase(new PurchaseEventArgs(product));
-                });
+                EngineHost.Post(() => m_listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined));
             }
         }
     }

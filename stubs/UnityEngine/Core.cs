@@ -138,7 +138,6 @@ namespace UnityEngine
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type)
 		{
-			if (typeof(Transform).IsAssignableFrom(type)) return m_transform;
 			var c = (Component)Activator.CreateInstance(type);
 			Attach(c);
 			if (m_live && activeInHierarchy) EngineHost.Awaken(c);
@@ -179,14 +178,14 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		// Calls a message method (OnTriggerEnter, ...) on the MonoBehaviours of this object, as the engine does.
-		internal void Send(string method, object arg, bool includeDisabled)
+		// Calls a message method (OnTriggerEnter, ...) on the MonoBehaviours of this object, disabled ones too, as the engine does.
+		internal void Send(string method, object arg)
 		{
 			foreach (var b in m_components.OfType<MonoBehaviour>().ToList())
 			{
-				if (b.m_destroyed || (!includeDisabled && !b.enabled)) continue;
-				MethodInfo m = EngineHost.FindMethod(b.GetType(), method, 1) ?? EngineHost.FindMethod(b.GetType(), method, 0);
-				if (m != null) EngineHost.Call(b, m, m.GetParameters().Length == 1 ? new[] { arg } : null);
+				if (b.m_destroyed) continue;
+				MethodInfo m = EngineHost.FindMethod(b.GetType(), method, 1);
+				if (m != null) EngineHost.Call(b, m, new[] { arg });
 			}
 		}
 	}

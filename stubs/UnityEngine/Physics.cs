@@ -226,10 +226,10 @@ namespace UnityEngine
 		static void Send(Collider to, Collider other, string message)
 		{
 			if (to == null || !to.gameObject.activeInHierarchy) return;
-			to.gameObject.Send(message, other, true);
+			to.gameObject.Send(message, other);
 			Rigidbody body = to.attachedRigidbody;
 			if (body != null && body.gameObject != to.gameObject && body.gameObject.activeInHierarchy)
-				body.gameObject.Send(message, other, true);
+				body.gameObject.Send(message, other);
 		}
 
 		static (Collider, Collider) Ordered(Collider a, Collider b) { return a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a); }
