@@ -169,9 +169,7 @@ namespace UnityEngine.UI
 
     public class ToggleGroup : UIBehaviour
     {
-        private List<Toggle> m_Toggles = new List<Toggle>();
-
-        private List<Toggle> Toggles => m_Toggles ??= new List<Toggle>();
+        private readonly List<Toggle> m_Toggles = new List<Toggle>();
 
         private void OnEnable()
         {
@@ -185,17 +183,17 @@ namespace UnityEngine.UI
 
         internal void RegisterToggle(Toggle toggle)
         {
-            if (!Toggles.Contains(toggle)) Toggles.Add(toggle);
+            if (!m_Toggles.Contains(toggle)) m_Toggles.Add(toggle);
         }
 
         internal void UnregisterToggle(Toggle toggle)
         {
-            Toggles.Remove(toggle);
+            m_Toggles.Remove(toggle);
         }
 
         internal void NotifyToggleOn(Toggle toggle, bool sendCallback = true)
         {
-            foreach (var other in Toggles.ToArray())
+            foreach (var other in m_Toggles.ToArray())
             {
                 if (other == toggle) continue;
                 other.Set(false, sendCallback);
@@ -204,13 +202,13 @@ namespace UnityEngine.UI
 
         internal bool AnyTogglesOn()
         {
-            return Toggles.Exists(t => t != null && t.isOn);
+            return m_Toggles.Exists(t => t != null && t.isOn);
         }
 
         // One toggle must be on; with several on, only the first stays on.
         private void EnsureValidState()
         {
-            var toggles = Toggles;
+            var toggles = m_Toggles;
             if (!AnyTogglesOn() && toggles.Count != 0)
             {
                 toggles[0].isOn = true;
