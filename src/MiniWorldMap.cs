@@ -10,7 +10,6 @@ using UnityEngine;
 public class MiniWorldMap : MonoBehaviour
 {
 	private const int NUM_ISLAND_LINE = 5;
-	private const int NUM_ISLAND = NUM_ISLAND_LINE * NUM_ISLAND_LINE;
 
 	[SerializeField]
 	private List<IslandUIInfo> m_islandCells = new List<IslandUIInfo>();	//島のマス（島ID順）
@@ -34,11 +33,6 @@ public class MiniWorldMap : MonoBehaviour
 		for (int i = 0; i < m_islandCells.Count; i++)
 		{
 			IslandUIInfo cell = m_islandCells[i];
-			if (null == cell)
-			{
-				continue;
-			}
-
 			Island island = GetActiveIsland(i);
 			cell.gameObject.SetActive(null != island);
 			if (null == island)
@@ -81,11 +75,6 @@ public class MiniWorldMap : MonoBehaviour
 
 	private void UpdateArrow(IslandArrowUI _arrow, int _nextIslandID)
 	{
-		if (null == _arrow)
-		{
-			return;
-		}
-
 		Island island = (0 <= m_arrowIslandID) ? GetActiveIsland(_nextIslandID) : null;
 		_arrow.gameObject.SetActive(m_isActiveArrows && null != island);
 		if (null == island)
@@ -101,15 +90,11 @@ public class MiniWorldMap : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Islands hidden rather than destroyed (home during the boss fight) count as absent.
+	/// Islands hidden rather than destroyed (home during the boss fight) count as absent, and so
+	/// do ids off the grid (no island has them).
 	/// </summary>
 	private Island GetActiveIsland(int _islandID)
 	{
-		if (_islandID < 0 || NUM_ISLAND <= _islandID)
-		{
-			return null;
-		}
-
 		Island island = GameCommonManager.GetInstance().m_islandManager.GetIsland(_islandID);
 		if (null == island || !island.gameObject.activeSelf)
 		{
