@@ -14,20 +14,15 @@ public class GageCtrl : MonoBehaviour
 	private Image m_gageImage = null;			//中身
 	[SerializeField]
 	private Image m_redImage = null;			//赤点滅用
-	[SerializeField]
-	private float m_startRate = 1f;				//開始時の割合
 
-	private float m_rate;
-	private bool m_isSetRate = false;
+	private float m_rate = 1f;
 	private Tween m_redFlashTween;
 
 	void Awake()
 	{
-		if (!m_isSetRate)
-		{
-			SetGageRate(m_startRate);
-		}
-		if (null != m_redImage && null == m_redFlashTween)
+		m_gageImage.fillAmount = m_rate;
+		// A gauge still inactive may have been told to blink already.
+		if (null == m_redFlashTween)
 		{
 			m_redImage.gameObject.SetActive(false);
 		}
@@ -35,17 +30,13 @@ public class GageCtrl : MonoBehaviour
 
 	public float GetGageRate()
 	{
-		return m_isSetRate ? m_rate : m_startRate;
+		return m_rate;
 	}
 
 	public void SetGageRate(float _rate)
 	{
-		m_isSetRate = true;
 		m_rate = Mathf.Clamp01(_rate);
-		if (null != m_gageImage)
-		{
-			m_gageImage.fillAmount = m_rate;
-		}
+		m_gageImage.fillAmount = m_rate;
 	}
 
 	/// <summary>
@@ -53,7 +44,7 @@ public class GageCtrl : MonoBehaviour
 	/// </summary>
 	public float AddGageRate(float _addRate)
 	{
-		SetGageRate(GetGageRate() + _addRate);
+		SetGageRate(m_rate + _addRate);
 		return m_rate;
 	}
 
@@ -62,7 +53,7 @@ public class GageCtrl : MonoBehaviour
 	/// </summary>
 	public void FlashRedImage()
 	{
-		if (null == m_redImage || null != m_redFlashTween)
+		if (null != m_redFlashTween)
 		{
 			return;
 		}
@@ -84,10 +75,7 @@ public class GageCtrl : MonoBehaviour
 			m_redFlashTween.Kill();
 			m_redFlashTween = null;
 		}
-		if (null != m_redImage)
-		{
-			m_redImage.gameObject.SetActive(false);
-		}
+		m_redImage.gameObject.SetActive(false);
 	}
 
 	void OnDestroy()

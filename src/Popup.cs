@@ -22,6 +22,7 @@ public class Popup : MonoBehaviour
 	public Button m_buttonB;			//キャンセル・いいえ
 
 	/// <summary> ConstPosManagerの地点id（-1なら使っていない） </summary>
+	// Close leaves the slot alone: ConstPosManager frees it when the popup's time is up.
 	public int m_posID = -1;
 
 	private UnityAction m_eventA;
@@ -146,7 +147,6 @@ public class Popup : MonoBehaviour
 		}
 		transform.localScale = m_defaultScale;
 
-		ReleasePos();
 		CloseBG();
 
 		if (m_isDestroy)
@@ -157,23 +157,6 @@ public class Popup : MonoBehaviour
 		{
 			gameObject.SetActive(false);
 		}
-	}
-
-	private void ReleasePos()
-	{
-		if (-1 == m_posID)
-		{
-			return;
-		}
-
-		// The slot is freed only while it still belongs to this popup.
-		ConstPosManager constPos = GameCommonManager.GetInstance().m_constPosManager;
-		if (null != constPos && null != constPos.m_usingList && m_posID < constPos.m_usingList.Length
-			&& gameObject == constPos.m_usingList[m_posID])
-		{
-			constPos.ResetUsing(m_posID);
-		}
-		m_posID = -1;
 	}
 
 	private void CloseBG()
