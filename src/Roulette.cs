@@ -46,13 +46,10 @@ public class Roulette : MonoBehaviour
 		m_keys.Clear();
 		m_values.Clear();
 
-		if (null != m_cellTexts)
+		foreach (Text cell in m_cellTexts)
 		{
-			foreach (Text cell in m_cellTexts)
-			{
-				cell.text = string.Empty;
-				cell.gameObject.SetActive(false);
-			}
+			cell.text = string.Empty;
+			cell.gameObject.SetActive(false);
 		}
 		HideButtons();
 	}
@@ -64,7 +61,7 @@ public class Roulette : MonoBehaviour
 	{
 		SetEntries(_num, _dic, _level);
 		m_isRunning = false;
-		m_decideIdx = 0 < m_keys.Count ? UnityEngine.Random.Range(0, m_keys.Count) : 0;
+		m_decideIdx = UnityEngine.Random.Range(0, m_keys.Count);
 	}
 
 	/// <summary>
@@ -84,27 +81,12 @@ public class Roulette : MonoBehaviour
 		m_isStopping = false;
 
 		ShowCells();
-		if (0 == m_keys.Count)
-		{
-			// Nothing to spin: decided at once, with no bonus.
-			m_isRunning = false;
-			m_decideIdx = 0;
-			if (null != m_onDecide)
-			{
-				m_onDecide();
-			}
-			return;
-		}
 		LightCell(m_nowIdx);
 		m_isRunning = true;
 	}
 
 	public void ShowButtons()
 	{
-		if (null == m_stopButton)
-		{
-			return;
-		}
 		m_stopButton.onClick.RemoveListener(OnClick_stop);
 		m_stopButton.onClick.AddListener(OnClick_stop);
 		GameUtility.Boyon(m_stopButton.gameObject, 0.2f, 1.2f, 1.0f, 0.0f, 1.0f);
@@ -112,10 +94,6 @@ public class Roulette : MonoBehaviour
 
 	public void HideButtons()
 	{
-		if (null == m_stopButton)
-		{
-			return;
-		}
 		m_stopButton.gameObject.SetActive(false);
 	}
 
@@ -129,12 +107,8 @@ public class Roulette : MonoBehaviour
 		GameCommonManager.GetInstance().m_audioManager.PlaySE(GameCommonManager.GetInstance().m_mainCanvas.transform.position, AudioManager.ID_SE.MENU_OK, 1);
 		m_isStopping = true;
 		m_stopIdx = m_nowIdx;
-		m_stopStepNum = Mathf.Max(0, m_repeat) * m_keys.Count;
+		m_stopStepNum = m_repeat * m_keys.Count;
 		m_remainStep = m_stopStepNum;
-		if (m_remainStep <= 0)
-		{
-			Decide();
-		}
 	}
 
 	/// <summary>
@@ -160,7 +134,7 @@ public class Roulette : MonoBehaviour
 
 		// Slows down to three times the step time over the laps after the stop.
 		float stepTime = m_stepTime;
-		if (m_isStopping && 0 < m_stopStepNum)
+		if (m_isStopping)
 		{
 			stepTime = m_stepTime * (1f + 2f * (m_stopStepNum - m_remainStep) / m_stopStepNum);
 		}
@@ -195,7 +169,7 @@ public class Roulette : MonoBehaviour
 		m_decideIdx = m_stopIdx;
 
 		GameCommonManager.GetInstance().m_audioManager.PlaySE(GameCommonManager.GetInstance().m_mainCanvas.transform.position, AudioManager.ID_SE.OK_SP, 1.0f, 0.5f);
-		if (null != m_cellTexts && m_decideIdx < m_cellTexts.Length)
+		if (m_decideIdx < m_cellTexts.Length)
 		{
 			GameUtility.Boyon(m_cellTexts[m_decideIdx].gameObject, 0.2f, 1.3f, 1.0f, 0.0f, 1.0f);
 		}
@@ -224,11 +198,6 @@ public class Roulette : MonoBehaviour
 
 	private void ShowCells()
 	{
-		if (null == m_cellTexts)
-		{
-			return;
-		}
-
 		if (null == m_normalColors)
 		{
 			m_normalColors = new Color[m_cellTexts.Length];
@@ -249,10 +218,6 @@ public class Roulette : MonoBehaviour
 
 	private void LightCell(int _idx)
 	{
-		if (null == m_cellTexts || null == m_normalColors)
-		{
-			return;
-		}
 		for (int i = 0; i < m_cellTexts.Length; i++)
 		{
 			m_cellTexts[i].color = (i == _idx) ? m_lightColor : m_normalColors[i];

@@ -114,7 +114,7 @@ public static class SaveLoad
 	public static T Load<T>(SAVE_KEY _key)
 	{
 		string key = _key.ToString();
-		object value = default(T);
+		object value;
 		if (typeof(T) == typeof(bool))
 		{
 			value = (0 != PlayerPrefs.GetInt(key, 0));
@@ -131,13 +131,9 @@ public static class SaveLoad
 		{
 			value = PlayerPrefs.GetFloat(key, 0f);
 		}
-		else if (typeof(T) == typeof(string))
-		{
-			value = PlayerPrefs.GetString(key, string.Empty);
-		}
 		else
 		{
-			Debug.LogWarning("SaveLoad.Load: unsupported type " + typeof(T) + " for " + key);
+			value = PlayerPrefs.GetString(key, string.Empty);
 		}
 		return (T)value;
 	}
@@ -162,14 +158,9 @@ public static class SaveLoad
 		{
 			PlayerPrefs.SetFloat(key, (float)value);
 		}
-		else if (typeof(T) == typeof(string))
-		{
-			PlayerPrefs.SetString(key, (string)value ?? string.Empty);
-		}
 		else
 		{
-			Debug.LogWarning("SaveLoad.Save: unsupported type " + typeof(T) + " for " + key);
-			return;
+			PlayerPrefs.SetString(key, (string)value ?? string.Empty);
 		}
 		PlayerPrefs.Save();
 	}
@@ -460,7 +451,7 @@ public static class SaveLoad
 	/// </summary>
 	public static string GetWeaponInfo(string _weaponStr, WEAPON_STR_KEY _key)
 	{
-		if (string.IsNullOrEmpty(_weaponStr) || WEAPON_STR_KEY.NUM == _key)
+		if (string.IsNullOrEmpty(_weaponStr))
 		{
 			return string.Empty;
 		}
@@ -558,11 +549,6 @@ public static class SaveLoad
 					}
 					break;
 				}
-			default:
-				{
-					Debug.LogWarning("SaveLoad.SaveWeaponInfo: unknown mode " + _saveMode);
-					return -1;
-				}
 		}
 
 		SaveWeaponList();
@@ -592,8 +578,7 @@ public static class SaveLoad
 	/// </summary>
 	public static bool SearchWeaponID(out int _weaponID, Item _item)
 	{
-		if (!object.ReferenceEquals(null, _item)
-			&& m_uniqIDDic.TryGetValue(_item.m_itemUniqID, out _weaponID)
+		if (m_uniqIDDic.TryGetValue(_item.m_itemUniqID, out _weaponID)
 			&& m_saveInfo_weaponList.ContainsKey(_weaponID))
 		{
 			return true;
