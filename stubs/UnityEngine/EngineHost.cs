@@ -39,6 +39,7 @@ namespace UnityEngine
 		internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
 		internal Func<bool> m_wait;
 		internal bool m_endOfFrame, m_done;
+		internal int m_frame;   // the frame it last ran in
 	}
 
 	// What a host program uses to run the engine: frames, the scene build, and the hooks of the other stand-ins.
@@ -50,6 +51,7 @@ namespace UnityEngine
 		static readonly List<(MonoBehaviour owner, string method, float time)> s_invokes = new List<(MonoBehaviour, string, float)>();
 		static List<Action> s_posted = new List<Action>();
 		static readonly Dictionary<(Type, string, int), MethodInfo> s_methods = new Dictionary<(Type, string, int), MethodInfo>();
+		static int s_frame;
 
 		public static event Action OnTweenUpdate;
 		public static event Action OnReset;
@@ -90,6 +92,7 @@ namespace UnityEngine
 
 		public static void Frame(float dt)
 		{
+			s_frame++;
 			Time.deltaTime = dt * Time.timeScale;
 			Time.unscaledTime += dt;
 			Time.time += Time.deltaTime;
@@ -113,8 +116,9 @@ namespace UnityEngine
 				s_invokes.Remove(inv);
 				if (inv.owner) Call(inv.owner, FindMethod(inv.owner.GetType(), inv.method, 0), null);
 			}
+			// A coroutine that ran earlier in this frame (started in Start or Update) goes on in the next one, as in Unity.
 			foreach (Coroutine c in s_coroutines.ToList())
-				if (!c.m_endOfFrame && !c.m_done && (c.m_wait == null || c.m_wait())) Step(c);
+				if (!c.m_endOfFrame && !c.m_done && c.m_frame != s_frame && (c.m_wait == null || c.m_wait())) Step(c);
 			Guard(() => OnTweenUpdate?.Invoke());
 			foreach (MonoBehaviour b in Behaviours().Where(b => b.m_started).ToList())
 				if (!b.m_destroyed && b.isActiveAndEnabled) Message(b, "LateUpdate");
@@ -300,6 +304,7 @@ namespace UnityEngine
 		static void Step(Coroutine c)
 		{
 			c.m_wait = null;
+			c.m_frame = s_frame;
 			while (!c.m_done)
 			{
 				if (c.m_owner.m_destroyed) { c.m_done = true; return; }
