@@ -13,6 +13,9 @@ public static class GoogleAdmob
 
     static bool s_interstitialLoaded = true;
 
+    // A fresh launch has one loaded.
+    static GoogleAdmob() { UnityEngine.EngineHost.OnReset += () => s_interstitialLoaded = true; }
+
     // True: an interstitial was shown. As with a real ad network, a shown one must load again,
     // so the call after a shown one finds none ready.
     public static bool ShowInterStitial()

@@ -1,7 +1,6 @@
 // Stand-in for DOTween (DG.Tweening): the DOTween static class and the tween clock hooked to the engine stand-in's frame loop.
 using System;
 using System.Collections.Generic;
-using System.Runtime.ExceptionServices;
 using DG.Tweening.Core;
 using UnityEngine;
 
@@ -70,8 +69,6 @@ namespace DG.Tweening
 		internal static readonly Ease DefaultEase = Ease.OutQuad;
 
 		static readonly List<Tween> s_tweens = new List<Tween>();
-		static readonly List<Exception> s_errors = new List<Exception>();
-		static bool s_updating;
 
 		static TweenManager()
 		{
@@ -96,56 +93,29 @@ namespace DG.Tweening
 		{
 			float dt = Time.deltaTime;
 			// Tweens made during this pass (in callbacks) start on the next one.
-			Tween[] snapshot = s_tweens.ToArray();
-			s_updating = true;
-			try
+			foreach (Tween t in s_tweens.ToArray())
 			{
-				foreach (Tween t in snapshot)
+				try { t.Step(dt); }
+				catch (Exception e)
 				{
-					try { t.Step(dt); }
-					catch (Exception e)
-					{
-						s_errors.Add(e);
-						t.Root.KillNow();
-					}
+					EngineHost.Report(e);
+					t.Root.KillNow();
 				}
 			}
-			finally
-			{
-				s_updating = false;
-				s_tweens.RemoveAll(t => !t.active);
-			}
-			if (s_errors.Count == 0) return;
-			// Every tween has had its step; now hand the errors to the host, which logs them like Unity.
-			var errors = s_errors.ToArray();
-			s_errors.Clear();
-			if (errors.Length == 1) ExceptionDispatchInfo.Capture(errors[0]).Throw();
-			throw new AggregateException(errors);
+			s_tweens.RemoveAll(t => !t.active);
 		}
 
-		// Runs a callback; during the update an exception is kept for later so the other tweens still run.
+		// Runs a callback; like the library's safe mode, an exception in it is logged and the tweens go on.
 		internal static void Invoke(TweenCallback callback)
 		{
-			if (!s_updating)
-			{
-				callback();
-				return;
-			}
 			try { callback(); }
-			catch (Exception e) { s_errors.Add(e); }
-		}
-
-		internal static void RecordError(Exception e)
-		{
-			if (!s_updating) ExceptionDispatchInfo.Capture(e).Throw();
-			s_errors.Add(e);
+			catch (Exception e) { EngineHost.Report(e); }
 		}
 
 		static void Reset()
 		{
 			foreach (Tween t in s_tweens.ToArray()) t.KillNow();
 			s_tweens.Clear();
-			s_errors.Clear();
 		}
 
 		// Kills the top-level tweens whose target is that object.

@@ -230,7 +230,7 @@ namespace DG.Tweening
 		void Fail(Exception e)
 		{
 			broken = true;
-			TweenManager.RecordError(e);
+			UnityEngine.EngineHost.Report(e);
 			if (parent == null) KillNow();
 		}
 

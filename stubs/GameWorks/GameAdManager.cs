@@ -9,6 +9,9 @@ namespace com.norriria.gameworks
         public static int inst_count = 0;
         public static int InstCounter = 3;
 
+        // A fresh launch counts from zero.
+        static GameAdManager() { UnityEngine.EngineHost.OnReset += () => inst_count = 0; }
+
         public bool CheckInterstitialTime()
         {
             return true;

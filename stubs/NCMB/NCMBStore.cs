@@ -53,26 +53,8 @@ namespace NCMB
             {
                 return data;
             }
-            JObject root = Parse(text) as JObject;
-            if (root == null)
-            {
-                throw new InvalidDataException(path + ": the top level must be an object of classes");
-            }
-            foreach (JProperty cls in root.Properties())
-            {
-                JArray rows = cls.Value as JArray;
-                if (rows == null)
-                {
-                    throw new InvalidDataException(path + ": class " + cls.Name + " must be an array of rows");
-                }
-                foreach (JToken row in rows)
-                {
-                    if (!(row is JObject))
-                    {
-                        throw new InvalidDataException(path + ": a row of class " + cls.Name + " is not an object");
-                    }
-                }
-            }
+            // A row written without an objectId (a file seeded by hand) gets one.
+            JObject root = (JObject)Parse(text);
             foreach (JProperty cls in root.Properties())
             {
                 foreach (JObject row in (JArray)cls.Value)

@@ -45,8 +45,6 @@ namespace UnityEngine
 	// A perspective camera looking along its transform's forward, over the whole Screen.
 	public class Camera : Behaviour
 	{
-		static Camera s_main;
-
 		[SerializeField] float m_FieldOfView = 60.0f;
 
 		// The first enabled camera tagged "MainCamera" in the scene.
@@ -54,10 +52,8 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (s_main != null && s_main.isActiveAndEnabled && s_main.CompareTag("MainCamera") && s_main.gameObject.m_live) return s_main;
-				s_main = null;
 				foreach (Camera c in FindObjectsOfType<Camera>())
-					if (c.enabled && c.CompareTag("MainCamera")) return s_main = c;
+					if (c.enabled && c.CompareTag("MainCamera")) return c;
 				return null;
 			}
 		}

@@ -167,7 +167,7 @@ namespace UnityEngine
 			catch (Exception e) { Report(e); }
 		}
 
-		static void Report(Exception e)
+		internal static void Report(Exception e)
 		{
 			if (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
 			Errors.Add(e);

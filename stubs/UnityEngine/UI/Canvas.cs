@@ -17,7 +17,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Holds its alpha, which the host's screen reads to leave faded-out objects unseen.</summary>
+    // Holds its alpha, which the host's screen reads to leave faded-out objects unseen.
     public sealed class CanvasGroup : Behaviour
     {
         [SerializeField] private float m_Alpha = 1f;

@@ -5,13 +5,13 @@ using UnityEngine.Events;
 
 namespace UnityEngine.EventSystems
 {
-    /// <summary>Base of the UI components, like Unity's.</summary>
+    // Base of the UI components, like Unity's.
     public abstract class UIBehaviour : MonoBehaviour
     {
-        /// <summary>True when the component is enabled and its object active in the hierarchy.</summary>
+        // True when the component is enabled and its object active in the hierarchy.
         public bool IsActive()
         {
-            return this != null && enabled && gameObject.activeInHierarchy;
+            return this != null && isActiveAndEnabled;
         }
     }
 
@@ -21,7 +21,7 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        /// <summary>Screen position of the pointer, in pixels.</summary>
+        // Screen position of the pointer, in pixels.
         public Vector2 position { get; set; }
 
         public PointerEventData(Vector2 position) { this.position = position; }
@@ -34,10 +34,8 @@ namespace UnityEngine.EventSystems
         Drag = 5,
     }
 
-    /// <summary>
-    /// Calls the entries registered for an event type. The host raises events with HostRaise,
-    /// standing in for the event system.
-    /// </summary>
+    // Calls the entries registered for an event type. The host raises events with HostRaise,
+    // standing in for the event system.
     public class EventTrigger : MonoBehaviour
     {
         [Serializable]
@@ -70,13 +68,11 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        /// <summary>
-        /// Host API: raise an event on this trigger as the event system would. Does nothing (and
-        /// returns false) when the component is disabled or its object inactive, as in Unity.
-        /// </summary>
+        // Host API: raise an event on this trigger as the event system would. Does nothing (and
+        // returns false) when the component is disabled or its object inactive, as in Unity.
         public bool HostRaise(EventTriggerType type, PointerEventData data)
         {
-            if (this == null || !enabled || !gameObject.activeInHierarchy) return false;
+            if (this == null || !isActiveAndEnabled) return false;
             Execute(type, data);
             return true;
         }

@@ -22,7 +22,7 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call) { m_Calls.Add(call); }
         public void RemoveListener(UnityAction call) { m_Calls.Remove(call); }
 
-        /// <summary>Host API: adds a listener the way the editor wires one (kept through Instantiate).</summary>
+        // Host API: adds a listener the way the editor wires one (kept through Instantiate).
         public void AddPersistentListener(UnityAction call) { m_PersistentCalls.Add(call); }
 
         public void Invoke()

@@ -22,7 +22,7 @@ namespace UnityEngine.UI
         [SerializeField] protected string m_Text = string.Empty;
         [SerializeField] private TextAnchor m_Alignment;
 
-        /// <summary>The shown string; null is stored as "", like Unity.</summary>
+        // The shown string; null is stored as "", like Unity.
         public string text
         {
             get { return m_Text; }
@@ -47,7 +47,7 @@ namespace UnityEngine.UI
             set { m_Sprite = value; }
         }
 
-        /// <summary>Kept within 0..1, like Unity.</summary>
+        // Kept within 0..1, like Unity.
         public float fillAmount
         {
             get { return m_FillAmount; }
@@ -86,10 +86,8 @@ namespace UnityEngine.UI
             get { return m_OnClick ??= new ButtonClickedEvent(); }
         }
 
-        /// <summary>
-        /// Host API: a tap on the button. Invokes onClick when the button is active, enabled and
-        /// interactable; returns whether it did.
-        /// </summary>
+        // Host API: a tap on the button. Invokes onClick when the button is active, enabled and
+        // interactable; returns whether it did.
         public bool HostClick()
         {
             if (!CanBeTapped()) return false;
@@ -109,7 +107,7 @@ namespace UnityEngine.UI
         [SerializeField] private ToggleGroup m_Group;
         public ToggleEvent onValueChanged = new ToggleEvent();
 
-        /// <summary>Setting a new value invokes onValueChanged; inside a group, turning on turns the others off.</summary>
+        // Setting a new value invokes onValueChanged; inside a group, turning on turns the others off.
         public bool isOn
         {
             get { return m_IsOn; }
@@ -155,10 +153,8 @@ namespace UnityEngine.UI
             if (sendCallback) (onValueChanged ??= new ToggleEvent()).Invoke(m_IsOn);
         }
 
-        /// <summary>
-        /// Host API: a tap on the toggle. Flips isOn when the toggle is active, enabled and
-        /// interactable; returns whether it did.
-        /// </summary>
+        // Host API: a tap on the toggle. Flips isOn when the toggle is active, enabled and
+        // interactable; returns whether it did.
         public bool HostClick()
         {
             if (!CanBeTapped()) return false;
@@ -229,7 +225,7 @@ namespace UnityEngine.UI
         [SerializeField] private float m_Value;
         [SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
 
-        /// <summary>Kept within 0..1; a change invokes onValueChanged.</summary>
+        // Kept within 0..1; a change invokes onValueChanged.
         public float value
         {
             get { return m_Value; }
