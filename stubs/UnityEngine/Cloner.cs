@@ -42,7 +42,8 @@ namespace UnityEngine
 			return go;
 		}
 
-		static bool Serialized(FieldInfo f)
+		// A field Unity would serialize: public or [SerializeField], not static, readonly or [NonSerialized] (JsonUtility uses it too).
+		internal static bool Serialized(FieldInfo f)
 		{
 			if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
 			return f.IsPublic || f.IsDefined(typeof(SerializeField), false);

@@ -27,7 +27,7 @@ namespace UnityEngine
 				var fields = new List<MemberInfo>();
 				for (Type t = objectType; t != null && t != typeof(object); t = t.BaseType)
 					fields.InsertRange(0, t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-						.Where(f => !f.IsDefined(typeof(NonSerializedAttribute), false) && !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField), false))));
+						.Where(Cloner.Serialized));
 				return fields;
 			}
 
