@@ -17,7 +17,8 @@ public static class Prefabs
 		foreach (string n in new[] { "ItemNode_new", "ItemNode_weapon", "ItemNode_none_sword", "RankingNode" })
 		{
 			GameObject node = Scene.ItemUIInfo(null, n).gameObject;
-			node.AddComponent<Button>();
+			// An empty stone slot is no button.
+			if (n != "ItemNode_none_sword") node.AddComponent<Button>();
 			if (n != "RankingNode") node.AddComponent<Item>();
 			// A sword past the stone slots is marked by its first object.
 			if (n == "ItemNode_weapon")
@@ -51,8 +52,10 @@ public static class Prefabs
 		GameObject complete = Scene.ItemUIInfo(null, "ItemInfo_complete").gameObject;
 		complete.AddComponent<Popup>();
 		Parts.Go("Roulette", complete, typeof(Roulette));
-		Parts.Fill(complete);
+		// The merge popup's OK and NG, the close (3) and the word layer's (4) are its buttons.
 		var completeInfo = complete.GetComponent<ItemUIInfo>();
+		completeInfo.m_buttons = Enumerable.Range(0, 5).Select(i => (Button)Parts.Leaf(complete, "m_buttons_" + i, typeof(Button))).ToArray();
+		Parts.Fill(complete);
 		completeInfo.m_buttons[3].gameObject.AddComponent<CustomButton>();
 		completeInfo.m_editNameButton.GetComponent<Button>().onClick.AddPersistentListener(completeInfo.OnClick_editName);
 		completeInfo.m_setNameRandomButton.GetComponent<Button>().onClick.AddPersistentListener(completeInfo.OnClick_changeName);
