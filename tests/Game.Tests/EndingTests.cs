@@ -62,15 +62,15 @@ public class EndingTests
 		Play.Equip(host, HolySword(45, 7));
 		gcm.m_passDay = 9;
 		gcm.m_homeManager.m_canSleep = true;
-		host.Do("tap ButtonManager.OnClick_sleep", "wait 6", "tap NextDayInfoLayer.Close", "wait 4");
+		host.Do("tap ButtonManager.OnClick_sleep", "wait 6", "click m_skipButton", "wait 4");
 		Assert.Equal(new[] { 12, 11 }, gcm.m_islandManager.m_createIslandList.ConvertAll(i => i.m_islandInfo.m_isLandID).ToArray());
 
 		gcm.GetPlayer().transform.position = gcm.m_islandManager.GetIsland(11).m_swordStone.m_defaultSwordPos + new Vector3(1, -1, 1);
-		string screen = host.Do("wait 1", "tap ButtonManager.OnClick_attack", "wait 1", "screen");
+		string screen = host.Do("wait 1", "click m_attackBtnObj", "wait 1", "screen");
 		Assert.Contains("Setting a sword ends the game.", screen);
 		screen = host.Do("click GeneralPopup_oneBtn(Clone)/m_buttonA", "wait 4", "screen");
 		Assert.Contains("ItemLayer", screen);
-		host.Do("tap ButtonManager.OnClickCloseItemLayer");
+		host.Do("click ItemLayer/CloseButton");
 		screen = host.Do("wait 6", "screen");
 		Assert.Contains("screen: GAMEOVER", screen);
 		Assert.Contains("Congratulations!", screen);

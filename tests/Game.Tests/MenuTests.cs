@@ -34,18 +34,18 @@ public class MenuTests
 	public void CollectionShowsSwordsInTheSlotsEngravesDeletesAndTheVideoAddsAStone()
 	{
 		Host host = Boot(Data(6));
-		string screen = host.Do("tap OpeningScene.OnClick_Sword", "wait 1", "screen");
+		string screen = host.Do("click SwordButton", "wait 1", "screen");
 		Assert.Contains("m_nameText: Blade1", screen);
 		Assert.Contains("Text_name: Blade5", screen);
 		Assert.DoesNotContain("Blade6", screen);
-		host.Do("tap WeaponListLayer.OnClick_inputExplain", "click m_buttonA", "wait 1", "pointer down WordObj(Clone) 135 217",
-			"pointer drag WordObj(Clone) 135 217", "pointer up WordObj(Clone) 135 217", "tap WordCreateLayer.CloseCreateWordLayer", "wait 3");
+		host.Do("click m_explainButton", "click m_buttonA", "wait 1", "pointer down WordObj(Clone) 135 217",
+			"pointer drag WordObj(Clone) 135 217", "pointer up WordObj(Clone) 135 217", "click FinishButton", "wait 3");
 		Assert.NotEmpty(SaveLoad.GetWeaponInfo(1, SaveLoad.WEAPON_STR_KEY.EXPLAIN).Trim());
-		screen = host.Do("click ItemNode_weapon(Clone)", "tap WeaponListLayer.OnClick_deleteWeapon", "wait 0.5", "screen");
+		screen = host.Do("click ItemNode_weapon(Clone)", "click DeleteButton", "wait 0.5", "screen");
 		Assert.Contains("Delete this sword?", screen);
 		host.Do("click m_buttonA", "wait 1");
 		Assert.Equal("0", SaveLoad.GetWeaponInfo(5, SaveLoad.WEAPON_STR_KEY.IS_SHOW_LIST));
-		screen = host.Do("tap PurchaseManager.OnClick_video", "wait 1", "screen");
+		screen = host.Do("click m_videoButton", "wait 1", "screen");
 		Assert.Contains("m_percent_sita_have: 6", screen);
 		Assert.Empty(host.Errors);
 	}
@@ -57,10 +57,10 @@ public class MenuTests
 		string screen = host.Do("tap OpeningScene.OpenWeaponLayerByGameOverScene", "wait 1", "screen");
 		Assert.Contains("Text_name: Blade6", screen);
 		Assert.Contains("NoStoneMark: [no stone]", screen);
-		screen = host.Do("tap OpeningScene.CloseSword", "wait 1", "screen");
+		screen = host.Do("click WeaponListLayer/CloseButton", "wait 1", "screen");
 		Assert.Contains("You have more swords than stones.", screen);
 		Assert.Contains("WeaponListLayer", screen);
-		screen = host.Do("click m_buttonA", "tap WeaponListLayer.OnClick_inputExplain", "wait 0.5", "screen");
+		screen = host.Do("click m_buttonA", "click m_explainButton", "wait 0.5", "screen");
 		Assert.Contains("erases", screen);
 		host.Do("click m_buttonA", "wait 0.5");
 		Assert.False(SaveLoad.Load<bool>(SaveLoad.SAVE_KEY.IS_HALFWAY_DATA));
@@ -77,24 +77,24 @@ public class MenuTests
 		};
 		string dir = Data(2, new { DAYS = 20f, HIGH_SCORE = 2000, MY_BEST_WEAPON_ID = 2, MY_BEST_WEAPON_ID_SCORE_ATTACK = 1, USER_NAME = "Me" }, store);
 		Host host = Boot(dir);
-		string screen = host.Do("tap OpeningScene.OnClick_Ranking", "wait 2", "screen");
+		string screen = host.Do("click RankingButton", "wait 2", "screen");
 		Assert.Contains("Text_name: Me", screen);
 		Assert.Contains("Text_level: 20 days", screen);
 		Assert.Contains("RankingLayer/m_myRankText: 2", screen);
 		Assert.Contains("m_creatorNameText: Alice", screen);
 		Assert.Contains("\"Name\": \"Me\"", File.ReadAllText(Path.Combine(dir, "ncmb.json")));
-		screen = host.Do("tap RankingLayer.OnClick_weapon", "wait 2", "tap RankingLayer.OnClick_toMyRank", "wait 1", "screen");
+		screen = host.Do("click m_weaponBtnCanvasGroup", "wait 2", "click ToMyRankButton", "wait 1", "screen");
 		Assert.Contains("Text_name: Alice Blade", screen);
 		Assert.Contains("m_creatorNameText: Me", screen);
 		Assert.Contains("RankingLayer/m_nameText: Blade2", screen);
-		screen = host.Do("tap RankingLayer.OnClick_scoreAttack", "wait 2", "click RankingNode(Clone)", "screen");
+		screen = host.Do("click m_scoreAttackBtnCanvasGroup", "wait 2", "click RankingNode(Clone)", "screen");
 		Assert.Contains("Text_name: Quick Edge", screen);
 		Assert.Contains("RankingLayer/m_nameText: Blade1", screen);
 
 		Environment.SetEnvironmentVariable("GAME_OFFLINE", "1");
 		try { host = Boot(Data(0)); }
 		finally { Environment.SetEnvironmentVariable("GAME_OFFLINE", null); }
-		screen = host.Do("click m_buttonA", "tap OpeningScene.OnClick_Ranking", "wait 1", "screen");
+		screen = host.Do("click m_buttonA", "click RankingButton", "wait 1", "screen");
 		Assert.Contains("No connection.", screen);
 		Assert.DoesNotContain("RankingLayer", screen);
 	}
@@ -104,20 +104,20 @@ public class MenuTests
 	{
 		var store = new { HighScore = new object[] { new { objectId = "me0001", Name = "Me", PassInfo = "GEM=300@MSG=Welcome back" } } };
 		Host host = Boot(Data(0, new { USER_NAME = "Me", OBJ_ID_USER_DATA = "me0001" }, store));
-		host.Do("tap OpeningScene.OnClick_Setting", "wait 1", "click m_toggle_button_0", "tap InputName.OnClick_editName", "type Hero");
+		host.Do("click SettingButton", "wait 1", "click m_toggle_button_0", "click m_editNameButton", "type Hero");
 		Assert.Equal(1, SaveLoad.Load<int>(SaveLoad.SAVE_KEY.SETTING_BUTTON_IS_LEFT));
 		Assert.Equal("Hero", SaveLoad.Load<string>(SaveLoad.SAVE_KEY.USER_NAME));
 		Assert.Equal("Hero", Network.s_userName);
-		host.Do("tap InputName.OnClick_editName", "type");
+		host.Do("click m_editNameButton", "type");
 		Assert.StartsWith("生存者", Network.s_userName);
-		string screen = host.Do("tap OpeningScene.CloseSetting", "wait 1", "tap OpeningScene.OnClick_Credit", "wait 1", "screen");
+		string screen = host.Do("click CreditButton", "click SettingLayer/CloseButton", "wait 1", "screen");
 		Assert.Contains("CreditLayer", screen);
-		screen = host.Do("tap OpeningScene.CloseCredit", "wait 1", "tap OpeningScene.OnClick_Oshirase", "wait 1", "screen");
+		screen = host.Do("click CreditLayer/CloseButton", "wait 1", "click NoticeButton", "wait 1", "screen");
 		Assert.DoesNotContain("CreditLayer", screen);
 		Assert.Contains("You received 300 gems!", screen);
 		Assert.Contains("Welcome back", screen);
 		Assert.Contains("m_text_gem: 300", screen);
-		host.Do("tap OpeningScene.StartGame 0", "wait 3");
+		host.Do("click m_tochStartBG", "wait 3");
 		Assert.Equal(-250, Host.Find<ButtonManager>().transform.parent.Find("m_attackBtnObj").localPosition.x);
 	}
 
@@ -127,20 +127,20 @@ public class MenuTests
 		var store = new { HighScore = new object[] { new { objectId = "me0001", Name = "Me", PurchaseInfo = "Video=0@Purchase=0@Gem=2000@ADs=False@Cat=0@" } } };
 		Host host = Boot(Data(0, new { USER_NAME = "Me", OBJ_ID_USER_DATA = "me0001" }, store));
 		PurchaseManager shop = Host.Find<PurchaseManager>();
-		string screen = host.Do("tap OpeningScene.OnClick_Purchase", "wait 1", "tap OpeningScene.OnClick_purchaseChange 1", "tap PurchaseManager.OnClick_purchase 3", "screen");
+		string screen = host.Do("click ShopButton", "wait 1", "click Tab_1", "click Goods_1_0/Button", "screen");
 		Assert.Contains("使用了500个宝石", screen);
-		host.Do("click m_buttonA", "wait 1", "tap PurchaseManager.OnClick_purchase 6", "click m_buttonA", "wait 1");
+		host.Do("click m_buttonA", "wait 1", "click Tab_2", "click Goods_2_0/Button", "click m_buttonA", "wait 1");
 		Assert.Equal(10, shop.GetPurchaseInfo().openStoneNum_purchase);
 		Assert.Equal(1, shop.GetPurchaseInfo().cat_num);
 		Assert.Equal(0, shop.GetPurchaseInfo().gem_num);
-		screen = host.Do("tap PurchaseManager.OnClick_purchase 7", "click m_buttonA", "wait 0.5", "screen");
+		screen = host.Do("click Goods_2_1/Button", "click m_buttonA", "wait 0.5", "screen");
 		Assert.Contains("宝石不够", screen);
-		host.Do("click m_buttonA", "tap PurchaseManager.OnClick_purchase 0", "wait 1", "tap PurchaseManager.OnClick_purchase 5", "wait 1");
+		host.Do("click m_buttonA", "click Tab_0", "click Goods_0_0/Button", "wait 1", "click Tab_1", "click Goods_1_2/Button", "wait 1");
 		Assert.Equal(0, shop.GetPurchaseInfo().gem_num);
 		Assert.False(shop.GetPurchaseInfo().deleteADs);
-		screen = host.Do("tap PurchaseManager.OnClick_purchase 99", "wait 0.5", "screen");
+		screen = host.Do("click RestoreButton", "wait 0.5", "screen");
 		Assert.Contains("There is nothing to restore.", screen);
-		screen = host.Do("click m_buttonA", "tap PurchaseManager.onVideoClick", "wait 2", "screen");
+		screen = host.Do("click m_buttonA", "click obj", "wait 2", "screen");
 		Assert.Contains("m_text_gem: 100", screen);
 		Assert.Matches("infotext: 剩余(29|30)分钟", screen);
 	}
@@ -150,16 +150,16 @@ public class MenuTests
 	{
 		string dir = Data(0);
 		Host host = Boot(dir);
-		string output = host.Do("tap ShareController.Share_weaponList");
+		string output = host.Do("click SwordButton", "wait 1", "click ShareButton");
 		Assert.Contains("[Share] text: Look at my holy sword collection!", output);
 		Assert.Contains("#HolySwordCraft", output);
 		Assert.Contains("[Share] image: " + Path.Combine(dir, "image.png"), output);
 		Assert.True(File.Exists(Path.Combine(dir, "image.png")));
-		Assert.Contains("#HolySwordCraft", host.Do("tap ShareController.Share_ranking"));
+		Assert.Contains("#HolySwordCraft", host.Do("click WeaponListLayer/CloseButton", "wait 1", "click RankingButton", "wait 2", "click ShareButton"));
 	}
 
 	[Fact]
-	public void BestiaryCardsOfFoundEnemiesEnlargeAndShrink()
+	public void BestiaryCardsOfFoundEnemiesEnlargeAndShrinkAndTheListOpensAgainAfterAMenu()
 	{
 		Host host = Boot(Data(0, new { ENEMY_FIND_LIST = "[2]" }));
 		Assert.Contains("Card_WOLF/Text_swordInfo: 未討伐", host.Do("screen"));
@@ -168,17 +168,21 @@ public class MenuTests
 		Assert.Equal(3f, card.localScale.x, 2);
 		host.Do("click Card_WOLF", "wait 0.5");
 		Assert.Equal(1f, card.localScale.x, 2);
-		host.Do("click Card_WOLF", "wait 0.5", "tap OpeningScene.CloseEnemyList", "wait 0.5");
+		host.Do("click Card_WOLF", "wait 0.5", "click EnemyCardList/CloseButton", "wait 0.5");
 		Assert.Equal(1f, card.localScale.x, 2);
+
+		host.Do("click EnemyListButton", "click SwordButton", "wait 1", "click WeaponListLayer/CloseButton", "wait 1");
+		Assert.DoesNotContain("Card_WOLF", host.Do("screen"));
+		Assert.Contains("Card_WOLF", host.Do("click EnemyListButton", "screen"));
 	}
 
 	[Fact]
 	public void BackKeyClosesTheTopLayerAsksToQuitAndInARunAsksToGoHome()
 	{
 		Host host = Boot(Data(0));
-		string screen = host.Do("tap OpeningScene.OnClick_Setting", "wait 1", "key Escape", "wait 1", "screen");
+		string screen = host.Do("click SettingButton", "wait 1", "key Escape", "wait 1", "screen");
 		Assert.DoesNotContain("SettingLayer", screen);
-		screen = host.Do("tap OpeningScene.StartGame 0", "wait 3", "key Escape", "screen");
+		screen = host.Do("click m_tochStartBG", "wait 3", "key Escape", "screen");
 		Assert.Contains("Return to the title?", screen);
 		screen = host.Do("click m_buttonA", "wait 3", "screen");
 		Assert.Contains("=== screen: TITLE", screen);
@@ -191,16 +195,16 @@ public class MenuTests
 	public void InGameSettingsSaveAndALanguageChangeReloadsTheScene()
 	{
 		Host host = Boot(Data(0));
-		host.Do("tap OpeningScene.StartGame 0", "wait 3", "tap SettingInGameLayer.Open", "wait 1", "slide m_BGM_slider 0.2");
+		host.Do("click m_tochStartBG", "wait 3", "click SettingInGameButton", "wait 1", "slide m_BGM_slider 0.2");
 		Assert.Equal(0.06f, Host.Find<AudioManager>().GetComponents<AudioSource>()[1].volume, 3);
-		host.Do("click m_controllToglleList_0", "click m_mergeToglleList_2", "tap SettingInGameLayer.Close", "wait 1");
+		host.Do("click m_controllToglleList_0", "click m_mergeToglleList_2", "click SettingInGameLayer/CloseButton", "wait 1");
 		Assert.Equal(0.2f, SaveLoad.Load<float>(SaveLoad.SAVE_KEY.VOLUME_BGM), 3);
 		Assert.Equal(1 << 3, SaveLoad.Load<int>(SaveLoad.SAVE_KEY.ALL_MERGE_SETTING));
 		Assert.Equal(-250, Host.Find<ButtonManager>().transform.parent.Find("m_attackBtnObj").localPosition.x);
 
 		host = Boot(Data(0));
 		GameCommonManager before = GameCommonManager.GetInstance();
-		string screen = host.Do("tap SettingInGameLayer.Open", "wait 1", "click m_langToggleList_0", "tap SettingInGameLayer.Close", "wait 1", "screen");
+		string screen = host.Do("click SettingInGameButton", "wait 1", "click m_langToggleList_0", "click SettingInGameLayer/CloseButton", "wait 1", "screen");
 		Assert.Contains("言語を変更しました。", screen);
 		host.Do("click m_buttonA", "wait 2");
 		Assert.NotSame(before, GameCommonManager.GetInstance());
@@ -212,7 +216,7 @@ public class MenuTests
 	public void GodButtonRunsTheRouletteOverTheEquippedWeapon()
 	{
 		Host host = Boot(Data(0));
-		string screen = host.Do("tap OpeningScene.StartGame 0", "wait 3", "tap DebugManager.OnClick_weapon_sword", "wait 1",
+		string screen = host.Do("click m_tochStartBG", "wait 3", "tap DebugManager.OnClick_weapon_sword", "wait 1",
 			"tap ButtonManager.OnClick_god", "wait 1", "screen");
 		Assert.Contains("m_cellTexts_0: Attack", screen);
 		Assert.Contains("[m_stopButton]", screen);
@@ -230,7 +234,7 @@ public class MenuTests
 		Host host;
 		try { host = Boot(dir); }
 		finally { Environment.SetEnvironmentVariable("GAME_SCREEN", null); }
-		host.Do("tap OpeningScene.StartGame 0", "wait 3");
+		host.Do("click m_tochStartBG", "wait 3");
 		GameCommonManager gcm = GameCommonManager.GetInstance();
 		int items = UnityEngine.Object.FindObjectsOfType<Item>().Length;
 		uint time = gcm.m_passTime;

@@ -60,7 +60,7 @@ public static class Play
 	public static Host StartRun(int mode = 0, string dataDir = null)
 	{
 		Host host = Boot(dataDir);
-		host.Do("wait 1", "click AgreementPopup/m_buttonA", "wait 1", "tap OpeningScene.StartGame " + mode, "wait 15");
+		host.Do("wait 1", "click AgreementPopup/m_buttonA", "wait 1", mode == 2 ? "click m_scoreAttackStartBtn" : "click m_tochStartBG", "wait 15");
 		if (mode == 0) host.Do("click Tutorial_HP(Clone)/m_buttonA", "wait 1");
 		return host;
 	}

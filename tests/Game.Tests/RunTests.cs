@@ -31,7 +31,7 @@ public class RunTests
 	public void NewFreeRunPlacesThePlayerOnTheHomeIslandAndShowsTheHpTutorial()
 	{
 		Host host = Play.Boot();
-		string screen = host.Do("wait 1", "click AgreementPopup/m_buttonA", "wait 1", "tap OpeningScene.StartGame 0", "wait 10", "screen");
+		string screen = host.Do("wait 1", "click AgreementPopup/m_buttonA", "wait 1", "click m_tochStartBG", "wait 10", "screen");
 		Assert.Contains("(paused)", screen);
 		Assert.Contains("popup Tutorial_HP(Clone)", screen);
 		Assert.Contains("player: island 12", screen);
