@@ -52,9 +52,10 @@ public static class Prefabs
 		GameObject complete = Scene.ItemUIInfo(null, "ItemInfo_complete").gameObject;
 		complete.AddComponent<Popup>();
 		Parts.Go("Roulette", complete, typeof(Roulette));
-		// The merge popup's OK and NG, the close (3) and the word layer's (4) are its buttons.
+		// The merge popup's OK and NG, the close (3) and the word layer's (4) are its buttons; 2 is unused.
 		var completeInfo = complete.GetComponent<ItemUIInfo>();
 		completeInfo.m_buttons = Enumerable.Range(0, 5).Select(i => (Button)Parts.Leaf(complete, "m_buttons_" + i, typeof(Button))).ToArray();
+		Parts.Off(completeInfo.m_buttons[2].gameObject);
 		Parts.Fill(complete);
 		completeInfo.m_buttons[3].gameObject.AddComponent<CustomButton>();
 		completeInfo.m_editNameButton.GetComponent<Button>().onClick.AddPersistentListener(completeInfo.OnClick_editName);
