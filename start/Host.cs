@@ -304,7 +304,7 @@ public class Host
 
 	static string Show(string text) { return text.Replace("\r", "").Replace("\n", "\n      "); }
 
-	// What a person would see: the layers and popups open, the texts shown, the buttons to press.
+	// What a person would see: the layers and popups open, the texts shown, the circle gauges' fill, the buttons to press.
 	public string Screen()
 	{
 		var sb = new StringBuilder();
@@ -348,6 +348,9 @@ public class Host
 		foreach (Text t in canvas.GetComponentsInChildren<Text>(false))
 			if (!inPopup.Contains(t) && t.enabled && t.text.Length > 0 && Visible(t.transform))
 				sb.AppendLine("  " + Rel(t.transform, canvas) + ": " + Show(t.text));
+		var circles = canvas.GetComponentsInChildren<CircleGage>(false).Where(c => Visible(c.transform))
+			.Select(c => string.Format(CultureInfo.InvariantCulture, "{0} {1:0%}", c.name, c.GetComponentInChildren<Image>().fillAmount));
+		if (circles.Any()) sb.AppendLine("circles: " + string.Join(", ", circles));
 		var buttons = canvas.GetComponentsInChildren<Button>(false)
 			.Where(b => Visible(b.transform) && b.enabled && b.interactable && !popups.Any(p => Under(b.transform, p.transform)))
 			.Select(b => b.name).Distinct();

@@ -64,8 +64,10 @@ public class RunTests
 		Host host = Play.StartRun();
 		string screen = host.Do("wait 9", "screen");
 		Assert.Contains("m_text_score: 100", screen);
+		Assert.Contains("circles: AgeCircleGage 10%, FoodCircleGage 71%", screen);
 		screen = host.Do("wait 61", "screen");
 		Assert.Contains("The sun is setting.", screen);
+		Assert.Contains("circles: AgeCircleGage 71%, FoodCircleGage 21%", screen);
 		screen = host.Do("wait 5", "screen");
 		Assert.Contains("popup Tutorial_go_home(Clone)", screen);
 		Assert.Contains("m_text_score: 740", host.Do("wait 5", "screen"));
