@@ -212,8 +212,8 @@ public static class Prefabs
 		return go;
 	}
 
-	// An island: its centre mark, the ground (tag EARTH) and a warp pad on each side; the home island has the
-	// house, a trigger that HomeManager watches.
+	// An island: its centre mark, the ground and its shore (tag EARTH) and a warp pad on each side; the home island has
+	// the house, a trigger that HomeManager watches.
 	static GameObject Island(string name, bool home)
 	{
 		GameObject go = Parts.Go(name, null, typeof(Island));
@@ -226,6 +226,11 @@ public static class Prefabs
 		ground.tag = "EARTH";
 		ground.GetComponent<BoxCollider>().size = new Vector3(90, 1, 90);
 		ground.transform.localPosition = new Vector3(0, -0.5f, 0);
+		// The shore reaches out under the sea, below the drowning line: a player in the water finds ground and climbs back.
+		GameObject shore = Parts.Go("Shore", go, typeof(BoxCollider));
+		shore.tag = "EARTH";
+		shore.GetComponent<BoxCollider>().size = new Vector3(96, 1, 96);
+		shore.transform.localPosition = new Vector3(0, -4.5f, 0);
 		var pads = new (string name, int dir, Vector3 at)[]
 		{
 			("Warp_up", 0, new Vector3(0, 0, 40)), ("Warp_left", 1, new Vector3(-40, 0, 0)),

@@ -79,7 +79,7 @@ public class RunTests
 	}
 
 	[Fact]
-	public void MovingChangesIslandAndTheSeaDrowns()
+	public void MovingChangesIslandAndTheSeaDrownsUntilThePlayerWalksBack()
 	{
 		Host host = Play.StartRun();
 		string screen = host.Do("key UpArrow 7.5", "screen");
@@ -91,6 +91,8 @@ public class RunTests
 		Assert.Contains("You are drowning!", screen);
 		Assert.Equal(90f, Player.transform.eulerAngles.y, 1);
 		Assert.Equal(GameCommonManager.DEATH_REASON.WATER, GameCommonManager.GetInstance().m_deathReason);
+		host.Do("key LeftArrow 6");
+		Assert.InRange(Player.transform.position.y, -0.2f, 0.2f);
 		Assert.Empty(host.Errors);
 	}
 
