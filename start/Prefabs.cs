@@ -92,7 +92,8 @@ public static class Prefabs
 			var item = go.AddComponent<Item>();
 			item.m_itemType = type;
 			item.m_value = value;
-			Parts.Set(item, "m_itemEfficacy", value > 0 ? Item.TYPE_EFFICACY.STA_HEAL : Item.TYPE_EFFICACY.NONE);
+			// The home meat heals only when eaten at home (ButtonManager.OnClick_homeMeats, by its value).
+			Parts.Set(item, "m_itemEfficacy", value > 0 && type != Item.TYPE_ITEM.HOME_MEATS ? Item.TYPE_EFFICACY.STA_HEAL : Item.TYPE_EFFICACY.NONE);
 			Add(path, go);
 		}
 		Add("Prefab/OtherItem/Pitfalls_broken", Thing("Prefab/OtherItem/Pitfalls_broken"));

@@ -35,9 +35,12 @@ public class HomeTests
 		Assert.Contains("popup Tutorial_home(Clone)", screen);
 		Assert.Contains("m_sleepButton m_meatButton m_exitButton", screen);
 		Assert.Contains("ButtonManager/m_remainMeatsTextUnder: 2", screen);
+		// Picked up, the meats healed nothing; eaten at home, one heals by its value (at full stamina into the stock).
+		Assert.Contains("FoodStock/text_stockNum: 0.9", screen);
 
 		screen = host.Do("click Tutorial_home(Clone)/m_buttonA", "tap ButtonManager.OnClick_homeMeats", "wait 1", "screen");
 		Assert.Contains("ButtonManager/m_remainMeatsTextUnder: 1", screen);
+		Assert.Contains("FoodStock/text_stockNum: 1.3", screen);
 		Assert.Equal(1, HomeMeatsInBag());
 
 		screen = host.Do("tap ButtonManager.OnClick_exitHome", "wait 1", "screen");
