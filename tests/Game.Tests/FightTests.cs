@@ -120,9 +120,12 @@ public class FightTests
 	public void EnemyHitsRaiseThePlayersTiredness()
 	{
 		Host host = Play.StartRun();
+		// Two wolves from one spot bite at once: the first bite leaves the player invincible for a moment, so it counts alone.
+		EnemyAI wolf = PopInFront(EnemyAI.TYPE_ENEMY.WOLF, 6);
 		PopInFront(EnemyAI.TYPE_ENEMY.WOLF, 6);
-		host.Do("wait 4");
-		Assert.True(Player.status.TRD > 0);
+		host.Do("wait 2.5");
+		Assert.InRange(Player.status.TRD, 0.1f, wolf.m_myCharaBase.status.Power);
+		host.Do("wait 1.5");
 		Assert.Equal(Player.status.TRD / 100f, Game.m_gageManager.GetTiredGage().GetGageRate(), 2);
 		Assert.Equal(Player.status.MaxSTA, Player.status.STA);
 		Assert.False(Player.m_isDeath);
