@@ -43,7 +43,10 @@ public class EndingTests
 
 		// The fight itself is another job's; the boss's own death call ends it.
 		rex.GetComponent<CharaBase>().Die();
-		host.Do("wait 8");
+		// The after-ending opens on its own page, not on the last page of the ending before.
+		screen = host.Do("wait 8", "screen");
+		Assert.Contains("EndingLayer", screen);
+		Assert.DoesNotContain("The ground shakes.", screen);
 		ReadEnding(host);
 		screen = host.Do("wait 1", "screen");
 		Assert.Contains("The story goes on.", screen);
