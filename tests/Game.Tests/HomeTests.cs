@@ -85,7 +85,7 @@ public class HomeTests
 
 		host = Play.Boot(dir);
 		string screen = host.Do("wait 1", "tap OpeningScene.StartGameWithSavePopup", "screen");
-		Assert.Contains("popup HalfwayStartPopup", screen);
+		Assert.Contains("popup HalfwayStartPopup:\n    Label: [HalfwayStartPopup]", screen);
 		screen = host.Do("click HalfwayStartPopup/m_buttonA", "wait 12", "click m_skipButton", "wait 3", "screen");
 		Assert.Contains("day 2", screen);
 		Assert.Contains("ButtonManager/m_remainMeatsTextUnder: 1", screen);
