@@ -1,4 +1,4 @@
-// Stand-in for the NCMB server's data store (NIFCLOUD mobile backend): the classes and their rows kept in ncmb.json in Application.persistentDataPath, loaded lazily and written on every change.
+// Stand-in for the NCMB server's data store (NIFCLOUD mobile backend): the classes and their rows kept in ncmb.json in Application.persistentDataPath, loaded lazily and written on every change; out of reach with no network.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,10 +26,15 @@ namespace NCMB
             s_data = null;
         }
 
+        // With no network (Application.internetReachability) the server cannot be reached: every request fails.
         private static JObject Data
         {
             get
             {
+                if (Application.internetReachability == NetworkReachability.NotReachable)
+                {
+                    throw new NCMBException("The server cannot be reached.");
+                }
                 string path = Path.Combine(Application.persistentDataPath, FILE_NAME);
                 if (s_data == null || path != s_path)
                 {

@@ -91,12 +91,19 @@ public class MenuTests
 		Assert.Contains("Text_name: Quick Edge", screen);
 		Assert.Contains("RankingLayer/m_nameText: Blade1", screen);
 
+		// Offline the server can't be reached: the ranking refuses, and the notice and the master data stay unread.
+		var offlineStore = new { Version = new[] { new { AddSTARateEndless = 2 } }, HighScore = new[] { new { objectId = "me0001", PassInfo = "MSG=Welcome back" } } };
 		Environment.SetEnvironmentVariable("GAME_OFFLINE", "1");
-		try { host = Boot(Data(0)); }
+		try
+		{
+			host = Boot(Data(0, new { OBJ_ID_USER_DATA = "me0001" }, offlineStore));
+			screen = host.Do("click m_buttonA", "tap OpeningScene.OnClick_Ranking", "wait 1", "screen");
+			Assert.Contains("No connection.", screen);
+			Assert.DoesNotContain("RankingLayer", screen);
+			Assert.DoesNotContain("Welcome back", host.Do("click m_buttonA", "tap OpeningScene.OnClick_Oshirase", "wait 1", "screen"));
+			Assert.Equal(1f, Network.s_masterData.addSTARate_endless);
+		}
 		finally { Environment.SetEnvironmentVariable("GAME_OFFLINE", null); }
-		screen = host.Do("click m_buttonA", "tap OpeningScene.OnClick_Ranking", "wait 1", "screen");
-		Assert.Contains("No connection.", screen);
-		Assert.DoesNotContain("RankingLayer", screen);
 	}
 
 	[Fact]
