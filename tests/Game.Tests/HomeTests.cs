@@ -119,14 +119,8 @@ public class HomeTests
 	[Fact]
 	public void TheStoneTakesTheHolySwordAndHandsOverItsOwnAndIslandEventsRun()
 	{
-		// About one layout in twelve has no item island (so no stone): start again then.
-		Host host = null;
-		Island island = null;
-		for (int i = 0; i < 5 && island == null; i++)
-		{
-			host = Play.StartRun();
-			island = GameCommonManager.GetInstance().m_islandManager.m_createIslandList.FirstOrDefault(a => a.m_swordStone != null);
-		}
+		Host host = Play.StartRun();
+		Island island = GameCommonManager.GetInstance().m_islandManager.m_createIslandList.First(a => a.m_swordStone != null);
 		host.Do("tap DebugManager.OnClick_weapon_sword", "wait 1");
 		Item oldSword = new Item();
 		oldSword.Setup(Item.TYPE_ITEM.WEAPON, Item.TYPE_WEAPON.SWORD_HOLY_001);
