@@ -58,17 +58,22 @@ public class CraftTests
 	}
 
 	[Fact]
-	public void HolySwordIsNamedInscribedAndSaved()
+	public void HolySwordIsNamedAndSavedAndAnEarlierOneInscribedFromTheBag()
 	{
 		Host host = Play.StartRun();
+		Item older = Give(TYPE_ITEM.WEAPON, 3, 5, TYPE_WEAPON.SWORD_HOLY_001);
 		Give(TYPE_ITEM.WEAPON, 2, 2, TYPE_WEAPON.SPEAR_001);
 		Give(TYPE_ITEM.STONE, 2, 3);
 		string screen = host.Do(OpenBag, "wait 1", "click Tutorial_item_1(Clone)/m_buttonA",
-			Card + "0", "tap CraftLayer.OnClick_putItem", Card + "1", "tap CraftLayer.OnClick_putItem", "tap CraftLayer.OnClickMerge false", "wait 3",
-			"click ItemInfo_complete(Clone)/m_editNameButton", "type Excalibur", "click ItemInfo_complete(Clone)/m_buttons_4", "screen");
+			Card + "0", "tap CraftLayer.OnClick_putItem", Card + "2", "tap CraftLayer.OnClick_putItem", "tap CraftLayer.OnClickMerge false", "wait 3",
+			"click ItemInfo_complete(Clone)/m_editNameButton", "type Excalibur", "screen");
 		Assert.Contains("Text_name: Excalibur", screen);
-		Assert.Contains("Engrave words on this sword?", screen);
+		host.Do("click ItemInfo_complete(Clone)/m_buttons_3", "wait 2");
+		Assert.Contains("Excalibur", SaveLoad.Load<string>(SaveLoad.SAVE_KEY.WEAPON_LIST));
 
+		// The older sword (card 0), not the one just crafted, is inscribed from the bag's explain button: the text goes on it alone.
+		screen = host.Do(Card + "0", "tap CraftLayer.OnClick_inputExplain", "wait 3", "click ItemInfo_complete(Clone)/m_buttons_4", "screen");
+		Assert.Contains("Engrave words on this sword?", screen);
 		screen = host.Do("click GeneralPopup(Clone)/m_buttonA", "wait 1", "screen");
 		string[] words = Regex.Matches(screen, "WordObj\\(Clone\\)/m_wordText: (.+)").Select(m => m.Groups[1].Value).ToArray();
 		// Into the stone board's first two slots (screen 135,217 and 295,217).
@@ -79,11 +84,12 @@ public class CraftTests
 		Assert.Contains("m_objects_2: " + text, screen);
 
 		host.Do("click ItemInfo_complete(Clone)/m_buttons_3", "wait 2");
-		Item saved = SaveLoad.CreateItemInfo(SaveLoad.m_saveInfo_weaponList.Values.Single());
-		Assert.Equal((TYPE_WEAPON.SWORD_HOLY_001, 3, "Excalibur"), (saved.m_weaponType, saved.m_level, saved.m_name));
-		Assert.StartsWith(text, saved.m_swordExplainText);
-		Assert.Contains("Excalibur", SaveLoad.Load<string>(SaveLoad.SAVE_KEY.WEAPON_LIST));
-		Assert.StartsWith(text, GameCommonManager.GetInstance().m_itemManager.GetHaveItemList().Single().m_swordExplainText);
+		var saved = SaveLoad.m_saveInfo_weaponList.Values.Select(SaveLoad.CreateItemInfo).ToList();
+		Assert.StartsWith(text, saved.Single(i => i.m_name == older.m_name).m_swordExplainText);
+		Item excalibur = saved.Single(i => i.m_name == "Excalibur");
+		Assert.Equal((TYPE_WEAPON.SWORD_HOLY_001, 3), (excalibur.m_weaponType, excalibur.m_level));
+		Assert.DoesNotContain(text, excalibur.m_swordExplainText);
+		Assert.StartsWith(text, GameCommonManager.GetInstance().m_itemManager.SearchHaveItem(older.m_itemUniqID).m_swordExplainText);
 		Assert.Empty(host.Errors);
 	}
 
