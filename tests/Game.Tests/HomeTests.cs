@@ -35,9 +35,12 @@ public class HomeTests
 		Assert.Contains("popup Tutorial_home(Clone)", screen);
 		Assert.Contains("m_sleepButton m_meatButton m_exitButton", screen);
 		Assert.Contains("ButtonManager/m_remainMeatsTextUnder: 2", screen);
+		// Picked up, the meats healed nothing; eaten at home, one heals by its value (at full stamina into the stock).
+		Assert.Contains("FoodStock/text_stockNum: 0.9", screen);
 
 		screen = host.Do("click Tutorial_home(Clone)/m_buttonA", "tap ButtonManager.OnClick_homeMeats", "wait 1", "screen");
 		Assert.Contains("ButtonManager/m_remainMeatsTextUnder: 1", screen);
+		Assert.Contains("FoodStock/text_stockNum: 1.3", screen);
 		Assert.Equal(1, HomeMeatsInBag());
 
 		screen = host.Do("tap ButtonManager.OnClick_exitHome", "wait 1", "screen");
@@ -82,7 +85,7 @@ public class HomeTests
 
 		host = Play.Boot(dir);
 		string screen = host.Do("wait 1", "tap OpeningScene.StartGameWithSavePopup", "screen");
-		Assert.Contains("popup HalfwayStartPopup", screen);
+		Assert.Contains("popup HalfwayStartPopup:\n    Label: [HalfwayStartPopup]", screen);
 		screen = host.Do("click HalfwayStartPopup/m_buttonA", "wait 12", "click m_skipButton", "wait 3", "screen");
 		Assert.Contains("day 2", screen);
 		Assert.Contains("ButtonManager/m_remainMeatsTextUnder: 1", screen);
@@ -116,14 +119,8 @@ public class HomeTests
 	[Fact]
 	public void TheStoneTakesTheHolySwordAndHandsOverItsOwnAndIslandEventsRun()
 	{
-		// About one layout in twelve has no item island (so no stone): start again then.
-		Host host = null;
-		Island island = null;
-		for (int i = 0; i < 5 && island == null; i++)
-		{
-			host = Play.StartRun();
-			island = GameCommonManager.GetInstance().m_islandManager.m_createIslandList.FirstOrDefault(a => a.m_swordStone != null);
-		}
+		Host host = Play.StartRun();
+		Island island = GameCommonManager.GetInstance().m_islandManager.m_createIslandList.First(a => a.m_swordStone != null);
 		host.Do("tap DebugManager.OnClick_weapon_sword", "wait 1");
 		Item oldSword = new Item();
 		oldSword.Setup(Item.TYPE_ITEM.WEAPON, Item.TYPE_WEAPON.SWORD_HOLY_001);

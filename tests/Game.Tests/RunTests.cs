@@ -64,8 +64,10 @@ public class RunTests
 		Host host = Play.StartRun();
 		string screen = host.Do("wait 9", "screen");
 		Assert.Contains("m_text_score: 100", screen);
+		Assert.Contains("circles: AgeCircleGage 10%, FoodCircleGage 71%", screen);
 		screen = host.Do("wait 61", "screen");
 		Assert.Contains("The sun is setting.", screen);
+		Assert.Contains("circles: AgeCircleGage 71%, FoodCircleGage 21%", screen);
 		screen = host.Do("wait 5", "screen");
 		Assert.Contains("popup Tutorial_go_home(Clone)", screen);
 		Assert.Contains("m_text_score: 740", host.Do("wait 5", "screen"));
@@ -77,7 +79,7 @@ public class RunTests
 	}
 
 	[Fact]
-	public void MovingChangesIslandAndTheSeaDrowns()
+	public void MovingChangesIslandAndTheSeaDrownsUntilThePlayerWalksBack()
 	{
 		Host host = Play.StartRun();
 		string screen = host.Do("key UpArrow 7.5", "screen");
@@ -89,6 +91,8 @@ public class RunTests
 		Assert.Contains("You are drowning!", screen);
 		Assert.Equal(90f, Player.transform.eulerAngles.y, 1);
 		Assert.Equal(GameCommonManager.DEATH_REASON.WATER, GameCommonManager.GetInstance().m_deathReason);
+		host.Do("key LeftArrow 6");
+		Assert.InRange(Player.transform.position.y, -0.2f, 0.2f);
 		Assert.Empty(host.Errors);
 	}
 
