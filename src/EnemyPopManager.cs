@@ -25,9 +25,7 @@ public class EnemyPopManager : MonoBehaviour
         var islands = GameCommonManager.GetInstance().m_islandManager.m_createIslandList;
         foreach(var island in islands)
         {
-            // Only islands of type NONE get enemies; this also excludes APPLE_LAND and
-            // MONSTER_HOUSE, so the next check never passes.
-            if(island.m_islandInfo.m_islandType != IslandInfo.IslandType.NONE)
+            if(island.m_islandInfo.m_islandType != IslandInfo.IslandType.ANIMAL_ISLAND)
             {
                 continue;
             }

@@ -37,7 +37,7 @@ public class FightTests
 		Assert.Matches("world texts: .*\\b5\\b", screen);
 
 		screen = host.Do("wait 5", "screen");
-		Assert.DoesNotContain("enemies:", screen);
+		Assert.DoesNotContain("WOLF on island 12", screen);
 		Assert.True(Game.m_score >= score + 20 + 50);
 		Assert.Contains(Game.m_itemManager.GetWorldItemList(), i => i.GetItemType() == Item.TYPE_ITEM.MEAT
 			&& (i.transform.position - Player.transform.position).magnitude < 8);
@@ -56,7 +56,7 @@ public class FightTests
 		string screen = host.Do("tap MushroomManager.UseMushroom 0", "wait 2.5", "screen");
 		Assert.Contains("It is calling monsters!", screen);
 		Assert.Contains("enemies: ", screen);
-		EnemyAI enemy = Game.m_enemyManager.GetEnemyList()[0];
+		EnemyAI enemy = Game.m_enemyManager.GetEnemyList().Last();
 		Assert.Equal(12, enemy.GetIslandID());
 		host.Do("wait 1");
 		Assert.Contains((int)enemy.m_enemyType, SaveLoad.m_saveInfo_enemyFind);
@@ -168,7 +168,7 @@ public class FightTests
 	{
 		Host host = Play.StartRun();
 		// The event island that 4 in 100 islands become.
-		Island den = Game.m_islandManager.m_createIslandList.First(i => i.m_islandInfo.m_islandType != IslandInfo.IslandType.HOME);
+		Island den = Game.m_islandManager.m_createIslandList.First(i => i.m_islandInfo.m_islandType == IslandInfo.IslandType.ITEM_IDLAND);
 		den.m_islandInfo.m_islandType = IslandInfo.IslandType.MONSTER_HOUSE;
 		Player.transform.position = den.GetCenterObj().transform.position + new Vector3(10, 0.5f, 0);
 		Assert.Contains("A monster den!", host.Do("wait 1.5", "screen"));
@@ -182,15 +182,25 @@ public class FightTests
 		Assert.Empty(host.Errors);
 	}
 
+	// The day's enemies, placed on the animal islands and nowhere else.
+	static bool EnemiesOnAnimalIslands()
+	{
+		List<EnemyAI> enemies = Game.m_enemyManager.GetEnemyList();
+		return enemies.Count > 0 && enemies.All(e =>
+			Game.m_islandManager.GetIsland(e.GetIslandID()).m_islandInfo.m_islandType == IslandInfo.IslandType.ANIMAL_ISLAND);
+	}
+
 	[Fact]
-	public void EnemiesAreClearedWhenThePlayerDiesAndOnANewDay()
+	public void EnemiesArePlacedOnAnimalIslandsEachDayAndClearedWhenThePlayerDies()
 	{
 		Host host = Play.StartRun();
-		PopInFront(EnemyAI.TYPE_ENEMY.COW, 8);
+		Assert.True(EnemiesOnAnimalIslands());
+		EnemyAI cow = PopInFront(EnemyAI.TYPE_ENEMY.COW, 8);
 		DropAtFeet(Item.TYPE_ITEM.MEAT);
 		host.Do("wait 1", "tap ButtonManager.OnClick_sleep", "wait 5", "key Space", "wait 1", "key Space", "wait 1", "key Space", "wait 1");
 		Assert.Equal(2, Game.m_passDay);
-		Assert.Empty(Game.m_enemyManager.GetEnemyList());
+		Assert.DoesNotContain(cow, Game.m_enemyManager.GetEnemyList());
+		Assert.True(EnemiesOnAnimalIslands());
 
 		PopInFront(EnemyAI.TYPE_ENEMY.COW, 8);
 		host.Do("tap DebugManager.OnClick_damage", "wait 1.5");

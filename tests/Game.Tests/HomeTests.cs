@@ -53,7 +53,7 @@ public class HomeTests
 		Host host = Play.StartRun();
 		GoHomeWithMeats(host);
 		host.Do("click Tutorial_home(Clone)/m_buttonA", "tap ButtonManager.OnClick_homeMeats");
-		string screen = host.Do("tap ButtonManager.OnClick_sleep", "wait 3", "screen");
+		string screen = host.Do("tap ButtonManager.OnClick_sleep", "wait 4", "screen");
 		Assert.Contains("NextDayInfoLayer/m_saveDoneText: Saved", screen);
 		Assert.Contains("You lost stamina during the night.", screen);
 		Assert.True(SaveLoad.Load<bool>(SaveLoad.SAVE_KEY.IS_HALFWAY_DATA));

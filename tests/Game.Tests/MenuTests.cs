@@ -191,7 +191,7 @@ public class MenuTests
 	public void InGameSettingsSaveAndALanguageChangeReloadsTheScene()
 	{
 		Host host = Boot(Data(0));
-		host.Do("tap OpeningScene.StartGame 0", "wait 3", "tap SettingInGameLayer.Open", "wait 1", "slide m_BGM_slider 0.2");
+		host.Do("tap OpeningScene.StartGame 0", "wait 4", "tap SettingInGameLayer.Open", "wait 1", "slide m_BGM_slider 0.2");
 		Assert.Equal(0.06f, Host.Find<AudioManager>().GetComponents<AudioSource>()[1].volume, 3);
 		host.Do("click m_controllToglleList_0", "click m_mergeToglleList_2", "tap SettingInGameLayer.Close", "wait 1");
 		Assert.Equal(0.2f, SaveLoad.Load<float>(SaveLoad.SAVE_KEY.VOLUME_BGM), 3);
