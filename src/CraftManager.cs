@@ -318,13 +318,13 @@ public class CraftManager : MonoBehaviour
                 _outType = Item.TYPE_ITEM.STONE_BLOCK;
                 _outWeapon = Item.TYPE_WEAPON.NONE;
                 break;
-            case Item.TYPE_ITEM.WARA | Item.TYPE_ITEM.WOOD:
+            case Item.TYPE_ITEM.WARA | Item.TYPE_ITEM.BLANCH:
                 Debug.Log("たき火完成");
                 _outType = Item.TYPE_ITEM.FIRE_PLACE;
                 _outWeapon = Item.TYPE_WEAPON.NONE;
                 break;
-            case Item.TYPE_ITEM.WOOD | Item.TYPE_ITEM.STONE:
-            case Item.TYPE_ITEM.WOOD | Item.TYPE_ITEM.STONE_BLOCK:
+            case Item.TYPE_ITEM.BLANCH | Item.TYPE_ITEM.STONE:
+            case Item.TYPE_ITEM.BLANCH | Item.TYPE_ITEM.STONE_BLOCK:
                 Debug.Log("落とし穴完成");
                 _outType = Item.TYPE_ITEM.PITFALLS;
                 _outWeapon = Item.TYPE_WEAPON.NONE;
