@@ -143,8 +143,10 @@ public class DebugManager : MonoBehaviour
 
 	public void OnClick_enemyAllKill()
 	{
-		foreach (EnemyAI obj in GameCommonManager.GetInstance().m_enemyManager.GetEnemyList())
+		// A copy, as each death takes the enemy out of the list.
+		foreach (EnemyAI obj in GameCommonManager.GetInstance().m_enemyManager.GetEnemyList().ToArray())
 		{
+			obj.m_myCharaBase.Die();
 		}
 	}
 

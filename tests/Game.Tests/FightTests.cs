@@ -201,6 +201,8 @@ public class FightTests
 		Assert.Equal(2, Game.m_passDay);
 		Assert.DoesNotContain(cow, Game.m_enemyManager.GetEnemyList());
 		Assert.True(EnemiesOnAnimalIslands());
+		host.Do("tap DebugManager.OnClick_enemyAllKill", "wait 1.5");
+		Assert.Empty(Game.m_enemyManager.GetEnemyList());
 
 		PopInFront(EnemyAI.TYPE_ENEMY.COW, 8);
 		host.Do("tap DebugManager.OnClick_damage", "wait 1.5");
