@@ -379,9 +379,7 @@ public class ButtonManager : MonoBehaviour
 	public void ActiveSwordBtn()
 	{
 		m_swordInButton.GetComponent<CanvasGroup>().alpha = 1.0f;
-		// IslandManager calls this while the button is still inactive (Boyon shows it after), so
-		// inactive objects are searched too.
-		m_swordInButton.GetComponentInChildren<Button>(true).enabled = true;
+		m_swordInButton.GetComponentInChildren<Button>().enabled = true;
 	}
 
 	public void DeactiveSwordBtn()
