@@ -255,9 +255,6 @@ public class ItemPopManager : MonoBehaviour
 
         if (_isAddManager)
         {
-            // Nothing falls by itself here, so the item is set down at once on the ground under
-            // it (or below the sea line, where UpdateLocal drops it, when there is none).
-            newObj.transform.position = new Vector3(posX, GameUtility.GetUptoDownPos(new Vector3(posX, _island.GetPosition().y, posZ)), posZ);
             GameCommonManager.GetInstance().m_itemManager.AddItem(item_info);
             if (_isAddPotentialRand)
             {

@@ -167,6 +167,7 @@ public static class Prefabs
 		GameObject go = Parts.Go(name, null, typeof(CharaStatus), typeof(CharaBase), boss ? typeof(BossEnemyDinosaur) : typeof(EnemyAI),
 			typeof(EnemySpecial), typeof(Rigidbody), typeof(BoxCollider), typeof(Animator));
 		go.tag = "ENEMY";
+		go.GetComponent<Rigidbody>().useGravity = false; // as the player's (Scene.Build)
 		go.GetComponent<BoxCollider>().size = new Vector3(1.5f, 1.5f, 1.5f);
 		go.GetComponent<BoxCollider>().center = new Vector3(0, 0.75f, 0);
 		int rank = (int)type;

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's physics (Collider, BoxCollider, Rigidbody, Physics, Ray, RaycastHit, LayerMask): colliders are world-space boxes; triggers and raycasts, no simulation.
+// Stand-in for UnityEngine's physics (Collider, BoxCollider, Rigidbody, Physics, Ray, RaycastHit, LayerMask): colliders are world-space boxes; triggers and raycasts, and bodies that fall onto the solid colliders below them.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -67,18 +67,56 @@ namespace UnityEngine
 
 	public enum ForceMode { Impulse = 1 }
 
-	// Holds its values; nothing moves by itself.
+	// Moves by its velocity, which gravity pulls down when the body uses it; no rotation, and no collisions but the
+	// one that stops it: a move down ends on top of the first solid (non-trigger) collider under its own colliders
+	// (under their centre, so a body that starts a little into the ground is set on it).
 	public class Rigidbody : Component
 	{
+		static readonly Vector3 s_gravity = new Vector3(0, -9.81f, 0);
+
 		[SerializeField] float m_Mass = 1.0f;
+		[SerializeField] bool m_UseGravity = true;
 		Vector3 m_velocity, m_angularVelocity;
 
 		public float mass { get { return m_Mass; } }
+		public bool useGravity { get { return m_UseGravity; } set { m_UseGravity = value; } }
 		public Vector3 velocity { get { return m_velocity; } set { m_velocity = value; } }
 		public Vector3 angularVelocity { get { return m_angularVelocity; } set { m_angularVelocity = value; } }
 
 		// Only the velocity changes: an impulse divided by the mass.
 		public void AddForce(Vector3 force, ForceMode mode) { m_velocity += force / m_Mass; }
+
+		// One physics step of dt seconds over the solid colliders' world boxes.
+		internal void Step(float dt, List<(Collider collider, Vector3 min, Vector3 max)> solids)
+		{
+			if (m_UseGravity) m_velocity += s_gravity * dt;
+			Vector3 move = m_velocity * dt;
+			if (move == Vector3.zero) return;
+			if (move.y < 0.0f)
+			{
+				// The box that holds its own colliders, or its position when it has none.
+				var min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
+				Vector3 max = -min;
+				foreach (Collider c in gameObject.GetComponentsInChildren<Collider>())
+				{
+					if (!c.enabled || c.attachedRigidbody != this) continue;
+					c.WorldBox(c.transform.position, c.transform.rotation, out Vector3 cmin, out Vector3 cmax);
+					min = new Vector3(Math.Min(min.x, cmin.x), Math.Min(min.y, cmin.y), Math.Min(min.z, cmin.z));
+					max = new Vector3(Math.Max(max.x, cmax.x), Math.Max(max.y, cmax.y), Math.Max(max.z, cmax.z));
+				}
+				if (min.y > max.y) min = max = transform.position;
+				bool landed = false;
+				foreach (var s in solids)
+					if (s.max.y <= (min.y + max.y) * 0.5f && min.y + move.y <= s.max.y && s.min.x <= max.x && min.x <= s.max.x
+						&& s.min.z <= max.z && min.z <= s.max.z && s.collider.attachedRigidbody != this)
+					{
+						move.y = s.max.y - min.y;
+						landed = true;
+					}
+				if (landed) m_velocity = Vector3.zero;
+			}
+			transform.position += move;
+		}
 	}
 
 	public struct Ray
@@ -182,10 +220,19 @@ namespace UnityEngine
 			return true;
 		}
 
-		// Called by the engine once a frame: OnTriggerEnter / OnTriggerStay / OnTriggerExit for the overlapping pairs where one side is a trigger.
+		// Called by the engine once a frame: the bodies move, then OnTriggerEnter / OnTriggerStay / OnTriggerExit for the
+		// overlapping pairs where one side is a trigger.
 		internal static void Step()
 		{
 			List<Collider> colliders = LiveColliders().ToList();
+			var solids = new List<(Collider, Vector3, Vector3)>();
+			foreach (Collider c in colliders.Where(c => !c.isTrigger))
+			{
+				c.WorldBox(c.transform.position, c.transform.rotation, out Vector3 min, out Vector3 max);
+				solids.Add((c, min, max));
+			}
+			foreach (Rigidbody body in Object.FindObjectsOfType<Rigidbody>()) body.Step(Time.deltaTime, solids);
+
 			var boxes = new (Vector3 min, Vector3 max)[colliders.Count];
 			for (int i = 0; i < colliders.Count; i++)
 			{

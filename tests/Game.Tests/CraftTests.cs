@@ -97,6 +97,7 @@ public class CraftTests
 		// A meat lying where the straw will land, as a killed enemy leaves it.
 		Vector3 at = player.transform.position + player.transform.forward * 3;
 		Item meat = gcm.m_ItemPopManager.PopObj(gcm.m_islandManager.GetPlayerIsland(), TYPE_ITEM.MEAT, TYPE_WEAPON.NONE, false, false, null, at, true, false).GetComponent<Item>();
+		host.Do("wait 0.1"); // it settles on the ground
 		at = meat.transform.position;
 		player.status.TRD = 50;
 		int enemies = Object.FindObjectsOfType<EnemyAI>().Length;

@@ -41,6 +41,8 @@ public class RunTests
 		Assert.Equal(IslandInfo.IslandType.HOME, gcm.m_islandManager.GetIsland(12).m_islandInfo.m_islandType);
 		Assert.Contains(gcm.m_islandManager.m_createIslandList, i => i.m_islandInfo.m_islandType == IslandInfo.IslandType.ITEM_IDLAND
 			&& gcm.m_ItemPopManager.GetItemNum(i.m_islandInfo.m_isLandID) == i.m_islandInfo.m_itemMaxNum);
+		// Popped 5 above the islands, the items have fallen onto the ground (their unit boxes' centres half a unit above it).
+		Assert.All(gcm.m_itemManager.GetWorldItemList(), i => Assert.Equal(0.5f, i.transform.position.y, 2));
 		screen = host.Do("click Tutorial_HP(Clone)/m_buttonA", "wait 1", "screen");
 		Assert.DoesNotContain("(paused)", screen);
 		Assert.False(gcm.IsGameOver());
