@@ -68,8 +68,8 @@ namespace UnityEngine
 	public enum ForceMode { Impulse = 1 }
 
 	// Moves by its velocity, which gravity pulls down when the body uses it; no rotation, and no collisions but the
-	// one that stops it: a move down ends on top of the first solid (non-trigger) collider under its own colliders
-	// (under their centre, so a body that starts a little into the ground is set on it).
+	// one that stops it: a move down ends on top of the first static solid collider (not a trigger, on no body: the
+	// ground) under its own colliders' centre, so a body that starts a little into the ground is set on it.
 	public class Rigidbody : Component
 	{
 		static readonly Vector3 s_gravity = new Vector3(0, -9.81f, 0);
@@ -86,8 +86,8 @@ namespace UnityEngine
 		// Only the velocity changes: an impulse divided by the mass.
 		public void AddForce(Vector3 force, ForceMode mode) { m_velocity += force / m_Mass; }
 
-		// One physics step of dt seconds over the solid colliders' world boxes.
-		internal void Step(float dt, List<(Collider collider, Vector3 min, Vector3 max)> solids)
+		// One physics step of dt seconds over the static solid colliders' world boxes.
+		internal void Step(float dt, List<(Vector3 min, Vector3 max)> solids)
 		{
 			if (m_UseGravity) m_velocity += s_gravity * dt;
 			Vector3 move = m_velocity * dt;
@@ -108,7 +108,7 @@ namespace UnityEngine
 				bool landed = false;
 				foreach (var s in solids)
 					if (s.max.y <= (min.y + max.y) * 0.5f && min.y + move.y <= s.max.y && s.min.x <= max.x && min.x <= s.max.x
-						&& s.min.z <= max.z && min.z <= s.max.z && s.collider.attachedRigidbody != this)
+						&& s.min.z <= max.z && min.z <= s.max.z)
 					{
 						move.y = s.max.y - min.y;
 						landed = true;
@@ -225,11 +225,11 @@ namespace UnityEngine
 		internal static void Step()
 		{
 			List<Collider> colliders = LiveColliders().ToList();
-			var solids = new List<(Collider, Vector3, Vector3)>();
-			foreach (Collider c in colliders.Where(c => !c.isTrigger))
+			var solids = new List<(Vector3, Vector3)>();
+			foreach (Collider c in colliders.Where(c => !c.isTrigger && c.attachedRigidbody == null))
 			{
 				c.WorldBox(c.transform.position, c.transform.rotation, out Vector3 min, out Vector3 max);
-				solids.Add((c, min, max));
+				solids.Add((min, max));
 			}
 			foreach (Rigidbody body in Object.FindObjectsOfType<Rigidbody>()) body.Step(Time.deltaTime, solids);
 
