@@ -8,7 +8,7 @@ using static Play;
 
 public class CraftTests
 {
-	const string OpenBag = "tap ButtonManager.OnClickOpenItemLayer";
+	const string OpenBag = "click m_itemButton";
 	const string Card = "click ItemNode_new(Clone)#";
 
 	[Fact]
@@ -22,12 +22,12 @@ public class CraftTests
 		Assert.Contains("(paused)", screen);
 		Assert.Contains("popup Tutorial_item_1(Clone)", screen);
 
-		screen = host.Do("click Tutorial_item_1(Clone)/m_buttonA", "tap ItemManager.SortItems 3", "wait 1", Card + "1", "screen");
+		screen = host.Do("click Tutorial_item_1(Clone)/m_buttonA", "click SortButton_3", "wait 1", Card + "1", "screen");
 		Assert.Contains("ItemLayer/m_nameText: " + stone.m_name, screen);
 		Assert.True(screen.IndexOf("Text_name: " + spear.m_name) < screen.IndexOf("Text_name: " + stone.m_name));
 		Assert.True(screen.IndexOf("Text_name: " + stone.m_name) < screen.IndexOf("Text_name: " + wara.m_name));
 
-		screen = host.Do(Card + "0", "tap ButtonManager.OnClickEquip", "wait 1", "screen");
+		screen = host.Do(Card + "0", "click m_equipButton", "wait 1", "screen");
 		Assert.DoesNotContain("(paused)", screen);
 		Assert.DoesNotContain("ItemLayer", screen);
 		Assert.Contains("PlayerFollowGage/WeaponTotalScore/TotalScoreText: " + spear.GetTotalScore(), screen);
@@ -43,12 +43,12 @@ public class CraftTests
 		Give(TYPE_ITEM.ORE_RED, 0, 6);
 		Give(TYPE_ITEM.ORE_RED, 0, 4);
 		string screen = host.Do(OpenBag, "wait 1", "click Tutorial_item_1(Clone)/m_buttonA",
-			Card + "0", "tap CraftLayer.OnClick_putItem", Card + "1", Card + "1", "screen");
+			Card + "0", "click m_addButton", Card + "1", Card + "1", "screen");
 		Assert.Contains("CraftLayer/m_margeItemObj/Text_level: Lv.1", screen);
-		Assert.DoesNotContain("m_margeItemObj/Text_level", host.Do("tap CraftLayer.OnClick_cancelPut2", "screen"));
+		Assert.DoesNotContain("m_margeItemObj/Text_level", host.Do("click m_craftItemObj_1", "screen"));
 
 		// Both red: 4 ores raise the roulette's +5 (4, and the level 1 on the stat it stops at) by 40 %.
-		screen = host.Do(Card + "1", "tap CraftLayer.OnClickMerge true", "wait 1", "click m_stopButton", "wait 3", "screen");
+		screen = host.Do(Card + "1", "click m_mergeRouletteButton", "wait 1", "click m_stopButton", "wait 3", "screen");
 		Assert.Contains("m_oreScoreUpRateTextList: ×1.4", screen);
 		screen = host.Do("click ItemInfo_complete(Clone)/m_buttons_3", "wait 2", "screen");
 		Item ore = GameCommonManager.GetInstance().m_itemManager.GetHaveItemList().Single();
@@ -65,13 +65,14 @@ public class CraftTests
 		Give(TYPE_ITEM.WEAPON, 2, 2, TYPE_WEAPON.SPEAR_001);
 		Give(TYPE_ITEM.STONE, 2, 3);
 		string screen = host.Do(OpenBag, "wait 1", "click Tutorial_item_1(Clone)/m_buttonA",
-			Card + "0", "tap CraftLayer.OnClick_putItem", Card + "2", "tap CraftLayer.OnClick_putItem", "tap CraftLayer.OnClickMerge false", "wait 3",
+			Card + "0", "click m_addButton", Card + "2", "click m_addButton", "click m_mergeRandButton", "wait 3",
 			"click ItemInfo_complete(Clone)/m_editNameButton", "type Excalibur", "screen");
 		Assert.Contains("Text_name: Excalibur", screen);
 		host.Do("click ItemInfo_complete(Clone)/m_buttons_3", "wait 2");
 		Assert.Contains("Excalibur", SaveLoad.Load<string>(SaveLoad.SAVE_KEY.WEAPON_LIST));
 
-		// The older sword (card 0), not the one just crafted, is inscribed from the bag's explain button: the text goes on it alone.
+		// The older sword (card 0), not the one just crafted, is inscribed through the bag's explain handler (its button shows only at a sword
+		// stone): the text goes on it alone.
 		screen = host.Do(Card + "0", "tap CraftLayer.OnClick_inputExplain", "wait 3", "click ItemInfo_complete(Clone)/m_buttons_4", "screen");
 		Assert.Contains("Engrave words on this sword?", screen);
 		screen = host.Do("click GeneralPopup(Clone)/m_buttonA", "wait 1", "screen");
@@ -79,7 +80,7 @@ public class CraftTests
 		// Into the stone board's first two slots (screen 135,217 and 295,217).
 		foreach (var (word, x) in new[] { (0, 135), (1, 295) })
 			host.Do($"pointer down WordObj(Clone)#{word} {x} 217", $"pointer drag WordObj(Clone)#{word} {x} 217", $"pointer up WordObj(Clone)#{word} {x} 217");
-		screen = host.Do("tap WordCreateLayer.CloseCreateWordLayer", "wait 4", "screen");
+		screen = host.Do("click FinishButton", "wait 4", "screen");
 		string text = words[0] + " " + words[1];
 		Assert.Contains("m_objects_2: " + text, screen);
 
@@ -188,7 +189,7 @@ public class CraftTests
 		Give(TYPE_ITEM.WEAPON, 0, 1, TYPE_WEAPON.SWORD_001);
 		Give(TYPE_ITEM.WEAPON, 0, 1, TYPE_WEAPON.SWORD_001);
 
-		string screen = host.Do(OpenBag, "wait 1", "tap CraftLayer.OnClickMergeAll", "wait 2", "screen");
+		string screen = host.Do(OpenBag, "wait 1", "click m_mergeAllButton", "wait 2", "screen");
 		Assert.Contains("popup Popup_mergeInfo(Clone)", screen);
 		var bag = GameCommonManager.GetInstance().m_itemManager.GetHaveItemList().Select(i => (i.GetItemType(), i.m_level)).OrderBy(i => i).ToList();
 		var expected = new List<(TYPE_ITEM, int)>

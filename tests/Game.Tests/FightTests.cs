@@ -31,7 +31,7 @@ public class FightTests
 		PopInFront(EnemyAI.TYPE_ENEMY.WOLF, 2);
 		float score = Game.m_score;
 
-		string screen = host.Do("tap ButtonManager.OnClick_attack", "wait 0.4", "screen");
+		string screen = host.Do("click m_attackBtnObj", "wait 0.4", "screen");
 		Assert.Contains("WOLF on island 12", screen);
 		Assert.Contains("HP 10/15, gauge 67%", screen);
 		Assert.Matches("world texts: .*\\b5\\b", screen);
@@ -53,7 +53,7 @@ public class FightTests
 		host.Do("wait 1");
 		Assert.Contains(Game.m_itemManager.GetHaveItemList(), i => i.GetItemType() == Item.TYPE_ITEM.MUSHROOM_COMEON);
 
-		string screen = host.Do("tap MushroomManager.UseMushroom 0", "wait 2.5", "screen");
+		string screen = host.Do("click MushroomManager/m_buttonObjs_0", "wait 2.5", "screen");
 		Assert.Contains("It is calling monsters!", screen);
 		Assert.Contains("enemies: ", screen);
 		EnemyAI enemy = Game.m_enemyManager.GetEnemyList().Last();
@@ -79,13 +79,13 @@ public class FightTests
 		Assert.Equal(Game.m_passDayF, SaveLoad.Load<float>(SaveLoad.SAVE_KEY.DAYS));
 		Assert.False(SaveLoad.Load<bool>(SaveLoad.SAVE_KEY.IS_HALFWAY_DATA));
 
-		screen = host.Do("tap OpeningScene.OpenWeaponLayerByGameOverScene", "wait 2", "screen");
+		screen = host.Do("click GameOverLayer/SwordButton", "wait 2", "screen");
 		Assert.Contains("WeaponListLayer", screen);
-		screen = host.Do("tap OpeningScene.CloseSword", "wait 1", "screen");
+		screen = host.Do("click WeaponListLayer/CloseButton", "wait 1", "screen");
 		Assert.Contains("=== screen: GAMEOVER", screen);
 		Assert.DoesNotContain("WeaponListLayer", screen);
 
-		string output = host.Do("tap GameOverScene.OnClick_home");
+		string output = host.Do("click HomeButton");
 		Assert.Contains("[Ad] banner shown", output);
 		Assert.Contains("[Ad] interstitial", output);
 		screen = host.Do("wait 1", "screen");
@@ -105,7 +105,7 @@ public class FightTests
 
 		// A sword's best stat counts 1.5 times: power 12 + total 12 / 2 = 18. The last point of durability goes and
 		// the broken sword keeps half its power.
-		string screen = host.Do("tap ButtonManager.OnClick_attack", "wait 0.4", "screen");
+		string screen = host.Do("click m_attackBtnObj", "wait 0.4", "screen");
 		Assert.Matches("world texts: .*\\b18\\b", screen);
 		Assert.Equal(bear.m_myCharaBase.status.MaxHP - 18, bear.m_myCharaBase.status.HP);
 		Assert.Equal(0, sword.GetPotentialDic()["strong"]);
@@ -156,7 +156,7 @@ public class FightTests
 		Assert.Contains("m_createMeetsButton", screen);
 
 		int meats = Game.m_itemManager.GetWorldItemList().Count(i => i.GetItemType() == Item.TYPE_ITEM.MEAT);
-		host.Do("tap ButtonManager.OnClick_createMeets");
+		host.Do("click m_createMeetsButton");
 		// Stepped away so that the player does not eat the meat as it drops.
 		Player.transform.position = pit.transform.position + new Vector3(15, 0, 0);
 		host.Do("wait 1.5");
@@ -228,7 +228,7 @@ public class FightTests
 
 		// The interstitial that follows a shown one is not ready yet.
 		while (!GoogleAdmob.ShowInterStitial()) { }
-		screen = host.Do("tap GameOverScene.OnClick_home", "wait 1", "screen");
+		screen = host.Do("click HomeButton", "wait 1", "screen");
 		Assert.Contains("Rate this game", screen);
 		Assert.True(SaveLoad.Load<bool>(SaveLoad.SAVE_KEY.REQUEST_REVIEW));
 	}

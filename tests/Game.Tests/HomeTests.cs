@@ -38,12 +38,12 @@ public class HomeTests
 		// Picked up, the meats healed nothing; eaten at home, one heals by its value (at full stamina into the stock).
 		Assert.Contains("FoodStock/text_stockNum: 0.9", screen);
 
-		screen = host.Do("click Tutorial_home(Clone)/m_buttonA", "tap ButtonManager.OnClick_homeMeats", "wait 1", "screen");
+		screen = host.Do("click Tutorial_home(Clone)/m_buttonA", "click m_meatButton", "wait 1", "screen");
 		Assert.Contains("ButtonManager/m_remainMeatsTextUnder: 1", screen);
 		Assert.Contains("FoodStock/text_stockNum: 1.3", screen);
 		Assert.Equal(1, HomeMeatsInBag());
 
-		screen = host.Do("tap ButtonManager.OnClick_exitHome", "wait 1", "screen");
+		screen = host.Do("click m_exitButton", "wait 1", "screen");
 		Assert.DoesNotContain("(paused)", screen);
 		Assert.DoesNotContain("BlockBG_1000", screen);
 		Assert.DoesNotContain("m_sleepButton", screen);
@@ -55,8 +55,8 @@ public class HomeTests
 	{
 		Host host = Play.StartRun();
 		GoHomeWithMeats(host);
-		host.Do("click Tutorial_home(Clone)/m_buttonA", "tap ButtonManager.OnClick_homeMeats");
-		string screen = host.Do("tap ButtonManager.OnClick_sleep", "wait 4", "screen");
+		host.Do("click Tutorial_home(Clone)/m_buttonA", "click m_meatButton");
+		string screen = host.Do("click m_sleepButton", "wait 4", "screen");
 		Assert.Contains("NextDayInfoLayer/m_saveDoneText: Saved", screen);
 		Assert.Contains("You lost stamina during the night.", screen);
 		Assert.True(SaveLoad.Load<bool>(SaveLoad.SAVE_KEY.IS_HALFWAY_DATA));
@@ -81,10 +81,10 @@ public class HomeTests
 		Host host = Play.StartRun(0, dir);
 		host.Do("tap DebugManager.OnClick_weapon_sword");
 		GoHomeWithMeats(host);
-		host.Do("click Tutorial_home(Clone)/m_buttonA", "tap ButtonManager.OnClick_homeMeats", "tap ButtonManager.OnClick_sleep", "wait 3");
+		host.Do("click Tutorial_home(Clone)/m_buttonA", "click m_meatButton", "click m_sleepButton", "wait 3");
 
 		host = Play.Boot(dir);
-		string screen = host.Do("wait 1", "tap OpeningScene.StartGameWithSavePopup", "screen");
+		string screen = host.Do("wait 1", "click m_tochStartBG", "screen");
 		Assert.Contains("popup HalfwayStartPopup:\n    Label: [HalfwayStartPopup]", screen);
 		screen = host.Do("click HalfwayStartPopup/m_buttonA", "wait 12", "click m_skipButton", "wait 3", "screen");
 		Assert.Contains("day 2", screen);
@@ -95,7 +95,7 @@ public class HomeTests
 		Assert.Empty(host.Errors);
 
 		host = Play.Boot(dir);
-		screen = host.Do("wait 1", "tap OpeningScene.StartGameWithSavePopup", "click HalfwayStartPopup/m_buttonB", "wait 15", "screen");
+		screen = host.Do("wait 1", "click m_tochStartBG", "click HalfwayStartPopup/m_buttonB", "wait 15", "screen");
 		Assert.Contains("day 1", screen);
 		Assert.False(SaveLoad.Load<bool>(SaveLoad.SAVE_KEY.IS_HALFWAY_DATA));
 	}
@@ -108,11 +108,11 @@ public class HomeTests
 		// Every layout holds island 7 above home, and one of 2, 6 and 8 around 7 is missing.
 		Player.position = islands.GetIsland(12).transform.Find("Warp_up").position;
 		Assert.Contains(" m_dashButton ", host.Do("wait 1", "screen"));
-		Assert.Contains("player: island 7,", host.Do("tap ButtonManager.OnClickDashButton", "wait 2", "screen"));
+		Assert.Contains("player: island 7,", host.Do("click m_dashButton", "wait 2", "screen"));
 
 		Player.position = islands.GetIsland(7).GetComponentsInChildren<WarpSystem>().First(w => !w.IsConnectIsland()).transform.position;
 		Assert.Contains(" m_dashHomeButton ", host.Do("wait 1", "screen"));
-		Assert.Contains("player: island 12,", host.Do("tap ButtonManager.OnClickDashButton", "wait 6", "screen"));
+		Assert.Contains("player: island 12,", host.Do("click m_dashHomeButton", "wait 6", "screen"));
 		Assert.Empty(host.Errors);
 	}
 
@@ -131,7 +131,7 @@ public class HomeTests
 		Player.position = island.GetPosition() + new Vector3(0, 0.2f, -2);
 		Assert.Contains(" m_swordInButton ", host.Do("wait 1", "screen"));
 
-		string screen = host.Do("tap ButtonManager.OnClick_attack", "wait 1.5", "screen");
+		string screen = host.Do("click m_swordInButton", "wait 1.5", "screen");
 		Assert.Contains("You took back Old Blade!", screen);
 		Assert.Contains("ItemLayer", host.Do("wait 2", "screen"));
 		Assert.Equal(123, island.m_islandInfo.m_holySword.m_holyResID);
@@ -140,7 +140,7 @@ public class HomeTests
 
 		// The apple-land and monster-house events start near an island's centre, once.
 		var others = GameCommonManager.GetInstance().m_islandManager.m_createIslandList.Where(a => a.m_islandInfo.m_isLandID != 12).ToList();
-		host.Do("tap ButtonManager.OnClickCloseItemLayer");
+		host.Do("click ItemLayer/CloseButton");
 		others[0].m_islandInfo.m_islandType = IslandInfo.IslandType.APPLE_LAND;
 		Player.position = others[0].GetPosition() + new Vector3(0, 0.2f, 10);
 		Assert.Contains("FlavorText/m_flavorText: A fruit festival!", host.Do("wait 1", "screen"));
