@@ -110,7 +110,8 @@ namespace UnityEngine
 					if (s.max.y <= (min.y + max.y) * 0.5f && min.y + move.y <= s.max.y && s.min.x <= max.x && min.x <= s.max.x
 						&& s.min.z <= max.z && min.z <= s.max.z)
 					{
-						move.y = s.max.y - min.y;
+						// On the highest of those it reaches.
+						move.y = landed ? Math.Max(move.y, s.max.y - min.y) : s.max.y - min.y;
 						landed = true;
 					}
 				if (landed) m_velocity = Vector3.zero;
