@@ -17,7 +17,8 @@ public static class Prefabs
 		foreach (string n in new[] { "ItemNode_new", "ItemNode_weapon", "ItemNode_none_sword", "RankingNode" })
 		{
 			GameObject node = Scene.ItemUIInfo(null, n).gameObject;
-			node.AddComponent<Button>();
+			// An empty stone slot is no button.
+			if (n != "ItemNode_none_sword") node.AddComponent<Button>();
 			if (n != "RankingNode") node.AddComponent<Item>();
 			// A sword past the stone slots is marked by its first object.
 			if (n == "ItemNode_weapon")
@@ -51,8 +52,11 @@ public static class Prefabs
 		GameObject complete = Scene.ItemUIInfo(null, "ItemInfo_complete").gameObject;
 		complete.AddComponent<Popup>();
 		Parts.Go("Roulette", complete, typeof(Roulette));
-		Parts.Fill(complete);
+		// The merge popup's OK and NG, the close (3) and the word layer's (4) are its buttons; 2 is unused.
 		var completeInfo = complete.GetComponent<ItemUIInfo>();
+		completeInfo.m_buttons = Enumerable.Range(0, 5).Select(i => (Button)Parts.Leaf(complete, "m_buttons_" + i, typeof(Button))).ToArray();
+		Parts.Off(completeInfo.m_buttons[2].gameObject);
+		Parts.Fill(complete);
 		completeInfo.m_buttons[3].gameObject.AddComponent<CustomButton>();
 		completeInfo.m_editNameButton.GetComponent<Button>().onClick.AddPersistentListener(completeInfo.OnClick_editName);
 		completeInfo.m_setNameRandomButton.GetComponent<Button>().onClick.AddPersistentListener(completeInfo.OnClick_changeName);
@@ -92,7 +96,8 @@ public static class Prefabs
 			var item = go.AddComponent<Item>();
 			item.m_itemType = type;
 			item.m_value = value;
-			Parts.Set(item, "m_itemEfficacy", value > 0 ? Item.TYPE_EFFICACY.STA_HEAL : Item.TYPE_EFFICACY.NONE);
+			// The home meat heals only when eaten at home (ButtonManager.OnClick_homeMeats, by its value).
+			Parts.Set(item, "m_itemEfficacy", value > 0 && type != Item.TYPE_ITEM.HOME_MEATS ? Item.TYPE_EFFICACY.STA_HEAL : Item.TYPE_EFFICACY.NONE);
 			Add(path, go);
 		}
 		Add("Prefab/OtherItem/Pitfalls_broken", Thing("Prefab/OtherItem/Pitfalls_broken"));
@@ -167,6 +172,7 @@ public static class Prefabs
 		GameObject go = Parts.Go(name, null, typeof(CharaStatus), typeof(CharaBase), boss ? typeof(BossEnemyDinosaur) : typeof(EnemyAI),
 			typeof(EnemySpecial), typeof(Rigidbody), typeof(BoxCollider), typeof(Animator));
 		go.tag = "ENEMY";
+		go.GetComponent<Rigidbody>().useGravity = false; // as the player's (Scene.Build)
 		go.GetComponent<BoxCollider>().size = new Vector3(1.5f, 1.5f, 1.5f);
 		go.GetComponent<BoxCollider>().center = new Vector3(0, 0.75f, 0);
 		int rank = (int)type;
@@ -212,8 +218,8 @@ public static class Prefabs
 		return go;
 	}
 
-	// An island: its centre mark, the ground (tag EARTH) and a warp pad on each side; the home island has the
-	// house, a trigger that HomeManager watches.
+	// An island: its centre mark, the ground and its shore (tag EARTH) and a warp pad on each side; the home island has
+	// the house, a trigger that HomeManager watches.
 	static GameObject Island(string name, bool home)
 	{
 		GameObject go = Parts.Go(name, null, typeof(Island));
@@ -226,6 +232,11 @@ public static class Prefabs
 		ground.tag = "EARTH";
 		ground.GetComponent<BoxCollider>().size = new Vector3(90, 1, 90);
 		ground.transform.localPosition = new Vector3(0, -0.5f, 0);
+		// The shore reaches out under the sea, below the drowning line: a player in the water finds ground and climbs back.
+		GameObject shore = Parts.Go("Shore", go, typeof(BoxCollider));
+		shore.tag = "EARTH";
+		shore.GetComponent<BoxCollider>().size = new Vector3(96, 1, 96);
+		shore.transform.localPosition = new Vector3(0, -4.5f, 0);
 		var pads = new (string name, int dir, Vector3 at)[]
 		{
 			("Warp_up", 0, new Vector3(0, 0, 40)), ("Warp_left", 1, new Vector3(-40, 0, 0)),

@@ -43,7 +43,10 @@ public class EndingTests
 
 		// The fight itself is another job's; the boss's own death call ends it.
 		rex.GetComponent<CharaBase>().Die();
-		host.Do("wait 8");
+		// The after-ending opens on its own page, not on the last page of the ending before.
+		screen = host.Do("wait 8", "screen");
+		Assert.Contains("EndingLayer", screen);
+		Assert.DoesNotContain("The ground shakes.", screen);
 		ReadEnding(host);
 		screen = host.Do("wait 1", "screen");
 		Assert.Contains("The story goes on.", screen);
@@ -62,15 +65,15 @@ public class EndingTests
 		Play.Equip(host, HolySword(45, 7));
 		gcm.m_passDay = 9;
 		gcm.m_homeManager.m_canSleep = true;
-		host.Do("tap ButtonManager.OnClick_sleep", "wait 6", "tap NextDayInfoLayer.Close", "wait 4");
+		host.Do("tap ButtonManager.OnClick_sleep", "wait 6", "click m_skipButton", "wait 4");
 		Assert.Equal(new[] { 12, 11 }, gcm.m_islandManager.m_createIslandList.ConvertAll(i => i.m_islandInfo.m_isLandID).ToArray());
 
 		gcm.GetPlayer().transform.position = gcm.m_islandManager.GetIsland(11).m_swordStone.m_defaultSwordPos + new Vector3(1, -1, 1);
-		string screen = host.Do("wait 1", "tap ButtonManager.OnClick_attack", "wait 1", "screen");
+		string screen = host.Do("wait 1", "click m_attackBtnObj", "wait 1", "screen");
 		Assert.Contains("Setting a sword ends the game.", screen);
 		screen = host.Do("click GeneralPopup_oneBtn(Clone)/m_buttonA", "wait 4", "screen");
 		Assert.Contains("ItemLayer", screen);
-		host.Do("tap ButtonManager.OnClickCloseItemLayer");
+		host.Do("click ItemLayer/CloseButton");
 		screen = host.Do("wait 6", "screen");
 		Assert.Contains("screen: GAMEOVER", screen);
 		Assert.Contains("Congratulations!", screen);

@@ -31,13 +31,13 @@ public class FightTests
 		PopInFront(EnemyAI.TYPE_ENEMY.WOLF, 2);
 		float score = Game.m_score;
 
-		string screen = host.Do("tap ButtonManager.OnClick_attack", "wait 0.4", "screen");
+		string screen = host.Do("click m_attackBtnObj", "wait 0.4", "screen");
 		Assert.Contains("WOLF on island 12", screen);
 		Assert.Contains("HP 10/15, gauge 67%", screen);
 		Assert.Matches("world texts: .*\\b5\\b", screen);
 
 		screen = host.Do("wait 5", "screen");
-		Assert.DoesNotContain("enemies:", screen);
+		Assert.DoesNotContain("WOLF on island 12", screen);
 		Assert.True(Game.m_score >= score + 20 + 50);
 		Assert.Contains(Game.m_itemManager.GetWorldItemList(), i => i.GetItemType() == Item.TYPE_ITEM.MEAT
 			&& (i.transform.position - Player.transform.position).magnitude < 8);
@@ -53,10 +53,10 @@ public class FightTests
 		host.Do("wait 1");
 		Assert.Contains(Game.m_itemManager.GetHaveItemList(), i => i.GetItemType() == Item.TYPE_ITEM.MUSHROOM_COMEON);
 
-		string screen = host.Do("tap MushroomManager.UseMushroom 0", "wait 2.5", "screen");
+		string screen = host.Do("click MushroomManager/m_buttonObjs_0", "wait 2.5", "screen");
 		Assert.Contains("It is calling monsters!", screen);
 		Assert.Contains("enemies: ", screen);
-		EnemyAI enemy = Game.m_enemyManager.GetEnemyList()[0];
+		EnemyAI enemy = Game.m_enemyManager.GetEnemyList().Last();
 		Assert.Equal(12, enemy.GetIslandID());
 		host.Do("wait 1");
 		Assert.Contains((int)enemy.m_enemyType, SaveLoad.m_saveInfo_enemyFind);
@@ -79,13 +79,13 @@ public class FightTests
 		Assert.Equal(Game.m_passDayF, SaveLoad.Load<float>(SaveLoad.SAVE_KEY.DAYS));
 		Assert.False(SaveLoad.Load<bool>(SaveLoad.SAVE_KEY.IS_HALFWAY_DATA));
 
-		screen = host.Do("tap OpeningScene.OpenWeaponLayerByGameOverScene", "wait 2", "screen");
+		screen = host.Do("click GameOverLayer/SwordButton", "wait 2", "screen");
 		Assert.Contains("WeaponListLayer", screen);
-		screen = host.Do("tap OpeningScene.CloseSword", "wait 1", "screen");
+		screen = host.Do("click WeaponListLayer/CloseButton", "wait 1", "screen");
 		Assert.Contains("=== screen: GAMEOVER", screen);
 		Assert.DoesNotContain("WeaponListLayer", screen);
 
-		string output = host.Do("tap GameOverScene.OnClick_home");
+		string output = host.Do("click HomeButton");
 		Assert.Contains("[Ad] banner shown", output);
 		Assert.Contains("[Ad] interstitial", output);
 		screen = host.Do("wait 1", "screen");
@@ -105,7 +105,7 @@ public class FightTests
 
 		// A sword's best stat counts 1.5 times: power 12 + total 12 / 2 = 18. The last point of durability goes and
 		// the broken sword keeps half its power.
-		string screen = host.Do("tap ButtonManager.OnClick_attack", "wait 0.4", "screen");
+		string screen = host.Do("click m_attackBtnObj", "wait 0.4", "screen");
 		Assert.Matches("world texts: .*\\b18\\b", screen);
 		Assert.Equal(bear.m_myCharaBase.status.MaxHP - 18, bear.m_myCharaBase.status.HP);
 		Assert.Equal(0, sword.GetPotentialDic()["strong"]);
@@ -120,9 +120,12 @@ public class FightTests
 	public void EnemyHitsRaiseThePlayersTiredness()
 	{
 		Host host = Play.StartRun();
+		// Two wolves from one spot bite at once: the first bite leaves the player invincible for a moment, so it counts alone.
+		EnemyAI wolf = PopInFront(EnemyAI.TYPE_ENEMY.WOLF, 6);
 		PopInFront(EnemyAI.TYPE_ENEMY.WOLF, 6);
-		host.Do("wait 4");
-		Assert.True(Player.status.TRD > 0);
+		host.Do("wait 2.5");
+		Assert.InRange(Player.status.TRD, 0.1f, wolf.m_myCharaBase.status.Power);
+		host.Do("wait 1.5");
 		Assert.Equal(Player.status.TRD / 100f, Game.m_gageManager.GetTiredGage().GetGageRate(), 2);
 		Assert.Equal(Player.status.MaxSTA, Player.status.STA);
 		Assert.False(Player.m_isDeath);
@@ -153,7 +156,7 @@ public class FightTests
 		Assert.Contains("m_createMeetsButton", screen);
 
 		int meats = Game.m_itemManager.GetWorldItemList().Count(i => i.GetItemType() == Item.TYPE_ITEM.MEAT);
-		host.Do("tap ButtonManager.OnClick_createMeets");
+		host.Do("click m_createMeetsButton");
 		// Stepped away so that the player does not eat the meat as it drops.
 		Player.transform.position = pit.transform.position + new Vector3(15, 0, 0);
 		host.Do("wait 1.5");
@@ -168,7 +171,7 @@ public class FightTests
 	{
 		Host host = Play.StartRun();
 		// The event island that 4 in 100 islands become.
-		Island den = Game.m_islandManager.m_createIslandList.First(i => i.m_islandInfo.m_islandType != IslandInfo.IslandType.HOME);
+		Island den = Game.m_islandManager.m_createIslandList.First(i => i.m_islandInfo.m_islandType == IslandInfo.IslandType.ITEM_IDLAND);
 		den.m_islandInfo.m_islandType = IslandInfo.IslandType.MONSTER_HOUSE;
 		Player.transform.position = den.GetCenterObj().transform.position + new Vector3(10, 0.5f, 0);
 		Assert.Contains("A monster den!", host.Do("wait 1.5", "screen"));
@@ -182,14 +185,26 @@ public class FightTests
 		Assert.Empty(host.Errors);
 	}
 
+	// The day's enemies, placed on the animal islands and nowhere else.
+	static bool EnemiesOnAnimalIslands()
+	{
+		List<EnemyAI> enemies = Game.m_enemyManager.GetEnemyList();
+		return enemies.Count > 0 && enemies.All(e =>
+			Game.m_islandManager.GetIsland(e.GetIslandID()).m_islandInfo.m_islandType == IslandInfo.IslandType.ANIMAL_ISLAND);
+	}
+
 	[Fact]
-	public void EnemiesAreClearedWhenThePlayerDiesAndOnANewDay()
+	public void EnemiesArePlacedOnAnimalIslandsEachDayAndClearedWhenThePlayerDies()
 	{
 		Host host = Play.StartRun();
-		PopInFront(EnemyAI.TYPE_ENEMY.COW, 8);
+		Assert.True(EnemiesOnAnimalIslands());
+		EnemyAI cow = PopInFront(EnemyAI.TYPE_ENEMY.COW, 8);
 		DropAtFeet(Item.TYPE_ITEM.MEAT);
 		host.Do("wait 1", "tap ButtonManager.OnClick_sleep", "wait 5", "key Space", "wait 1", "key Space", "wait 1", "key Space", "wait 1");
 		Assert.Equal(2, Game.m_passDay);
+		Assert.DoesNotContain(cow, Game.m_enemyManager.GetEnemyList());
+		Assert.True(EnemiesOnAnimalIslands());
+		host.Do("tap DebugManager.OnClick_enemyAllKill", "wait 1.5");
 		Assert.Empty(Game.m_enemyManager.GetEnemyList());
 
 		PopInFront(EnemyAI.TYPE_ENEMY.COW, 8);
@@ -213,7 +228,7 @@ public class FightTests
 
 		// The interstitial that follows a shown one is not ready yet.
 		while (!GoogleAdmob.ShowInterStitial()) { }
-		screen = host.Do("tap GameOverScene.OnClick_home", "wait 1", "screen");
+		screen = host.Do("click HomeButton", "wait 1", "screen");
 		Assert.Contains("Rate this game", screen);
 		Assert.True(SaveLoad.Load<bool>(SaveLoad.SAVE_KEY.REQUEST_REVIEW));
 	}

@@ -31,7 +31,7 @@ public class RunTests
 	public void NewFreeRunPlacesThePlayerOnTheHomeIslandAndShowsTheHpTutorial()
 	{
 		Host host = Play.Boot();
-		string screen = host.Do("wait 1", "click AgreementPopup/m_buttonA", "wait 1", "tap OpeningScene.StartGame 0", "wait 10", "screen");
+		string screen = host.Do("wait 1", "click AgreementPopup/m_buttonA", "wait 1", "click m_tochStartBG", "wait 10", "screen");
 		Assert.Contains("(paused)", screen);
 		Assert.Contains("popup Tutorial_HP(Clone)", screen);
 		Assert.Contains("player: island 12", screen);
@@ -41,6 +41,8 @@ public class RunTests
 		Assert.Equal(IslandInfo.IslandType.HOME, gcm.m_islandManager.GetIsland(12).m_islandInfo.m_islandType);
 		Assert.Contains(gcm.m_islandManager.m_createIslandList, i => i.m_islandInfo.m_islandType == IslandInfo.IslandType.ITEM_IDLAND
 			&& gcm.m_ItemPopManager.GetItemNum(i.m_islandInfo.m_isLandID) == i.m_islandInfo.m_itemMaxNum);
+		// Popped 5 above the islands, the items have fallen onto the ground (their unit boxes' centres half a unit above it).
+		Assert.All(gcm.m_itemManager.GetWorldItemList(), i => Assert.Equal(0.5f, i.transform.position.y, 2));
 		screen = host.Do("click Tutorial_HP(Clone)/m_buttonA", "wait 1", "screen");
 		Assert.DoesNotContain("(paused)", screen);
 		Assert.False(gcm.IsGameOver());
@@ -64,8 +66,10 @@ public class RunTests
 		Host host = Play.StartRun();
 		string screen = host.Do("wait 9", "screen");
 		Assert.Contains("m_text_score: 100", screen);
+		Assert.Contains("circles: AgeCircleGage 10%, FoodCircleGage 71%", screen);
 		screen = host.Do("wait 61", "screen");
 		Assert.Contains("The sun is setting.", screen);
+		Assert.Contains("circles: AgeCircleGage 71%, FoodCircleGage 21%", screen);
 		screen = host.Do("wait 5", "screen");
 		Assert.Contains("popup Tutorial_go_home(Clone)", screen);
 		Assert.Contains("m_text_score: 740", host.Do("wait 5", "screen"));
@@ -77,7 +81,7 @@ public class RunTests
 	}
 
 	[Fact]
-	public void MovingChangesIslandAndTheSeaDrowns()
+	public void MovingChangesIslandAndTheSeaDrownsUntilThePlayerWalksBack()
 	{
 		Host host = Play.StartRun();
 		string screen = host.Do("key UpArrow 7.5", "screen");
@@ -89,6 +93,8 @@ public class RunTests
 		Assert.Contains("You are drowning!", screen);
 		Assert.Equal(90f, Player.transform.eulerAngles.y, 1);
 		Assert.Equal(GameCommonManager.DEATH_REASON.WATER, GameCommonManager.GetInstance().m_deathReason);
+		host.Do("key LeftArrow 6");
+		Assert.InRange(Player.transform.position.y, -0.2f, 0.2f);
 		Assert.Empty(host.Errors);
 	}
 
