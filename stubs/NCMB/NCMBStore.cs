@@ -26,7 +26,6 @@ namespace NCMB
             s_data = null;
         }
 
-        // With no network (Application.internetReachability) the server cannot be reached: every request fails.
         private static JObject Data
         {
             get
