@@ -191,7 +191,8 @@ public class AudioManager : MonoBehaviour
         float _setting_se = _volume * GameCommonManager.s_volume_se;
         // The shared source's pitch is changed, which also affects effects still playing on it.
         audioSource.pitch = _pitch;
-        audioSource.volume = _setting_se;
+        // The volume is given once, as the shot's scale.
+        audioSource.volume = 1.0f;
         audioSource.PlayOneShot(SE[(int)_seId], _setting_se);
     }
     #endregion

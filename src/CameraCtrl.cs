@@ -99,7 +99,7 @@ public class CameraCtrl : MonoBehaviour
         // recorded at Start.
         gameObject.transform.DOKill(false);
         transform.position = new Vector3(transform.position.x, defaultPosY, transform.position.z);
-        Sequence moveSeq = DOTween.Sequence();
+        Sequence moveSeq = DOTween.Sequence().SetTarget(transform);
         // Rises for 80% of the time linearly, then drops back 20% of the time with acceleration,
         // ending at the start height.
         moveSeq.Append(transform.DOMoveY(updownDir, updownTime * 0.8f).SetRelative().SetEase(Ease.Linear));

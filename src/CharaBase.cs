@@ -160,7 +160,7 @@ public class CharaBase : ObjectBase
 
     public void SetTotalScoreText(int _var)
     {
-        m_totalScoreText.text = _var.ToString();
+        if (m_totalScoreText) m_totalScoreText.text = _var.ToString();
     }
 
     public bool IsEquipWeapon()
@@ -346,6 +346,7 @@ public class CharaBase : ObjectBase
         if (m_animStateTime < 0f)
         {
             nowAnimState = CharaBase.STATE_PLAYER.NONE;
+            m_animStateTime = 0f;
         }
     }
 
@@ -428,7 +429,7 @@ public class CharaBase : ObjectBase
         System.Nullable<Vector3> _hitPos = null, bool _showDamaeNumPop = true, bool _noneNockBack = false)
     {
         //無敵中は消す
-        if (m_isMuteki ) return;
+        if (m_isMuteki || m_isDeath) return;
 
         //アタック系キャンセル--
         if(CharaBase.TYPE_CHARA.PLAYER == m_charaType)
@@ -1112,7 +1113,7 @@ public class CharaBase : ObjectBase
 
         //今攻撃する方向と縦方向でながされているベクトルの角度
         float _nowFowardAngle = Vector3.Angle(Vector3.left, this.transform.forward);
-        _nowFowardAngle = (_targetVec.z < 0) ? -_nowFowardAngle : _nowFowardAngle;
+        _nowFowardAngle = (this.transform.forward.z < 0) ? -_nowFowardAngle : _nowFowardAngle;
 
         //回転する角度　絶対値としたいためdifferenceは使わない(現在の前方向を0として差を求めたいから)
         float _abstAngle = Mathf.Abs(_targetVecAngle - _nowFowardAngle); //0～360

@@ -62,8 +62,8 @@ public class CircleGage : MonoBehaviour
     // Update is called once per frame
     private void Update()
     {
-        //アクティブじゃないときは無意味
-        if (!m_isActive)
+        //アクティブじゃないときは無意味 (a looping gauge goes on past its end)
+        if (!m_isActive && !isLoop)
         {
             return;
         }
@@ -82,11 +82,11 @@ public class CircleGage : MonoBehaviour
         {
             return;
         }
-        if (m_countTime <= 0.0f)
+        if (isCountUp ? m_maxTime <= m_countTime : m_countTime <= 0.0f)
         {
             if (true == isLoop)
             {
-                m_countTime = m_maxTime;
+                m_countTime = isCountUp ? 0.0f : m_maxTime;
             }
             else
             {
@@ -94,7 +94,7 @@ public class CircleGage : MonoBehaviour
             }
         }
         //時間計測
-        m_countTime -= Time.deltaTime;
+        m_countTime += isCountUp ? Time.deltaTime : -Time.deltaTime;
 
         UpdateValue(m_countTime);
     }
@@ -123,7 +123,7 @@ public class CircleGage : MonoBehaviour
         }
 
         // Once the end is reached the action runs and the gauge stops, so it fires once per
-        // SetMax.
+        // SetMax; a looping gauge starts over in Update and fires at each end.
         bool endCheck = isCountUp ? m_maxTime <= count : count <= 0.0f;
         if (endCheck)
         {

@@ -51,10 +51,10 @@ public class ConstPosManager : MonoBehaviour
 		
 		Sequence seq = DOTween.Sequence ();
 		seq.AppendInterval (_time);
-		// Clears the slot after _time seconds even if ResetUsing freed it earlier and another
+		// Clears the slot after _time seconds, unless ResetUsing freed it earlier and another
 		// object has since claimed it.
 		seq.AppendCallback (() => {
-			m_usingList[_id] = null;
+			if (m_usingList[_id] == _obj) m_usingList[_id] = null;
 		});
 	}
 

@@ -109,7 +109,7 @@ public class CraftManager : MonoBehaviour
 
         // An item at -99 or below may only go into the second slot, never into an empty first
         // slot.
-        if (putNum <= 0 && _item.pote_strong <= -99f)
+        if (null == m_margeItems[(int)GameCommonManager.ID_PUT.PUT_1] && _item.pote_strong <= -99f)
         {
             GameUtility.ShowPopupNoneBtnAtConstPos((int)GameCommonManager.ID_PLATE_SIZE.SIZE_3,
                    GameUtility.SearchNormalText((int)GameCommonManager.ID_FIELD_TEXT.TEXT_80),

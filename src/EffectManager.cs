@@ -122,8 +122,7 @@ public class EffectManager : MonoBehaviour {
 		if(_isUniq && 0 < m_refCnt[(int)_effectType]){
 			return null;
 		}
-		// Never decremented here; the returned object has no timed cleanup, so the count for this
-		// type stays raised and later _isUniq calls of it return null.
+		// The returned object has no timed cleanup; the count drops when it is destroyed.
 		m_refCnt[(int)_effectType]++;
 
 		Vector3 margine = Vector3.zero;
@@ -143,8 +142,15 @@ public class EffectManager : MonoBehaviour {
 		}
 		explObj.transform.localScale = new Vector3 (explObj.transform.localScale.x * _scaleVec.Value.x, explObj.transform.localScale.y * _scaleVec.Value.y, explObj.transform.localScale.z * _scaleVec.Value.z);
 		explObj.transform.parent = _parent.transform;
+		GameCommonManager.GetInstance().StartCoroutine(ReleaseOnDestroy(explObj, _effectType));
 
 		return explObj.GetComponent<ParticleSystem> ();
+	}
+
+	static IEnumerator ReleaseOnDestroy(GameObject _obj, PARTICLE _effectType)
+	{
+		yield return new WaitUntil(() => _obj == null);
+		m_refCnt[(int)_effectType]--;
 	}
 
 	// エフェクト再生
@@ -220,7 +226,9 @@ public class EffectManager : MonoBehaviour {
 			Sequence seq = DOTween.Sequence ();
 			seq.AppendInterval (_time);
 			seq.AppendCallback (() => {
-				// Parents to the target only after the move ends, then zeroes the local rotation.
+				// Parents to the target only after the move ends, then zeroes the local rotation;
+				// an effect destroyed before then is left alone.
+				if (!explObj) return;
 				explObj.transform.parent = _target.transform;
 				explObj.transform.localEulerAngles = Vector3.zero;
 			});
@@ -257,10 +265,9 @@ public class EffectManager : MonoBehaviour {
 			if(!rend.material){
 				continue;
 			}
-			// A child whose material has no main texture ends the search, leaving mat at any
-			// earlier pick.
+			// A child whose material has no main texture is skipped.
 			if(!rend.material.mainTexture){
-				break;
+				continue;
 			}
 
 			mat = rend.material;

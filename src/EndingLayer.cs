@@ -54,7 +54,7 @@ public class EndingLayer : MonoBehaviour
 	}
 	private IEnumerator ShowLayerCol(int _endingID, bool _isBGon = true, bool _showContinuePopup = true, bool _backHome = false)
 	{
-		if(m_isShowLayer)
+		while(m_isShowLayer)
 		{
 			yield return null;
 		}

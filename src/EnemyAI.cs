@@ -420,14 +420,14 @@ public class EnemyAI : ObjectBase
         //落とし穴に落下中の場合.
         if(m_isPitfalls == true)
         {
-            m_followUI.SetDeactive();
+            if (m_followUI) m_followUI.SetDeactive();
             return false;
         }
 
         //プレイヤーが別の島に居る場合行動しません
         if (GameCommonManager.GetInstance().GetPlayer().status.IslandID != m_myCharaBase.status.IslandID)
         {
-            m_followUI.SetDeactive();
+            if (m_followUI) m_followUI.SetDeactive();
 
             if (m_nowState == STATE_ENEMY.WALK_AROUND)
             {
@@ -448,12 +448,12 @@ public class EnemyAI : ObjectBase
 
         if (m_myCharaBase.m_isDeath)
         {
-            m_followUI.SetDeactive();
+            if (m_followUI) m_followUI.SetDeactive();
             return false;
         }
         else
         {
-            m_followUI.UpdateLocal(false);
+            if (m_followUI) m_followUI.UpdateLocal(false);
         }
          
         m_animIntervalCnt += Time.deltaTime;
@@ -1036,9 +1036,8 @@ public class EnemyAI : ObjectBase
             angle = (angleVec.z < 0) ? -angle : angle;
             angle -= 90;
 
-            // Charges 15 units ahead to 1 above the ground there. The move runs on its own tween,
-            // so the hitbox is switched off by the next callback right away, not at the end of the
-            // charge.
+            // Charges 15 units ahead to 1 above the ground there. The move runs on its own tween;
+            // the interval after this callback keeps the hitbox on until the charge ends.
             Vector3 newPos = this.transform.forward * 15f + this.transform.position;
             float altitude = GameUtility.GetUptoDownPos(newPos);
             newPos = new Vector3(newPos.x, altitude + 1f, newPos.z);
@@ -1048,6 +1047,7 @@ public class EnemyAI : ObjectBase
             GameUtility.ShakeCamera(oneTime, 1.0f);
             this.transform.DOMove(newPos, oneTime).SetEase(Ease.Linear);
         });
+        m_enemyAtcSequence.AppendInterval(oneTime);
 
         //突進終了したら当たり判定を消す.
         m_enemyAtcSequence.AppendCallback(() =>
@@ -1056,7 +1056,7 @@ public class EnemyAI : ObjectBase
             StartAnim(ID_ANIM.STAY);
         });
 
-        // After the charge starts, 2 s pass before the animation flags are cleared.
+        // After the charge ends, 2 s pass before the animation flags are cleared.
         m_enemyAtcSequence.AppendInterval(2f);
 
         //突進終了したら当たり判定を消す.

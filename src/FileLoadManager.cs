@@ -56,6 +56,7 @@ public class FileLoadManager : MonoBehaviour
         str = str.Replace("\"", string.Empty);
         // Rows are split on '#', so a '#' inside a cell would break the row. A trailing comma
         // before a newline is dropped.
+        str = str.Replace("\r\n", "\n");
         str = str.Replace("\n", "#");
         str = str.Replace(",#", "#");
         var strList = str.Split('#');

@@ -1389,6 +1389,8 @@ public class GameCommonManager : MonoBehaviour
                         if (script.IsOpenLayer())
                         {
                             script.CloseLayer();
+                            if (!isAlreadyPause)
+                                GetInstance().Resume();
                         }
                         else//タイトル表示画面
                         {
@@ -1400,6 +1402,11 @@ public class GameCommonManager : MonoBehaviour
                         }
                         break;
                     }
+                default:
+                    // Nothing opens in the other scenes, so the pause is undone at once.
+                    if (!isAlreadyPause)
+                        GetInstance().Resume();
+                    break;
             }
         }
     }

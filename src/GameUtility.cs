@@ -112,7 +112,7 @@ public class GameUtility : MonoBehaviour
     public static void ShowTalkText(GameObject _target, string _str, float _time, float _scale = 1f, float moveYDir = 80f, int _type = 0, bool _isSetChild = true, bool _isQuick = false)
     {
         GameObject obj = new GameObject();
-        Text uiText = obj.GetComponent<Text>();
+        Text uiText = obj.AddComponent<Text>();
         if (null == uiText)
         {
             return;

@@ -29,7 +29,8 @@ public class InputName : MonoBehaviour {
             return;
         }
 
-        if (m_keyboard.status == TouchScreenKeyboard.Status.Done)
+        // Done, or closed by cancel or lost focus.
+        if (m_keyboard.status != TouchScreenKeyboard.Status.Visible)
         {
             if( string.Empty == m_keyboard.text)
             {

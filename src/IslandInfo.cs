@@ -46,6 +46,7 @@ public class IslandInfo
         m_updateTime = _src.m_updateTime;
         m_islandType = _src.m_islandType;
         m_itemMaxNum = _src.m_itemMaxNum;
+        m_isDoneSpecial = _src.m_isDoneSpecial;
     }
 
     public IslandInfo()

@@ -49,7 +49,7 @@ public class ItemData
         _outItemObj.m_dummyTotalScore = _itemData.m_dummyTotalScore;
         _outItemObj.m_itemUniqID        = _itemData.m_itemUniqID;
         _outItemObj.m_level             = _itemData.m_level;
-        _outItemObj.m_rareItemIdx = _itemData.m_rareItemIdx = -1;
+        _outItemObj.m_rareItemIdx = _itemData.m_rareItemIdx;
         _outItemObj.m_name              = _itemData.m_name;
         _outItemObj.m_holyResID         = _itemData.m_holyResID;
         _outItemObj.m_potentialTextBySave = _itemData.m_potentialTextBySave;
@@ -72,7 +72,7 @@ public class ItemData
         _outItemData.m_dummyTotalScore = _ItemObj.m_dummyTotalScore;
         _outItemData.m_itemUniqID = _ItemObj.m_itemUniqID;
         _outItemData.m_level = _ItemObj.m_level;
-        _outItemData.m_rareItemIdx = _ItemObj.m_rareItemIdx = -1;
+        _outItemData.m_rareItemIdx = _ItemObj.m_rareItemIdx;
         _outItemData.itemSpecialInfoOne_color = _ItemObj.m_itemSpecialInfoOne.color;
         _outItemData.itemSpecialInfoOne_num = _ItemObj.m_itemSpecialInfoOne.num;
         _outItemData.m_name = _ItemObj.m_name;

@@ -114,9 +114,8 @@ public class ItemManager : MonoBehaviour
             // 肉の場合はタイマーがある
             if (!ReferenceEquals(null, item.m_remainTimeGage) && item.m_remainTimeGage.GetRemainTime() <= 0f)
             {
-                // An expired item is removed from the world list here, but the loop still runs the
-                // fall and pickup checks for it this frame, since there is no continue after the
-                // timer branch.
+                // An expired item is removed from the world list here and skips the fall and
+                // pickup checks.
                 DeleteWorldItem(item);
                 Sequence s = DOTween.Sequence();
 
@@ -130,6 +129,7 @@ public class ItemManager : MonoBehaviour
                 {
                     Destroy(item.gameObject);
                 });
+                continue;
             }
 
 

@@ -149,9 +149,9 @@ public class ItemUIInfo : MonoBehaviour
     */
     public void ActiveAllRustRateMark(int _allNum)
     {
-        // _allNum is a count starting at index 0, so it must be below the array length; the counts
-        // at or above it are logged and ignored, and marks already shown are not hidden.
-        if (m_rustRateMark.Length <= _allNum)
+        // _allNum is a count starting at index 0, so it may be the array length at most; larger
+        // counts are logged and ignored, and marks already shown are not hidden.
+        if (m_rustRateMark.Length < _allNum)
         {
             Debug.LogError("マーク用idxオーバー");
             return;

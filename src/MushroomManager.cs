@@ -162,8 +162,8 @@ public class MushroomManager : MonoBehaviour
         //リストからボタンにひもづく実を持っている　もしくはもっともレアリティが低いものを取得
         int potentialSum = m_mushroomUIInfos[_idx].potential;
         Item equalEmptyMushroom = null;
-        // No break, so the last match in the sorted list wins. If nothing matches, the
-        // lowest-potential item is used.
+        // No break, so the last match in the sorted list wins. If nothing matches (the last
+        // button also counts higher potentials), its lowest remaining item is used.
         foreach (Item mushroomInfo in m_haveMushroomInfoList)
         {
             if (potentialSum == GetPotential(mushroomInfo))
@@ -174,7 +174,7 @@ public class MushroomManager : MonoBehaviour
 
         if (null == equalEmptyMushroom)
         {
-            equalEmptyMushroom = m_haveMushroomInfoList[0];
+            equalEmptyMushroom = m_haveMushroomInfoList.Find(m => potentialSum <= GetPotential(m));
         }
 
         //キノコセット

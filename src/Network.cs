@@ -101,6 +101,7 @@ public class Network : MonoBehaviour
                     Debug.Log("NCMBエラー->再チャレンジ"+e);
                     {   // 再チャレンジ
                         NCMBObject objRep = new NCMBObject("HighScore");
+                        SetObjValue(objRep, _days, _score, _weaponStr, _purchaseStr);
                         objRep.SaveAsync((NCMBException ex) => {
                             if (ex != null)
                             {
@@ -381,6 +382,7 @@ public class Network : MonoBehaviour
                     if (obj.ContainsKey("PassInfo"))
                     {
                         string passInfoStr = obj["PassInfo"].ToString();
+                        isMsg = !string.IsNullOrEmpty(passInfoStr);
 
                         s_isNetwork = true;
                         NCMBObject saveObj = new NCMBObject("HighScore");

@@ -23,13 +23,13 @@ public class OpeningEnemyList : MonoBehaviour
             Transform targetEnemy = cardItem.transform.Find("Enemy");
             if (null == targetEnemy)
             {
-                break;
+                continue;
             }
 
             ObjectBase pauseObj = targetEnemy.GetComponent<ObjectBase>();
             if (null == pauseObj)
             {
-                break;
+                continue;
             }
 
             pauseObj.Pause();

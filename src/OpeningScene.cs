@@ -468,7 +468,8 @@ public class OpeningScene : MonoBehaviour
         // is cleared so the next close does not send again.
         if (list.m_isInputExplain)
         {
-            StartCoroutine(SendRankScoreAndSetScore(this));
+            // Run on the manager: from game over this object is hidden 0.2 s after closing.
+            GameCommonManager.GetInstance().StartCoroutine(SendRankScoreAndSetScore(GameCommonManager.GetInstance()));
             list.m_isInputExplain = false;
         }
 

@@ -851,7 +851,7 @@ public class PurchaseManager : MonoBehaviour
         //現在のタイムをintにする
         sec = System.Convert.ToInt32(time);
         //秒が60秒以上あったとき分を計算
-        if (sec > 60)
+        if (sec >= 60)
         {
             min = sec / 60;//分に送る
 
@@ -859,7 +859,7 @@ public class PurchaseManager : MonoBehaviour
             sec = sec % 60;
         }
         //分が60分以上あったとき時を計算
-        if (min > 60)
+        if (min >= 60)
         {
             hour = min / 60;//時間に送る
 

@@ -246,6 +246,8 @@ public class RankingLayer : MonoBehaviour
         m_scoreNCMBobjList = Network.GetHighScoreList();
 		if(null == m_scoreNCMBobjList)
 		{
+			// Not built, so the next open fetches again.
+			m_addScoreNodeList = null;
 			yield break;
 		}
 
@@ -393,6 +395,7 @@ public class RankingLayer : MonoBehaviour
 
 		if(null == m_weaponNCMBobjList)
 		{
+			m_addWeaponNodeList = null;
 			yield break;
 		}
 
@@ -522,6 +525,7 @@ public class RankingLayer : MonoBehaviour
 
 		if(null == m_scoreAttackNCMBobjList)
 		{
+			m_addScoreAttackNodeList = null;
 			yield break;
 		}
 
@@ -747,9 +751,8 @@ public class RankingLayer : MonoBehaviour
 			}
 			//更新.
 			ClearData();
-			ShowRankingLayer(Network.s_myRank_score - 4);
-			// This runs right after the coroutine starts, before the new entries have arrived.
-			ShowItemDetailByObjId(Network.s_userInfo_obj_id, Network.s_userName);
+			// The detail is looked up once the new page has been fetched and built.
+			StartCoroutine(ShowItemDetailByObjIdCol(ShowRankingListCol(Network.s_myRank_score - 4), Network.s_userInfo_obj_id));
 		}
 		else if(1 == m_whitchShow)
 		{
@@ -766,8 +769,7 @@ public class RankingLayer : MonoBehaviour
 			}
 			//更新.
 			ClearData();
-			ShowWeaponLayer(Network.s_myRank_weapon - 4);
-			ShowItemDetailByObjId(Network.s_weaponScore_obj_id, Network.s_userName);
+			StartCoroutine(ShowItemDetailByObjIdCol(ShowWeaponListCol(Network.s_myRank_weapon - 4), Network.s_weaponScore_obj_id));
 		}
 		else if(3 == m_whitchShow)
 		{
@@ -784,9 +786,14 @@ public class RankingLayer : MonoBehaviour
 			}
 			//更新.
 			ClearData();
-			ShowScoreAttackRankingLayer(Network.s_myRank_scoreAttack - 4);
-			ShowItemDetailByObjId(Network.s_weaponScore_obj_id_scoreAttack, Network.s_userName);
+			StartCoroutine(ShowItemDetailByObjIdCol(ShowScoreAttackRankingListCol(Network.s_myRank_scoreAttack - 4), Network.s_weaponScore_obj_id_scoreAttack));
 		}
+	}
+
+	private IEnumerator ShowItemDetailByObjIdCol(IEnumerator _showListCol, string _objID)
+	{
+		yield return StartCoroutine(_showListCol);
+		ShowItemDetailByObjId(_objID, Network.s_userName);
 	}
 
 	/// <summary>
@@ -855,10 +862,17 @@ public class RankingLayer : MonoBehaviour
 		if(0 == m_whitchShow)
 		{
 			m_selectItem_score = _item;
+			m_creatorName_score = _creatorName;
+		}
+		else if(1 == m_whitchShow)
+		{
+			m_selectItem_weapon = _item;
+			m_creatorName_weapon = _creatorName;
 		}
 		else
 		{
-			m_selectItem_weapon = _item;
+			m_selectItem_scoreAttack = _item;
+			m_creatorName_scoreAttack = _creatorName;
 		}
 
 		// The panel is cleared first, so fields this item does not set do not keep the previous

@@ -229,6 +229,8 @@ public class SwordStone : MonoBehaviour
                 uint uniqID = GameCommonManager.GetInstance().m_itemManager.GetUniqID();
                 Item newitem = GameCommonManager.GetInstance().m_ItemPopManager.CreateHaveItem(
                     oldInfo.GetItemType(), oldInfo.m_weaponType, oldInfo.GetPotentialDic(), oldInfo.m_holyResID, uniqID, oldInfo.m_level, oldInfo.m_name);
+                // The equip below then finds this inventory copy.
+                oldInfo.m_itemUniqID = uniqID;
 
                 seq.AppendCallback(() => {
                     GameUtility.ShowFlavorText(string.Format(GameUtility.SearchNormalText(123), oldInfo.m_name), 2f);
@@ -244,8 +246,7 @@ public class SwordStone : MonoBehaviour
                 seq.AppendCallback(() => {
                     if (!object.ReferenceEquals(null, oldInfo))
                     {
-                        // The equip looks up oldInfo.m_itemUniqID, not the uniqID just generated
-                        // for the inventory copy.
+                        // oldInfo.m_itemUniqID is the inventory copy's id when one was made above.
                         Item newitem = GameCommonManager.GetInstance().m_itemManager.SearchHaveItem(oldInfo.m_itemUniqID);
                         StartCoroutine(GameCommonManager.GetInstance().m_itemManager.EquipWeapon(newitem));
                     }
@@ -316,10 +317,8 @@ public class SwordStone : MonoBehaviour
 
         for (int i =0; i< count; i++)
         {
-            // Each earlier insert shifts later positions by one, so this inserts at 12*(i+1) on
-            // the grown string; breaks after the first therefore fall every 13 characters of the
-            // original text.
-            str = str.Insert(12 * (i + 1), "\n");
+            // Each earlier insert shifts later positions by one, hence the + i.
+            str = str.Insert(12 * (i + 1) + i, "\n");
         }
 
         m_swordExplainText.text = str;
@@ -345,8 +344,8 @@ public class SwordStone : MonoBehaviour
     //==============================================
     public IEnumerator StartSwordFallAnim(Item _holySword)
     {
-        // The current sword is faded out but the field is kept; the new object created below is
-        // not stored in m_swordObj.
+        // The current sword is faded out but the field is kept until its pull has started; the
+        // new object created below is stored in m_swordObj after that.
         if (!object.ReferenceEquals(null, m_swordObj) && !object.ReferenceEquals(null, m_swordObj.gameObject))
         {
             GameUtility.Shun(m_swordObj.gameObject, 0.2f, 0f);

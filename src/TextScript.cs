@@ -133,7 +133,7 @@ public class TextScript : MonoBehaviour
 
         List<string> strList = new List<string>();
         // The pair must be replaced before the single "\n", or a stray "\r" would remain.
-        string all = _str.Replace("\n\r", "#");
+        string all = _str.Replace("\r\n", "#");
         all = all.Replace("\n", "#");
         // "<NX>" followed by a newline ends the page early; both markers are removed before
         // display.
@@ -156,7 +156,8 @@ public class TextScript : MonoBehaviour
                     int kaigyouStop_hitPos = all.IndexOf("@", pos_pre + 1);
                     if (kaigyouStop_hitPos != -1 && kaigyouStop_hitPos < limitPos)
                     {
-                        pos_pre = kaigyouStop_hitPos + 1; //改行しない文字位置の次が改行位置
+                        // A marker at the very end has no newline after it, so the page ends on it.
+                        pos_pre = Mathf.Min(kaigyouStop_hitPos + 1, all.Length - 1); //改行しない文字位置の次が改行位置
                         break;
                     }
                 }

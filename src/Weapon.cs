@@ -402,11 +402,11 @@ public class Weapon : MonoBehaviour
 			   // The warning only reports a double enable and does not stop it, so the collider
 			   // and trail still end up on. This lets a maintainer spot overlapping attack windows
 			   // in the log without changing behaviour.
-			   if( m_weaponCollider.enabled == true )
+			   if( null != m_weaponCollider && m_weaponCollider.enabled == true )
 			   {
 				   Debug.LogWarning("trueの攻撃コリジョンを再度trueにしようとした");
 			   }
-			   m_weaponCollider.enabled = true;
+			   if( null != m_weaponCollider ) m_weaponCollider.enabled = true;
 			   Debug.Log("攻撃コリジョンOn " + this.name);
 			   if (m_trailObj)
 			   {
@@ -422,13 +422,13 @@ public class Weapon : MonoBehaviour
     {
 		// The same double-enable check as the delayed version. It only logs and then enables
 		// anyway, so repeated calls in one swing are harmless to the end state.
-		if (m_weaponCollider.enabled == true)
+		if (null != m_weaponCollider && m_weaponCollider.enabled == true)
 		{
 			Debug.LogWarning("trueの攻撃コリジョンを再度trueにしようとした");
 		}
 		// This runs at once with no delay. Use SetColliderActiveDelay when the hit must line up
 		// with a later point in the swing.
-		m_weaponCollider.enabled = true;
+		if (null != m_weaponCollider) m_weaponCollider.enabled = true;
 		Debug.Log("攻撃コリジョンOn " + this.name);
 		if (m_trailObj)
 		{

@@ -152,12 +152,18 @@ public class WeaponListLayer : MonoBehaviour {
 				int top_key = 0;
 				foreach( KeyValuePair<int, string> info in SaveLoad.m_saveInfo_weaponList )
 				{
+					// Node 0 holds the first sword shown in the list.
+					if( "1" != SaveLoad.GetWeaponInfo( info.Key, SaveLoad.WEAPON_STR_KEY.IS_SHOW_LIST ) ) { continue; }
 					top_key = info.Key;
 					break;
 				}
 
 				//説明時、開いた先頭アイテムを表示しておく
-				SelectItem( m_itemNodeList[ 0 ], int.Parse( SaveLoad.GetWeaponInfo( top_key, SaveLoad.WEAPON_STR_KEY.NETWORK_SWORD_UNIQ_ID ) ) );
+				string uniq_id = SaveLoad.GetWeaponInfo( top_key, SaveLoad.WEAPON_STR_KEY.NETWORK_SWORD_UNIQ_ID );
+				if( !string.IsNullOrEmpty( uniq_id ) )
+				{
+					SelectItem( m_itemNodeList[ 0 ], int.Parse( uniq_id ) );
+				}
 			}
 
 			return;
@@ -243,9 +249,10 @@ public class WeaponListLayer : MonoBehaviour {
 		if( 0 < count )
 		{
 			int top_key = 0;
-			// The first dictionary entry is taken as the top sword and assumed to match node 0.
+			// The first sword shown in the list is the one on node 0.
 			foreach( KeyValuePair<int, string> info in SaveLoad.m_saveInfo_weaponList )
 			{
+				if( "1" != SaveLoad.GetWeaponInfo( info.Key, SaveLoad.WEAPON_STR_KEY.IS_SHOW_LIST ) ) { continue; }
 				top_key = info.Key;
 				break;
 			}
@@ -505,7 +512,7 @@ public class WeaponListLayer : MonoBehaviour {
 			rect.sizeDelta = new Vector2( rect.sizeDelta.x, 130 * (( m_itemNodeList.Count / 4 ) + 1 ));
 
 			//移動させる
-			m_itemNodeParent.transform.DOLocalMoveY( 130 * (( m_itemNodeList.Count / 4 ) + 1 ), 0.2f - m_itemNodeParent.transform.localPosition.y - 520.0f, false );
+			m_itemNodeParent.transform.DOLocalMoveY( 130 * (( m_itemNodeList.Count / 4 ) + 1 ) - m_itemNodeParent.transform.localPosition.y - 520.0f, 0.2f, false );
 
 			//音楽
 			GameCommonManager.GetInstance().m_audioManager.PlaySE( GameCommonManager.GetInstance().m_mainCanvas.transform.position, AudioManager.ID_SE.HOLY, 1, 0.5f );

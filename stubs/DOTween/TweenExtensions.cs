@@ -9,6 +9,13 @@ namespace DG.Tweening
 			return t;
 		}
 
+		// DOKill on that object kills the tween too.
+		public static T SetTarget<T>(this T t, object target) where T : Tween
+		{
+			if (t != null && t.active) t.target = target;
+			return t;
+		}
+
 		public static T SetEase<T>(this T t, Ease ease) where T : Tween
 		{
 			if (t != null && t.active) t.ease = ease;

@@ -51,9 +51,12 @@ namespace Nordavik.SS
             texAlpha.SetPixels(pixel);
             texAlpha.Apply();
             // The full-size square texture is replaced by a m_TextureSize square copy.
+            var texSquare = texAlpha;
             texAlpha = CreateResizeTex(texAlpha, m_TextureSize, m_TextureSize);
             var bytes = texAlpha.EncodeToPNG();
             Destroy(tex);
+            Destroy(texSquare);
+            Destroy(texAlpha);
             if(name == null) {
                 name = DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss");
             }
