@@ -152,18 +152,12 @@ public class WeaponListLayer : MonoBehaviour {
 				int top_key = 0;
 				foreach( KeyValuePair<int, string> info in SaveLoad.m_saveInfo_weaponList )
 				{
-					// Node 0 holds the first sword shown in the list.
-					if( "1" != SaveLoad.GetWeaponInfo( info.Key, SaveLoad.WEAPON_STR_KEY.IS_SHOW_LIST ) ) { continue; }
 					top_key = info.Key;
 					break;
 				}
 
 				//説明時、開いた先頭アイテムを表示しておく
-				string uniq_id = SaveLoad.GetWeaponInfo( top_key, SaveLoad.WEAPON_STR_KEY.NETWORK_SWORD_UNIQ_ID );
-				if( !string.IsNullOrEmpty( uniq_id ) )
-				{
-					SelectItem( m_itemNodeList[ 0 ], int.Parse( uniq_id ) );
-				}
+				SelectItem( m_itemNodeList[ 0 ], int.Parse( SaveLoad.GetWeaponInfo( top_key, SaveLoad.WEAPON_STR_KEY.NETWORK_SWORD_UNIQ_ID ) ) );
 			}
 
 			return;
@@ -249,10 +243,9 @@ public class WeaponListLayer : MonoBehaviour {
 		if( 0 < count )
 		{
 			int top_key = 0;
-			// The first sword shown in the list is the one on node 0.
+			// The first dictionary entry is taken as the top sword and assumed to match node 0.
 			foreach( KeyValuePair<int, string> info in SaveLoad.m_saveInfo_weaponList )
 			{
-				if( "1" != SaveLoad.GetWeaponInfo( info.Key, SaveLoad.WEAPON_STR_KEY.IS_SHOW_LIST ) ) { continue; }
 				top_key = info.Key;
 				break;
 			}

@@ -126,6 +126,11 @@ public class CraftTests
 		host.Do("wait 16");
 		Assert.DoesNotContain(gcm.m_itemManager.GetWorldItemList(), i => i.GetItemType() == TYPE_ITEM.FIRE_PLACE);
 		Assert.Contains(gcm.m_itemManager.GetWorldItemList(), i => i.GetItemType() == TYPE_ITEM.PITFALLS);
+
+		// Pitfalls of potential 1, 3, 4 and 6 fill three buttons, the last with 4 and 6: it places those two and no other.
+		Item[] pits = new[] { 1, 2, 3, 4 }.Select(power => Give(TYPE_ITEM.PITFALLS, 0, power)).ToArray();
+		host.Do("click PitfallsButtonManager/m_buttonObjs_2", "wait 2", "click PitfallsButtonManager/m_buttonObjs_2", "wait 2");
+		Assert.Equal(pits.Take(2), gcm.m_itemManager.GetHaveItemList());
 		Assert.Empty(host.Errors);
 	}
 

@@ -42,6 +42,15 @@ public class FightTests
 		Assert.Contains(Game.m_itemManager.GetWorldItemList(), i => i.GetItemType() == Item.TYPE_ITEM.MEAT
 			&& (i.transform.position - Player.transform.position).magnitude < 8);
 		Assert.True(SaveLoad.m_saveInfo_killEnemyList.ContainsKey((int)EnemyAI.TYPE_ENEMY.WOLF));
+
+		// A hit on an enemy already dying scores and drops nothing more.
+		EnemyAI wolf = PopInFront(EnemyAI.TYPE_ENEMY.WOLF, 8);
+		wolf.m_myCharaBase.Damaged(Player.gameObject, 100);
+		host.Do("wait 0.1");
+		score = Game.m_score;
+		wolf.m_myCharaBase.Damaged(Player.gameObject, 100);
+		Assert.Equal(score, Game.m_score);
+		host.Do("wait 2");
 		Assert.Empty(host.Errors);
 	}
 

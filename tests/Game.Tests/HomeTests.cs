@@ -80,8 +80,11 @@ public class HomeTests
 		string dir = Play.NewDataDir();
 		Host host = Play.StartRun(0, dir);
 		host.Do("tap DebugManager.OnClick_weapon_sword");
+		Item rare = Play.Give(Item.TYPE_ITEM.STONE, 1, 12);
+		rare.m_rareItemIdx = 0;
 		GoHomeWithMeats(host);
 		host.Do("click Tutorial_home(Clone)/m_buttonA", "click m_meatButton", "click m_sleepButton", "wait 3");
+		Assert.Equal(0, rare.m_rareItemIdx);
 
 		host = Play.Boot(dir);
 		string screen = host.Do("wait 1", "click m_tochStartBG", "screen");
@@ -92,6 +95,7 @@ public class HomeTests
 		ItemManager items = GameCommonManager.GetInstance().m_itemManager;
 		Assert.Equal(1, HomeMeatsInBag());
 		Assert.Equal(Item.TYPE_WEAPON.SWORD_HOLY_001, items.GetPlayerEquipItem().m_weaponType);
+		Assert.Equal(0, items.SearchHaveItem(rare.m_itemUniqID).m_rareItemIdx);
 		Assert.Empty(host.Errors);
 
 		host = Play.Boot(dir);

@@ -47,6 +47,9 @@ public class MenuTests
 		Assert.Equal("0", SaveLoad.GetWeaponInfo(5, SaveLoad.WEAPON_STR_KEY.IS_SHOW_LIST));
 		screen = host.Do("click m_videoButton", "wait 1", "screen");
 		Assert.Contains("m_percent_sita_have: 6", screen);
+		// Six slots make two rows of 130; the list moves so that they end at the bottom of its 520 high view.
+		Transform nodes = Host.Find<WeaponListLayer>().GetComponentsInChildren<Transform>(true).First(t => t.name == "m_itemNodeParent");
+		Assert.Equal(130 * 2 - 520, nodes.localPosition.y, 1);
 		Assert.Empty(host.Errors);
 	}
 
@@ -71,7 +74,7 @@ public class MenuTests
 	{
 		var store = new
 		{
-			HighScore = new object[] { new { Name = "Alice", Days = 30, Score = 3000, WeaponInfoStr = Sword(7, "Alice Blade") }, new { Name = "Bob", Days = 12, Score = 1200 } },
+			HighScore = new object[] { new { Name = "Alice", Days = 30, Score = 3000, WeaponInfoStr = Sword(7, "Alice Blade") }, new { Name = "Bob", Days = 12, Score = 1200, WeaponInfoStr = Sword(9, "Bob Blade") } },
 			Weapon = new object[] { new { WeaponName = "Alice Blade", TotalPoint = 300, Level = 3, CreatorName = "Alice", WeaponInfoStr = Sword(7, "Alice Blade") } },
 			ScoreAttackWeapon = new object[] { new { WeaponName = "Quick Edge", TotalPoint = 90, Level = 3, CreatorName = "Carol", WeaponInfoStr = Sword(8, "Quick Edge") } },
 		};
@@ -83,6 +86,7 @@ public class MenuTests
 		Assert.Contains("RankingLayer/m_myRankText: 2", screen);
 		Assert.Contains("m_creatorNameText: Alice", screen);
 		Assert.Contains("\"Name\": \"Me\"", File.ReadAllText(Path.Combine(dir, "ncmb.json")));
+		Assert.Contains("m_creatorNameText: Bob", host.Do("click RankingNode(Clone)#2", "screen"));
 		screen = host.Do("click m_weaponBtnCanvasGroup", "wait 2", "click ToMyRankButton", "wait 1", "screen");
 		Assert.Contains("Text_name: Alice Blade", screen);
 		Assert.Contains("m_creatorNameText: Me", screen);
@@ -90,6 +94,24 @@ public class MenuTests
 		screen = host.Do("click m_scoreAttackBtnCanvasGroup", "wait 2", "click RankingNode(Clone)", "screen");
 		Assert.Contains("Text_name: Quick Edge", screen);
 		Assert.Contains("RankingLayer/m_nameText: Blade1", screen);
+		// Each tab shows again what was last chosen on it, with its creator.
+		screen = host.Do("click m_weaponBtnCanvasGroup", "wait 1", "screen");
+		Assert.Contains("RankingLayer/m_nameText: Blade2", screen);
+		Assert.Contains("m_creatorNameText: Me", screen);
+		screen = host.Do("click m_scoreBtnCanvasGroup", "wait 1", "screen");
+		Assert.Contains("RankingLayer/m_nameText: Bob Blade", screen);
+		Assert.Contains("m_creatorNameText: Bob", screen);
+
+		// A record the server lost is sent again whole; a rank past the first page is fetched and shown.
+		var crowd = new { HighScore = Enumerable.Range(0, 100).Select(i => new { Name = "P" + i, Days = 30 + i, Score = 100 }).ToArray() };
+		dir = Data(2, new { DAYS = 20f, HIGH_SCORE = 2000, MY_BEST_WEAPON_ID = 2, USER_NAME = "Me", OBJ_ID_USER_DATA = "gone01" }, crowd);
+		host = Boot(dir);
+		screen = host.Do("click RankingButton", "wait 2", "screen");
+		Assert.Contains("RankingLayer/m_myRankText: 101", screen);
+		Assert.Contains("\"Name\": \"Me\"", File.ReadAllText(Path.Combine(dir, "ncmb.json")));
+		screen = host.Do("click ToMyRankButton", "wait 2", "screen");
+		Assert.Contains("RankingLayer/m_nameText: Blade2", screen);
+		Assert.Contains("m_creatorNameText: Me", screen);
 
 		// Offline the server can't be reached: the ranking refuses, and the notice and the master data stay unread.
 		var offlineStore = new { Version = new[] { new { AddSTARateEndless = 2 } }, HighScore = new[] { new { objectId = "me0001", PassInfo = "MSG=Welcome back" } } };
@@ -123,6 +145,7 @@ public class MenuTests
 		Assert.DoesNotContain("CreditLayer", screen);
 		Assert.Contains("You received 300 gems!", screen);
 		Assert.Contains("Welcome back", screen);
+		Assert.DoesNotContain("No new notices.", screen);
 		Assert.Contains("m_text_gem: 300", screen);
 		host.Do("click m_tochStartBG", "wait 3");
 		Assert.Equal(-250, Host.Find<ButtonManager>().transform.parent.Find("m_attackBtnObj").localPosition.x);
@@ -189,6 +212,7 @@ public class MenuTests
 		Host host = Boot(Data(0));
 		string screen = host.Do("click SettingButton", "wait 1", "key Escape", "wait 1", "screen");
 		Assert.DoesNotContain("SettingLayer", screen);
+		Assert.False(GameCommonManager.GetInstance().IsGamePause());
 		screen = host.Do("click m_tochStartBG", "wait 3", "key Escape", "screen");
 		Assert.Contains("Return to the title?", screen);
 		screen = host.Do("click m_buttonA", "wait 3", "screen");
