@@ -41,7 +41,7 @@ public class EndingTests
 		Assert.NotNull(rex);
 		Assert.Equal(new[] { 12, 7 }, gcm.m_islandManager.m_createIslandList.ConvertAll(i => i.m_islandInfo.m_isLandID).ToArray());
 
-		// The fight itself is another job's; the boss's own death call ends it.
+		// The fight itself is tested in FightTests; the boss's own death call ends it.
 		rex.GetComponent<CharaBase>().Die();
 		// The after-ending opens on its own page, not on the last page of the ending before.
 		screen = host.Do("wait 8", "screen");

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Fighting, enemies and game over (jobs 19, 20, 27), in a free run started from the title.
+// Fighting, enemies and game over, in a free run started from the title.
 public class FightTests
 {
 	static GameCommonManager Game { get { return GameCommonManager.GetInstance(); } }

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The title's menus and the remaining screens (jobs 6-12, 30-32).
+// The title's menus and the remaining screens.
 public class MenuTests
 {
 	// A saved holy sword as the game records it (tab-separated fields, listed, network id 10000000N).
