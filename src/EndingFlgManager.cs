@@ -80,7 +80,7 @@ public class EndingFlgManager {
 				endingKind = ENDING_PATTERN.NONE;
 			}
 			//はねこ島にいたらTRUE表示しない
-			if(GameCommonManager.GetInstance ().GetPlayer ().status.IslandID == 12){
+			if(GameCommonManager.GetInstance ().GetPlayer ().status.IslandID == OpeningScene.IDX_START_ISLAND){
 				endingKind = ENDING_PATTERN.NONE;
 			}
 			break;

@@ -158,7 +158,7 @@ public class EndingManager : MonoBehaviour {
 		EndingFlgManager.m_endTrueEnding = true;
 
 		// はね子の島表示
-		GameCommonManager.GetInstance().m_islandManager.GetIsland(12).gameObject.SetActive(true);
+		GameCommonManager.GetInstance().m_islandManager.GetIsland(OpeningScene.IDX_START_ISLAND).gameObject.SetActive(true);
 
 		Sequence seq = DOTween.Sequence ();
 		seq.AppendCallback (()=>{

@@ -299,7 +299,7 @@ public class EnemyAI : ObjectBase
             GameObject prefab = GameCommonManager.GetInstance().m_resManager.GetResource<GameObject>("Prefab/UI/EnemyGage_HP");
             // Spawned far off screen so it does not flash at the origin before FollowUI first
             // positions it.
-            GameObject localCanvasObj = GameObject.Instantiate(prefab, new Vector3(-9999, -9999, 0), Quaternion.identity) as GameObject;
+            GameObject localCanvasObj = GameObject.Instantiate(prefab, new Vector3(-9999, -9999, 0), Quaternion.identity);
             localCanvasObj.transform.SetParent(GameCommonManager.GetInstance().m_enemyGageParent.transform);
             localCanvasObj.transform.localScale = prefab.transform.localScale;
             localCanvasObj.transform.localRotation = prefab.transform.localRotation;
@@ -591,13 +591,9 @@ public class EnemyAI : ObjectBase
 
         // On the frame the state changes, no action runs. The new state's table is used from the
         // next frame.
-        if (isAiActionSkip)
+        if (!isAiActionSkip)
         {
-            ;
-        }
-        else
-        {
-            bool isActionChange = AI_actionByState(m_nowState, dir);
+            AI_actionByState(m_nowState, dir);
         }
 
         m_nowActionTIme += Time.deltaTime;
@@ -1143,14 +1139,14 @@ public class EnemyAI : ObjectBase
     /// While false, the last flee direction is reused; SetAction turns it back on after 1 s.
     /// </summary>
     bool m_changeVecFlg = true;
-    Vector3 toVec = Vector3.zero;
+    Vector3 m_runAwayVec = Vector3.zero;
 
     private void AIact_runaway(float _runSpeed)
     {
         if(m_changeVecFlg)
         {
             m_changeVecFlg = false;
-            toVec = this.transform.position - m_targetPlayerCharaBase.transform.position;
+            m_runAwayVec = this.transform.position - m_targetPlayerCharaBase.transform.position;
             Vector3 islandPos = GameCommonManager.GetInstance().m_islandManager.GetIsland(m_myCharaBase.status.IslandID).GetPosition();
             Vector3 toIslandLengthVec = this.transform.position - islandPos;
             // A squared length is compared with m_innterDistance as is, so that value acts as a
@@ -1163,7 +1159,7 @@ public class EnemyAI : ObjectBase
                 // Near the island edge the enemy flees along the outward vector turned by ±100
                 // degrees, so it heads back inland instead of off the island, and holds that
                 // heading for 1 s.
-                toVec = Quaternion.Euler(0, 100*GameUtility.GetRandMinus(), 0) * toIslandLengthVec;
+                m_runAwayVec = Quaternion.Euler(0, 100*GameUtility.GetRandMinus(), 0) * toIslandLengthVec;
 
                 GameUtility.SetAction(() =>
                 {
@@ -1182,14 +1178,14 @@ public class EnemyAI : ObjectBase
         }
         
 
-        float angle = Vector3.Angle(Vector3.left, toVec);
-        angle = (toVec.z < 0) ? -angle : angle;
+        float angle = Vector3.Angle(Vector3.left, m_runAwayVec);
+        angle = (m_runAwayVec.z < 0) ? -angle : angle;
         var from = this.transform.rotation;
         var to = Quaternion.AngleAxis(angle - 90, Vector3.up);
         // A fixed factor of 0.1 per call, not time-scaled.
         this.transform.rotation = Quaternion.Slerp(from, to, 0.1f);
 
-        Vector3 atcDirVec = toVec.normalized * _runSpeed * Time.deltaTime;
+        Vector3 atcDirVec = m_runAwayVec.normalized * _runSpeed * Time.deltaTime;
         Vector3 newPos = this.transform.position + atcDirVec;
 
 

@@ -20,9 +20,7 @@ public class FoodManager : MonoBehaviour
     public float m_stockNumFloat { get; set; }
     private float m_oldStockNum;
 
-    private bool 
-
-        effectFlg;
+    private bool effectFlg;
 
     // Use this for initialization
     void Start()
@@ -110,7 +108,7 @@ public class FoodManager : MonoBehaviour
             // Resets the cached value so the next update rewrites the text.
             m_oldStockNum = (int)baseValue;
             effectFlg = true;
-            var sequence = DOTween.Sequence().
+            DOTween.Sequence().
                 AppendInterval(3.0f).
                 AppendCallback(()=>
                 {

@@ -3,10 +3,6 @@ using UnityEngine;
 
 public class FuwaFuwaShun : MonoBehaviour {
 
-    public FuwaFuwaShun()
-    {
-    }
-
     public void StartFuwafuwa()
     {
         Vector3 startPos = transform.localPosition;

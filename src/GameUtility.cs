@@ -82,8 +82,8 @@ public class GameUtility : MonoBehaviour
           {
               // lastPos starts at the camera position before the shake, so the first delta is
               // measured from there.
-              Vector3 def = value - lastPos;
-              camera.position += def;
+              Vector3 delta = value - lastPos;
+              camera.position += delta;
               lastPos = value;
           }, _time, _shakePower, 20, 90, true);
     }
@@ -158,24 +158,24 @@ public class GameUtility : MonoBehaviour
     public static void ShowRedAlert(GameObject _redPoly, bool _isSE = false)
     {
         var redImage = _redPoly.GetComponent<Image>();
-        var ret = DOTween.Sequence();
+        var seq = DOTween.Sequence();
         for (int i = 0; i < 2; i++)
         {
             if (_isSE)
             {
-                ret.AppendCallback(() =>
+                seq.AppendCallback(() =>
                 {
                 });
             }
 
-            ret.Append(DOTween.ToAlpha(
+            seq.Append(DOTween.ToAlpha(
                 () => redImage.color,
                 color => redImage.color = color,
                 0.2f,
                 0.5f
             ));
-            ret.AppendInterval(0.5f);
-            ret.Append(DOTween.ToAlpha(
+            seq.AppendInterval(0.5f);
+            seq.Append(DOTween.ToAlpha(
                 () => redImage.color,
                 color => redImage.color = color,
                 0f,
@@ -194,26 +194,26 @@ public class GameUtility : MonoBehaviour
         var redImage = _redPoly.GetComponent<Image>();
         _redPoly.SetActive(true);
 
-        var ret = DOTween.Sequence();
+        var seq = DOTween.Sequence();
         for (int i = 0; i < times; i++)
         {
-            ret.Append(DOTween.ToAlpha(
+            seq.Append(DOTween.ToAlpha(
                 () => redImage.color,
                 color => redImage.color = color,
                 0.2f,
                 _oneTime
             ));
-            ret.AppendInterval(_oneTime);
-            ret.Append(DOTween.ToAlpha(
+            seq.AppendInterval(_oneTime);
+            seq.Append(DOTween.ToAlpha(
                 () => redImage.color,
                 color => redImage.color = color,
                 0f,
                 _oneTime
             ));
-            ret.AppendInterval(_oneTime);
+            seq.AppendInterval(_oneTime);
         }
 
-        ret.AppendCallback(() =>
+        seq.AppendCallback(() =>
         {
             _redPoly.SetActive(false);
         });
@@ -409,8 +409,7 @@ public class GameUtility : MonoBehaviour
         Image image = _imageObj.GetComponent<Image>();
 
         
-        float _tempFade = _fade;
-        image.color = new Color(image.color.r, image.color.g, image.color.b, _isIn ? 0f : _tempFade);
+        image.color = new Color(image.color.r, image.color.g, image.color.b, _isIn ? 0f : _fade);
         _imageObj.SetActive(true);
         Sequence seq = DOTween.Sequence();
 
@@ -418,7 +417,7 @@ public class GameUtility : MonoBehaviour
         seq.Append(DOTween.ToAlpha(
               () => image.color,
               color => image.color = color,
-              _isIn ? _tempFade: 0f,
+              _isIn ? _fade: 0f,
               _time
           ).SetEase(Ease.Linear));
         if (!_isIn)
@@ -501,9 +500,7 @@ public class GameUtility : MonoBehaviour
         //X座標はオフセット分を加える
         //Ｚ座標は常に制限値の中央となるようにカメラの位置を加味して制限をかける
 
-        Vector3 _pos = new Vector3(GetInSidePos(_targetPos.x, _moveRimit_min.x - offsetZ, _moveRimit_max.x + offsetZ), _targetPos.y, GetInSidePos(_targetPos.z, _moveRimit_min.z + cameraZ, _moveRimit_max.z + cameraZ));
-
-        return _pos;
+        return new Vector3(GetInSidePos(_targetPos.x, _moveRimit_min.x - offsetZ, _moveRimit_max.x + offsetZ), _targetPos.y, GetInSidePos(_targetPos.z, _moveRimit_min.z + cameraZ, _moveRimit_max.z + cameraZ));
     }
 
     /// <summary>
@@ -618,8 +615,8 @@ public class GameUtility : MonoBehaviour
             return;
         }
 
-        Vector3 _tempp = _constPosCol.GetLocalPos(_constID);
-        Vector2 _setPos = new Vector2(_tempp.x, _tempp.y);
+        Vector3 _localPos = _constPosCol.GetLocalPos(_constID);
+        Vector2 _setPos = new Vector2(_localPos.x, _localPos.y);
         // The slot id is passed on as the popup's position id. DestroyAllPopup uses it to free the
         // slot.
         GameObject _obj = ShowPopupNoneBtn(_str, _setPos, _time, _offset, _constID, _colorIdx);
@@ -772,8 +769,7 @@ public class GameUtility : MonoBehaviour
 
     public static void ChangeTexture( Image _image, Texture2D _texture)
     {
-        Sprite _sprite = Sprite.Create(_texture, new Rect(0, 0, _texture.width, _texture.height), Vector2.zero);
-        _image.sprite = _sprite;
+        _image.sprite = Sprite.Create(_texture, new Rect(0, 0, _texture.width, _texture.height), Vector2.zero);
     }
 
     public static void ResetItemTexAndName(GameObject _itemObj)
@@ -935,12 +931,12 @@ public class GameUtility : MonoBehaviour
                 case Item.TYPE_ITEM.PITFALLS:
 
                     //どれくらい取れたかを取得
-                    int _getNum2 = MushroomManager.GetPotential(setItem);
+                    int _potential = MushroomManager.GetPotential(setItem);
 
                     _showCircle = 30f;
                     Destroy(setItem.GetComponent<Rigidbody>());
                     GameCommonManager.GetInstance().m_audioManager.PlaySE(GameCommonManager.GetInstance().GetMainCamera().transform.position, AudioManager.ID_SE.DON, 1f, 0.5f);
-                    setItem.m_scoreUIText.text = _getNum2.ToString();
+                    setItem.m_scoreUIText.text = _potential.ToString();
                     break;
 
                 case Item.TYPE_ITEM.FIRE_PLACE:
@@ -1077,7 +1073,7 @@ public class GameUtility : MonoBehaviour
         // Tests the item type's integer value against a bit mask. Any overlapping bit selects the
         // food card and its sound, and everything else gets the plain card. This relies on the
         // TYPE_ITEM values being bit flags.
-        bool isFood = (0 != ((int)_item.GetItemType() & 896));
+        bool isFood = (0 != ((int)_item.GetItemType() & (int)Item.TYPE_ITEM.FOOD));
         if (isFood)
         {
             canvasPrefab = GameCommonManager.GetInstance().m_resManager.GetResource<GameObject>("Prefab/UI/ItemNodeCanvasFood");
@@ -1235,28 +1231,26 @@ public class GameUtility : MonoBehaviour
     /// </summary>
     public static int GetWeaponRandID(int _max, Weapon.SwordInfo _swordInfo)
     {
-        int _ret = 0;
+        int _idx = 0;
 
         // Deferred query; each Count() below re-runs the filter over the dictionary.
-        var temp = (from a in Weapon.m_swordInfoDic
+        var sameColorSwords = (from a in Weapon.m_swordInfoDic
                     where a.Value.color == _swordInfo.color
                     select a);
 
-        Debug.Log("絞り込み結果数=" + temp.Count());
+        Debug.Log("絞り込み結果数=" + sameColorSwords.Count());
         // When the filtered set has at least 1 and fewer than _max entries, the index is drawn
         // from that set's size; otherwise it is drawn from _max.
-        if (0 < temp.Count() && temp.Count() < _max)
+        if (0 < sameColorSwords.Count() && sameColorSwords.Count() < _max)
         {
-            _ret = Random.Range(1, temp.Count());
+            _idx = Random.Range(1, sameColorSwords.Count());
         }
         else
         {
-            _ret = Random.Range(1, _max);
+            _idx = Random.Range(1, _max);
         }
 
-        int _returnID = temp.ToList()[_ret].Key;
-
-        return _returnID;
+        return sameColorSwords.ToList()[_idx].Key;
     }
 
     /// <summary>
@@ -1342,8 +1336,8 @@ public class GameUtility : MonoBehaviour
         if (_noneFade)
         {
             GameObject _obj = GameCommonManager.GetInstance().GetBlockBG(_id);
-            Image _tempImage = _obj.GetComponent<Image>();
-            _tempImage.color = new Color(_tempImage.color.r, _tempImage.color.g, _tempImage.color.b, 0.5f);
+            Image _bgImage = _obj.GetComponent<Image>();
+            _bgImage.color = new Color(_bgImage.color.r, _bgImage.color.g, _bgImage.color.b, 0.5f);
             _obj.SetActive(true);
         }
         else
@@ -1462,8 +1456,8 @@ public class GameUtility : MonoBehaviour
         _animSeq.AppendCallback(() =>
         {
             FadeOutInImage(GameCommonManager.GetInstance().GetBlockBG(GameCommonManager.ID_BLOCK_BG.BLOCK_BG_FRONT_1000), 1f, false, 0f, 1f);
-            Image _tempImage = GameCommonManager.GetInstance().GetBlockBG(GameCommonManager.ID_BLOCK_BG.BLOCK_BG_2000).GetComponent<Image>();
-            _tempImage.color = new Color(_tempImage.color.r, _tempImage.color.g, _tempImage.color.b, 0.6f);
+            Image _bgImage = GameCommonManager.GetInstance().GetBlockBG(GameCommonManager.ID_BLOCK_BG.BLOCK_BG_2000).GetComponent<Image>();
+            _bgImage.color = new Color(_bgImage.color.r, _bgImage.color.g, _bgImage.color.b, 0.6f);
         });
     }
 
@@ -1475,11 +1469,11 @@ public class GameUtility : MonoBehaviour
     public static void RotateSlow(GameObject _myObj, GameObject _targetObj, float _time)
     {
         Vector3 diff = _targetObj.transform.position - _myObj.transform.position;
-        float rad = Vector3.Angle(Vector3.left, diff);
-        rad = diff.z < 0 ? -rad : rad;
-        rad -= 90f;
+        float angle = Vector3.Angle(Vector3.left, diff);
+        angle = diff.z < 0 ? -angle : angle;
+        angle -= 90f;
 
-        _myObj.transform.DORotate(new Vector3(0f, rad, 0f), _time, RotateMode.Fast);
+        _myObj.transform.DORotate(new Vector3(0f, angle, 0f), _time, RotateMode.Fast);
     }
 
     public static GameObject CreateObject(string _resName, Vector3 _pos, Vector3? _scale = null, float _angle = -1f)

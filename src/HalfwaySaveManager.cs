@@ -104,10 +104,10 @@ public class HalfwaySaveManager
         //アイテムデータのセーブ
         List<Item> itemList = GameCommonManager.GetInstance().m_itemManager.GetHaveItemList();
         List<string> saveDataList = new List<string>();
-        foreach (var itemData in itemList)
+        foreach (var haveItem in itemList)
         {
             ItemData saveItemData = new ItemData();
-            ItemData.ConvertToItemData(ref saveItemData, itemData);
+            ItemData.ConvertToItemData(ref saveItemData, haveItem);
             string saveJson = JsonUtility.ToJson(saveItemData);
             saveDataList.Add(saveJson);
         }

@@ -52,7 +52,7 @@ public class HomeManager : MonoBehaviour
     /// </summary>
     void OnTriggerEnter(Collider other)
     {
-        if (other.tag != "PLAYER")
+        if (other.tag != TagNameManager.TAG.PLAYER)
         {
             return;
         }

@@ -153,8 +153,7 @@ public class IslandInfo
         TimeSpan pastTime = now - update;
         // Whole days only, truncated: 1 day 23 hours gives 1, and a time in the future gives a
         // negative count.
-        var days = pastTime.Days;
-        return days;
+        return pastTime.Days;
     }
 
     public int AddExp(int _addPoint)

@@ -152,7 +152,7 @@ public class IslandManager : MonoBehaviour
         if (isNearCOllect == 1)
         {
             // 特定の位置に近づいた場合に行う処理
-            if(!nowIsland.m_islandInfo.m_isDoneSpecial && nowIsland.m_islandInfo.m_isLandID != 12)
+            if(!nowIsland.m_islandInfo.m_isDoneSpecial && nowIsland.m_islandInfo.m_isLandID != OpeningScene.IDX_START_ISLAND)
             {
                 nowIsland.m_islandInfo.m_isDoneSpecial = true;
                 switch (nowIsland.m_islandInfo.m_islandType)
@@ -324,7 +324,7 @@ public class IslandManager : MonoBehaviour
 
         //-------START----SwordStone生成
         //sortしたらIDが変わっちゃうので、SwordStoneは生成のタイミングで作らなくてはいけない
-        if (_islandInfo.m_isLandID != 12 && _islandInfo.m_islandType == IslandInfo.IslandType.ITEM_IDLAND)
+        if (_islandInfo.m_isLandID != OpeningScene.IDX_START_ISLAND && _islandInfo.m_islandType == IslandInfo.IslandType.ITEM_IDLAND)
         {
             // The sword stone is built one frame after instantiation, and before the island is
             // added to the list, so the island stays out of the list until the stone exists.
@@ -338,7 +338,7 @@ public class IslandManager : MonoBehaviour
 
         // The home island (ID 12) owns the HomeManager under the child "House_01". It is
         // re-registered every time the home island is instantiated.
-        if(_islandInfo.m_isLandID == 12)
+        if(_islandInfo.m_isLandID == OpeningScene.IDX_START_ISLAND)
         {
             var parent = island.transform.Find("House_01");
             GameCommonManager.GetInstance().m_homeManager = parent.GetComponent<HomeManager>();
@@ -697,21 +697,21 @@ public class IslandManager : MonoBehaviour
                 continue;
             }
             // Home is hidden, never destroyed, so its HomeManager and state persist across days.
-            if (m_createIslandList[i].m_islandInfo.m_isLandID == 12)
+            if (m_createIslandList[i].m_islandInfo.m_isLandID == OpeningScene.IDX_START_ISLAND)
             {
                 m_createIslandList[i].gameObject.SetActive(false);
                 continue;
             }
             Destroy(m_createIslandList[i].gameObject);
         }
-        Island home = m_createIslandList.Find(a => a.m_islandInfo.m_isLandID == 12);
+        Island home = m_createIslandList.Find(a => a.m_islandInfo.m_isLandID == OpeningScene.IDX_START_ISLAND);
         Island exceptIsland = m_createIslandList.Find(a => a.m_islandInfo.m_isLandID == _withoutID);
         m_createIslandList.Clear();
         // If home was never created, the excepted island is dropped from the list as well.
         if (null != home)
         {
             m_createIslandList.Add(home);
-            if (_withoutID != 12)
+            if (_withoutID != OpeningScene.IDX_START_ISLAND)
             {
                 // When home is present, the kept island is re-added even if none was found, which
                 // can put a null entry in the list.
@@ -723,9 +723,9 @@ public class IslandManager : MonoBehaviour
         {
             // 作られる島の情報も全てリセットする
             List<IslandInfo> removeInfo = new List<IslandInfo>(m_createIslandInfoList);
-            IslandInfo removeHome = removeInfo.Find(a => a.m_isLandID == 12);
+            IslandInfo removeHome = removeInfo.Find(a => a.m_isLandID == OpeningScene.IDX_START_ISLAND);
             IslandInfo removeExceptIsland = removeInfo.Find(a => a.m_isLandID == _withoutID);
-            if (_withoutID != 12)
+            if (_withoutID != OpeningScene.IDX_START_ISLAND)
             {
                 // The info array is shrunk to match the kept islands, so IsLoadedAllIsland
                 // compares equal-sized sets until the next build.

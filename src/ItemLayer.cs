@@ -31,8 +31,6 @@ public class ItemLayer : MonoBehaviour
     // 何回アイテムレイヤが表示されるか
     private uint openNum = 0;
 
-    private static UnityEngine.Events.UnityAction adb;
-    private static UnityEngine.Events.UnityAction adc;
     public bool m_isEnable { get; private set; }
     public Item m_selectItem { get; private set; }
 

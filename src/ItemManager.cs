@@ -12,7 +12,7 @@ public class ItemManager : MonoBehaviour
 
     private List<Item> m_itemList = new List<Item>();
     private List<Item> m_haveItemList = new List<Item>();
-    private uint m_haveItemCnt = 100;
+    private uint m_nextUniqID = 100;
     private CharaBase m_playerRef;
     private Item m_playerEquipItem;
     public static readonly int VALUE_HOLY  = 3;     // 強化可能な聖剣タイプ(大きい武器が好みで選べないように)
@@ -24,14 +24,14 @@ public class ItemManager : MonoBehaviour
     /// </summary>
     public uint GetUniqIDBase()
     {
-        return m_haveItemCnt;
+        return m_nextUniqID;
     }
     public int m_lastSortType { get; private set; }   // ソートタイプ
 
     /// <summary>
     /// Setting this below an ID already in the bag lets new items reuse that ID.
     /// </summary>
-    public void SetUniqIDStartNum(uint _var){m_haveItemCnt = _var;}
+    public void SetUniqIDStartNum(uint _var){m_nextUniqID = _var;}
     public List<Item> GetHaveItemList(){return m_haveItemList;}
     public void SetHaveItemList(List<Item> _value)
     {
@@ -179,7 +179,7 @@ public class ItemManager : MonoBehaviour
                 // its max, truncated (max 12 -> 2). A pickup that removes several items at once
                 // can skip past that value, so the text is not guaranteed. Island 12 never shows
                 // it.
-                if (itemNum == (int)(islandItemMax * 0.2f) && islandID != 12)  // アイテム最大数に肉のような一緒に消える物が含まれてる場合考慮
+                if (itemNum == (int)(islandItemMax * 0.2f) && islandID != OpeningScene.IDX_START_ISLAND)  // アイテム最大数に肉のような一緒に消える物が含まれてる場合考慮
                 {
                     GameUtility.ShowFlavorText(GameUtility.SearchNormalText(117), 1f);
                 }
@@ -234,7 +234,7 @@ public class ItemManager : MonoBehaviour
             // Each fresh copy takes the next counter value and advances it. Pass true only when
             // the cloned ID must be kept, as when restoring saved data, or two bag entries can
             // share an ID.
-            item.m_itemUniqID = m_haveItemCnt++;
+            item.m_itemUniqID = m_nextUniqID++;
         }
         m_haveItemList.Add(item);
         // The craft screen is pointed at the newest bag entry's ID, even when the ID was copied.
@@ -245,7 +245,7 @@ public class ItemManager : MonoBehaviour
 
     public uint GetUniqID()
     {
-        return m_haveItemCnt++;
+        return m_nextUniqID++;
     }
     private void OnDestroy()
     {
@@ -463,8 +463,7 @@ public class ItemManager : MonoBehaviour
 
     public int CountItemNum(Item.TYPE_ITEM _type)
     {
-        List<Item> indexs = m_haveItemList.FindAll((Item n) => { return _type == n.GetItemType(); });
-        return indexs.Count;
+        return m_haveItemList.FindAll((Item n) => { return _type == n.GetItemType(); }).Count;
     }
 
     public Item GetItemByType(Item.TYPE_ITEM _type)
@@ -537,10 +536,10 @@ public class ItemManager : MonoBehaviour
     public void PlayAllItemEffect(int _islandID)
     {
         Dictionary<int, List<Item>> popItemInfo = GameCommonManager.GetInstance().m_ItemPopManager.GetPopItemByIsland();
-        foreach (KeyValuePair<int, List<Item>> item in popItemInfo)
+        foreach (KeyValuePair<int, List<Item>> islandItems in popItemInfo)
         {
-            bool isPlayer = (item.Key == _islandID);
-            foreach (Item clone in item.Value)
+            bool isPlayer = (islandItems.Key == _islandID);
+            foreach (Item clone in islandItems.Value)
             {
                 if (isPlayer)
                 {

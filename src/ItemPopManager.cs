@@ -109,7 +109,7 @@ public class ItemPopManager : MonoBehaviour
         foreach (var crtIsland in GameCommonManager.GetInstance().m_islandManager.m_createIslandList)
         {
             // Island 12 is skipped outright, whatever its island type.
-            if (crtIsland.m_islandInfo.m_isLandID == 12)
+            if (crtIsland.m_islandInfo.m_isLandID == OpeningScene.IDX_START_ISLAND)
             {
                 continue;
             }
@@ -132,30 +132,30 @@ public class ItemPopManager : MonoBehaviour
     //斜め上の位置から降ってくる
     private void PopItemRand(int _num, Island _island = null)
     {
-        List<int> retIntList = new List<int>();
+        List<int> weightList = new List<int>();
 
-        foreach (var tr in m_firstPopItems)
+        foreach (var entry in m_firstPopItems)
         {
-            retIntList.Add(tr.Value);
+            weightList.Add(entry.Value);
         }
 
         for (int i = 0; i < _num; i++)
         {
-            Item.TYPE_ITEM tp = Item.TYPE_ITEM.NONE;
-            int idx = GameUtility.GetProbIdx(retIntList);
+            Item.TYPE_ITEM itemType = Item.TYPE_ITEM.NONE;
+            int idx = GameUtility.GetProbIdx(weightList);
 
             // Maps the rolled index back to a key by walking the dictionary in the same order that
-            // built retIntList. Both loops must see the same, unmodified dictionary or the weights
+            // built weightList. Both loops must see the same, unmodified dictionary or the weights
             // shift to other keys.
-            int ii = 0;
-            foreach (var tr in m_firstPopItems)
+            int entryIdx = 0;
+            foreach (var entry in m_firstPopItems)
             {
-                if (idx != ii++)
+                if (idx != entryIdx++)
                 {
                     continue;
                 }
 
-                tp = tr.Key;
+                itemType = entry.Key;
                 break;
             }
 
@@ -180,7 +180,7 @@ public class ItemPopManager : MonoBehaviour
             // Y is fixed at 5, not relative to the island height, unlike PopObj's own default of
             // island Y + 10.
             Vector3 pos = new Vector3(islandPos.x + posX, 5.0f, islandPos.z + posZ);
-            PopObj(crtIsland, tp, Item.TYPE_WEAPON.NONE, true, true, null, pos);
+            PopObj(crtIsland, itemType, Item.TYPE_WEAPON.NONE, true, true, null, pos);
         }
     }
 
@@ -433,7 +433,7 @@ public class ItemPopManager : MonoBehaviour
 
     public void DelPopItem(Item _item)
     {
-        bool isRet = false;
+        bool isRemoved = false;
         foreach (var islandPopList in m_popItemByIsland)
         {
             // Matches by reference, and stops at the first island that holds the item.
@@ -444,11 +444,11 @@ public class ItemPopManager : MonoBehaviour
             }
 
             islandPopList.Value.Remove(delItem);
-            isRet = true;
+            isRemoved = true;
             break;
         }
 
-        if (!isRet)
+        if (!isRemoved)
         {
             Debug.Log("島POP管理リストから消そうとしたアイテムがすでに無い");
         }

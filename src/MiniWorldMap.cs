@@ -9,7 +9,7 @@ using UnityEngine;
 /// </summary>
 public class MiniWorldMap : MonoBehaviour
 {
-	private const int NUM_ISLAND_LINE = 5;
+	public const int NUM_ISLAND_LINE = 5;
 
 	[SerializeField]
 	private List<IslandUIInfo> m_islandCells = new List<IslandUIInfo>();	//島のマス（島ID順）

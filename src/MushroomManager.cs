@@ -60,75 +60,69 @@ public class MushroomManager : MonoBehaviour
 
     private void SetActive(int _idx)
     {
-        int idx = _idx;
-
         if (m_buttonCanvasGroups.Length <= _idx)
         {
             return;
         }
 
-        m_buttonCanvasGroups[idx].alpha = 1.0f;
+        m_buttonCanvasGroups[_idx].alpha = 1.0f;
     }
 
     private void SetDeActive(int _idx)
     {
         UpdatePotentialText(_idx, 0);
 
-        int idx = _idx;
         if (m_buttonCanvasGroups.Length <= _idx)
         {
             return;
         }
 
-        if (0 == idx)
+        if (0 == _idx)
         {
             // The lowest button stays faintly visible when empty, while the higher ones are fully
             // hidden.
-            m_buttonCanvasGroups[idx].alpha = 0.3f;
+            m_buttonCanvasGroups[_idx].alpha = 0.3f;
         }
         else
         {
-            m_buttonCanvasGroups[idx].alpha = 0.0f;
+            m_buttonCanvasGroups[_idx].alpha = 0.0f;
         }
     }
 
     private void UpdatePotentialText(int _idx, int _num)
     {
-        int idx = _idx;
         if (m_potentialTexts.Length <= _idx)
         {
             return;
         }
 
-        m_potentialTexts[idx].text = _num.ToString();
+        m_potentialTexts[_idx].text = _num.ToString();
     }
 
     private void UpdateNumText(int _idx, int _num)
     {
-        int idx = _idx;
         if (m_numTexts.Length <= _idx)
         {
             return;
         }
 
-        m_numTexts[idx].text = _num.ToString();
+        m_numTexts[_idx].text = _num.ToString();
     }
 
     private void DecNum(int _idx)
     {
-        int idx = _idx;
         if (m_mushroomUIInfos.Length <= _idx)
         {
             return;
         }
 
-        m_mushroomUIInfos[idx].num--;
-        UpdateNumText(idx, m_mushroomUIInfos[idx].num);
+        m_mushroomUIInfos[_idx].num--;
+        UpdateNumText(_idx, m_mushroomUIInfos[_idx].num);
 
         //ボタン減算したら無くなって表示なくす
-        if (m_mushroomUIInfos[idx].num <= 0)
+        if (m_mushroomUIInfos[_idx].num <= 0)
         {
-            SetDeActive(idx);
+            SetDeActive(_idx);
         }
     }
 
@@ -160,33 +154,31 @@ public class MushroomManager : MonoBehaviour
         }
 
         //リストからボタンにひもづく実を持っている　もしくはもっともレアリティが低いものを取得
-        int potentialSum = m_mushroomUIInfos[_idx].potential;
-        Item equalEmptyMushroom = null;
+        int buttonPotential = m_mushroomUIInfos[_idx].potential;
+        Item targetMushroom = null;
         // No break, so the last match in the sorted list wins. If nothing matches (the last
         // button also counts higher potentials), its lowest remaining item is used.
         foreach (Item mushroomInfo in m_haveMushroomInfoList)
         {
-            if (potentialSum == GetPotential(mushroomInfo))
+            if (buttonPotential == GetPotential(mushroomInfo))
             {
-                equalEmptyMushroom = mushroomInfo;
+                targetMushroom = mushroomInfo;
             }
         }
 
-        if (null == equalEmptyMushroom)
+        if (null == targetMushroom)
         {
-            equalEmptyMushroom = m_haveMushroomInfoList.Find(m => potentialSum <= GetPotential(m));
+            targetMushroom = m_haveMushroomInfoList.Find(m => buttonPotential <= GetPotential(m));
         }
 
         //キノコセット
-        bool isRet = GameUtility.SetItem(equalEmptyMushroom, m_showCircleGage);
-
-        if (!isRet)
+        if (!GameUtility.SetItem(targetMushroom, m_showCircleGage))
         {
             return;
         }
 
         //メモリ上のリストから削除、アイテムリストから削除
-        m_haveMushroomInfoList.Remove(equalEmptyMushroom);
+        m_haveMushroomInfoList.Remove(targetMushroom);
 
         DecNum(_idx);
 

@@ -280,7 +280,7 @@ public class Network : MonoBehaviour
         NCMBQuery<NCMBObject> query = new NCMBQuery<NCMBObject>("HighScore");
         query.Limit = max;
         query.OrderByDescending("Days");
-        query.WhereNotEqualTo("ban", (object)1);
+        query.WhereNotEqualTo("ban", 1);
         query.Skip = _startNum;
 
         query.FindAsync((List<NCMBObject> objList, NCMBException e) =>
@@ -314,7 +314,7 @@ public class Network : MonoBehaviour
         NCMBQuery<NCMBObject> query = new NCMBQuery<NCMBObject>(searchClassName);
         query.Limit = max;
         query.OrderByDescending("TotalPoint");
-        query.WhereNotEqualTo("ban", (object)1);
+        query.WhereNotEqualTo("ban", 1);
         query.Skip = _startNum;
 
         query.FindAsync((List<NCMBObject> objList, NCMBException e) =>

@@ -242,11 +242,11 @@ public class OpeningScene : MonoBehaviour
         GameCommonManager.GetInstance().m_nowScene = GameCommonManager.NOW_SCENE.TITLE;
 
         CanvasScaler canvasScaler = GameCommonManager.GetInstance().m_mainCanvas.gameObject.GetComponent<CanvasScaler>();
-        float aaa = (float)Screen.width / (float)Screen.height;
+        float screenAspect = (float)Screen.width / Screen.height;
 
         // 750/1334 is about 0.5622. A wider screen, such as 1080x1920 at 0.5625, matches height; a
         // taller, narrower one matches width.
-        if (aaa > 750f / 1334f)
+        if (screenAspect > 750f / 1334f)
         {
             canvasScaler.matchWidthOrHeight = 1;
         }
@@ -269,14 +269,14 @@ public class OpeningScene : MonoBehaviour
             // aspect ratio. For example, 1440x2960 gives a ratio of 0.6486 and a resolution of
             // 934x1920. A height at or below 1920 gives a ratio of 1, which keeps the size
             // unchanged.
-            float RATIO_DEFAULT_SIZE = 1920f / (float)SIZE_DEFAULT_HEIGHT;
-            if (RATIO_DEFAULT_SIZE > 1.0f)
+            float ratio = 1920f / SIZE_DEFAULT_HEIGHT;
+            if (ratio > 1.0f)
             {
-                RATIO_DEFAULT_SIZE = 1.0f;
+                ratio = 1.0f;
             }
 
-            int n_width = (int)(SIZE_DEFAULT_WIDTH * RATIO_DEFAULT_SIZE);
-            int n_height = (int)(SIZE_DEFAULT_HEIGHT * RATIO_DEFAULT_SIZE);
+            int n_width = (int)(SIZE_DEFAULT_WIDTH * ratio);
+            int n_height = (int)(SIZE_DEFAULT_HEIGHT * ratio);
             Screen.SetResolution(n_width, n_height, true, 15);
         }
         #endregion

@@ -49,7 +49,7 @@ public class TextScript : MonoBehaviour
     private void Start()
     {
 
-        if (0 == GameCommonManager.s_settedLang)
+        if (LoadCSV.LOCALIZE_TYPE.JAPANESE == GameCommonManager.s_settedLang)
         {
             NUM_LINES_ENDING = 4;
             NUM_ONE_LENGTH_ENDING = 20;

@@ -267,7 +267,7 @@ public class WarpSystem : MonoBehaviour
 
 
         // 帰還する島の座標
-        GameObject HomeIslandCenterObj = GameCommonManager.GetInstance().m_islandManager.GetIsland(12).GetCenterObj();
+        GameObject HomeIslandCenterObj = GameCommonManager.GetInstance().m_islandManager.GetIsland(OpeningScene.IDX_START_ISLAND).GetCenterObj();
 
         // ポータルの位置
         Vector3 centerPos = HomeIslandCenterObj.transform.position - new Vector3(6.0f, 0, 0);
@@ -340,29 +340,29 @@ public class WarpSystem : MonoBehaviour
                 // MoveCol dashes UP toward +Z and LEFT toward -X: DOWN is id+5, UP id-5.
                 // UP and DOWN step a whole row of 5; results outside 0–24 are cleared to -1 below,
                 // e.g. 22 + 5 = 27.
-                tmpConID = m_islandID + 5;
+                tmpConID = m_islandID + MiniWorldMap.NUM_ISLAND_LINE;
                 break;
 
             case DIR_WARP_SYSTEM.UP:
-                tmpConID = m_islandID - 5;
+                tmpConID = m_islandID - MiniWorldMap.NUM_ISLAND_LINE;
                 break;
 
             case DIR_WARP_SYSTEM.RIGHT:
                 // IDs form a 5-wide grid (0–24); RIGHT is id+1, so an id whose next value is a
                 // multiple of 5 sits on the row's edge and has no neighbour, e.g. 9 → 10 is
                 // rejected.
-                tmpConID = (m_islandID + 1) % 5 == 0 ? -1 : m_islandID + 1;
+                tmpConID = (m_islandID + 1) % MiniWorldMap.NUM_ISLAND_LINE == 0 ? -1 : m_islandID + 1;
                 break;
 
             case DIR_WARP_SYSTEM.LEFT:
                 // LEFT is id-1; ids that are multiples of 5 start a row, so 10 → 9 would wrap
                 // onto the previous row and is rejected.
-                tmpConID = m_islandID % 5 == 0 ? -1 : m_islandID - 1;
+                tmpConID = m_islandID % MiniWorldMap.NUM_ISLAND_LINE == 0 ? -1 : m_islandID - 1;
                 break;
         }
 
         // IDチェック
-        tmpConID = 25 <= tmpConID ? -1 : tmpConID;
+        tmpConID = Network.NUM_ISLAND <= tmpConID ? -1 : tmpConID;
         tmpConID = tmpConID < 0 ? -1 : tmpConID;
 
         // 島が存在していないならfalse
