@@ -439,7 +439,7 @@ public class ButtonManager : MonoBehaviour
 	{
 		GameObject button_ = null;
 		// Id 0 is the island dash button; any other id selects the dash-home button.
-		if (0 == _id) {
+		if ((int)DASH_BTN_STATE.SUPER == _id) {
 			button_ = m_dashButton;
 		} else {
 			button_ = m_dashHomeButton;
@@ -454,7 +454,7 @@ public class ButtonManager : MonoBehaviour
 	public void DeactiveDashBtn(int _id = 0)
 	{
 		GameObject button_ = null;
-		if (0 == _id) {
+		if ((int)DASH_BTN_STATE.SUPER == _id) {
 			button_ = m_dashButton;
 		} else {
 			button_ = m_dashHomeButton;

@@ -465,7 +465,7 @@ public class CharaBase : ObjectBase
         float _damageValue = 0f;
         if (0 < _damage)
         {
-            _damageValue = (float)_damage;
+            _damageValue = _damage;
         }
         else
         {
@@ -574,8 +574,8 @@ public class CharaBase : ObjectBase
                 }
                 else
                 {
-                    Vector3 _tmp = new Vector3(_hitPos.Value.x, 0f, _hitPos.Value.z);
-                    _offset = _tmp - _fromObject.transform.position;
+                    Vector3 _groundHitPos = new Vector3(_hitPos.Value.x, 0f, _hitPos.Value.z);
+                    _offset = _groundHitPos - _fromObject.transform.position;
                 }
                 EffectManager.PlayEffectNew(_fromObject, EffectManager.PARTICLE.ORANGE_HIT, _offset, null, false,
                     new Vector3(3f, 3f, 3f), 0.2f);
@@ -632,10 +632,10 @@ public class CharaBase : ObjectBase
         {
             // Player damage raises tiredness instead of lowering HP, and the gauge is set to the
             // returned rate rather than shifted.
-            float _staDamageResult = status.AddTired(_damageValue);
+            float _tiredRate = status.AddTired(_damageValue);
             if (_gageCtrl)
             {
-                _gageCtrl.SetGageRate(_staDamageResult);
+                _gageCtrl.SetGageRate(_tiredRate);
             }
         }
 
@@ -768,18 +768,18 @@ public class CharaBase : ObjectBase
     {
         // The drop point is 1 unit past the enemy on the side away from the player, so loot falls
         // away from the player.
-        var _boneObj = transform.transform.position + (transform.transform.position - GameCommonManager.GetInstance().GetPlayer().transform.position).normalized * 1f;
+        var _dropPos = transform.position + (transform.position - GameCommonManager.GetInstance().GetPlayer().transform.position).normalized * 1f;
 
         //死亡演出
         yield return new WaitForSeconds(0.4f);
 
         //フっと消える
-        EffectManager.PlayEffectNew(this.gameObject, EffectManager.PARTICLE.ENEMY_DEATH, new Vector3(0f,3f,0f)  + _boneObj - transform.transform.position, _scaleVec : new Vector3(0.8f, 0.8f, 0.8f));
+        EffectManager.PlayEffectNew(this.gameObject, EffectManager.PARTICLE.ENEMY_DEATH, new Vector3(0f,3f,0f)  + _dropPos - transform.position, _scaleVec : new Vector3(0.8f, 0.8f, 0.8f));
 
         //死亡時ドロップ
         this.gameObject.transform.DOScale(0f, 0.2f);
         //死体にはデータを持たさない
-        yield return StartCoroutine(this.ShowMeats(0, _pos: _boneObj));
+        yield return StartCoroutine(this.ShowMeats(0, _pos: _dropPos));
 
         EnemyAI _enemyAI = this.GetComponent<EnemyAI>();
         GameCommonManager.GetInstance().m_enemyManager.DelEnemy(_enemyAI);
@@ -1040,8 +1040,8 @@ public class CharaBase : ObjectBase
         // Lands 5 units ahead, with the height taken from the ground probe at the landing point,
         // so jumps onto higher or lower ground end at ground level.
         var _destPos = this.transform.position + this.transform.forward * 5f;
-        float _gravity = GameUtility.GetUptoDownPos(_destPos, this.gameObject, -10f);
-        _destPos = new Vector3(_destPos.x, _gravity, _destPos.z);
+        float _groundY = GameUtility.GetUptoDownPos(_destPos, this.gameObject, -10f);
+        _destPos = new Vector3(_destPos.x, _groundY, _destPos.z);
 
 
         // Kills any earlier jump tween first so two DOJump tweens never move the transform at
@@ -1255,11 +1255,8 @@ public class CharaBase : ObjectBase
 
     public void Setti()
     {
-        float _gravityPos = GameUtility.GetUptoDownPos(this.transform.position, this.gameObject, -10f);
-        float _settiPos = this.status.settiPosY + _gravityPos;
-
-        // 現在のさだるべきポジションからのざぶん
-        float _differPos = _settiPos - this.transform.position.y;
+        float _groundPosY = GameUtility.GetUptoDownPos(this.transform.position, this.gameObject, -10f);
+        float _settiPos = this.status.settiPosY + _groundPosY;
 
         //目標に着いていたら何もしない
         if ((_settiPos - 0.2f) < this.transform.position.y && this.transform.position.y < (_settiPos + 0.2f))
@@ -1425,10 +1422,10 @@ public class CharaBase : ObjectBase
 
         GameUtility.ShowRedFlash(GameCommonManager.GetInstance().m_AlertRedImage, 0.03f, 2);
 
-        float _staDamageResult = status.AddTired(_damageValue);
+        float _tiredRate = status.AddTired(_damageValue);
         if (_gageCtrl)
         {
-            _gageCtrl.SetGageRate(_staDamageResult);
+            _gageCtrl.SetGageRate(_tiredRate);
         }
 
         //SE

@@ -110,11 +110,10 @@ public class CircleGage : MonoBehaviour
             return;
         }
 
-        float count = _value;
         if (null != circleImage)
         {
             // Fill is the remaining fraction: 3 of 10 s gives 0.3.
-            circleImage.fillAmount = count / m_maxTime;
+            circleImage.fillAmount = _value / m_maxTime;
         }
         if(null != text)
         {
@@ -124,7 +123,7 @@ public class CircleGage : MonoBehaviour
 
         // Once the end is reached the action runs and the gauge stops, so it fires once per
         // SetMax; a looping gauge starts over in Update and fires at each end.
-        bool endCheck = isCountUp ? m_maxTime <= count : count <= 0.0f;
+        bool endCheck = isCountUp ? m_maxTime <= _value : _value <= 0.0f;
         if (endCheck)
         {
             if (m_settedAction != null)

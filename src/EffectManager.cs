@@ -66,7 +66,7 @@ public class EffectManager : MonoBehaviour {
 		float destroyTime = 1.0f;
 		// Zero or negative _destroyTime falls back to 1 second.
 		destroyTime = (0f < _destroyTime) ? _destroyTime : destroyTime;
-		explObj = (GameObject)Instantiate(GameCommonManager.GetInstance().m_effectManager.particles[(int)_effectType],_target.transform.position + margine,_target.transform.rotation);
+		explObj = Instantiate(GameCommonManager.GetInstance().m_effectManager.particles[(int)_effectType],_target.transform.position + margine,_target.transform.rotation);
 		if(_dirVec == null){
 			// Takes the prefab's own rotation, not the target's, when no direction is given.
 			explObj.transform.eulerAngles = GameCommonManager.GetInstance().m_effectManager.particles[(int)_effectType].transform.eulerAngles;
@@ -131,7 +131,7 @@ public class EffectManager : MonoBehaviour {
 		}
 
 		GameObject explObj = null;
-		explObj = (GameObject)Instantiate(GameCommonManager.GetInstance().m_effectManager.particles[(int)_effectType],_parent.transform.position + margine,_parent.transform.rotation);
+		explObj = Instantiate(GameCommonManager.GetInstance().m_effectManager.particles[(int)_effectType],_parent.transform.position + margine,_parent.transform.rotation);
 		if(_dirVec == null){
 			explObj.transform.eulerAngles = GameCommonManager.GetInstance().m_effectManager.particles[(int)_effectType].transform.eulerAngles;
 		}else{
@@ -170,7 +170,7 @@ public class EffectManager : MonoBehaviour {
 
 		float destroyTime = 1f;
 		destroyTime = (0f < _destroyTime) ? _destroyTime : destroyTime;
-		explObj = (GameObject)Instantiate(GameCommonManager.GetInstance().m_effectManager.particles[(int)_effectType]);
+		explObj = Instantiate(GameCommonManager.GetInstance().m_effectManager.particles[(int)_effectType]);
 		explObj.transform.eulerAngles = GameCommonManager.GetInstance().m_effectManager.particles[(int)_effectType].transform.eulerAngles;
 		explObj.transform.localScale = _startScale;
 		explObj.transform.position = _startPos;
@@ -198,7 +198,7 @@ public class EffectManager : MonoBehaviour {
 		}
 
 		GameObject explObj = null;
-		explObj = (GameObject)Instantiate(GameCommonManager.GetInstance().m_effectManager.particles[(int)_effectType],_target.transform.position + margine,_target.transform.rotation);
+		explObj = Instantiate(GameCommonManager.GetInstance().m_effectManager.particles[(int)_effectType],_target.transform.position + margine,_target.transform.rotation);
 		explObj.transform.eulerAngles = GameCommonManager.GetInstance().m_effectManager.particles[(int)_effectType].transform.eulerAngles;
 		explObj.transform.localScale *= _scale;
 		if(_isSetChild){
@@ -218,7 +218,7 @@ public class EffectManager : MonoBehaviour {
 
 		float destroyTime = 1.0f;
 		destroyTime = (0f < _destroyTime) ? _destroyTime : destroyTime;
-		explObj = (GameObject)Instantiate(GameCommonManager.GetInstance().m_effectManager.particles[(int)_effectType],_fromPos + margine,_target.transform.rotation);
+		explObj = Instantiate(GameCommonManager.GetInstance().m_effectManager.particles[(int)_effectType],_fromPos + margine,_target.transform.rotation);
 		explObj.transform.localScale *= _scale;
 		// Starts from _fromPos, not the target, and only the spawn uses the target's rotation.
 		explObj.transform.DOMove (_toPos + margine,_time).SetEase(Ease.Linear);

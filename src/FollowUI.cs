@@ -53,13 +53,13 @@ public class FollowUI : MonoBehaviour
             return;
         }
 
-        Vector2 ViewportPosition = RectTransformUtility.WorldToScreenPoint(Camera.main, m_target.transform.position + m_offset);
+        Vector2 screenPos = RectTransformUtility.WorldToScreenPoint(Camera.main, m_target.transform.position + m_offset);
          
         // Screen point to canvas-centred units: on a 1080-wide screen, x 810 gives (810-540)/1080
         // = 0.25, times a 720-wide canvas = 180. The parent's origin must be the canvas centre for
         // this to line up.
-        setPos.x = ((ViewportPosition.x - (Screen.width / 2)) / Screen.width) * canvasRectTfm.sizeDelta.x;
-        setPos.y = ((ViewportPosition.y - (Screen.height / 2)) / Screen.height) * canvasRectTfm.sizeDelta.y;
+        setPos.x = ((screenPos.x - (Screen.width / 2)) / Screen.width) * canvasRectTfm.sizeDelta.x;
+        setPos.y = ((screenPos.y - (Screen.height / 2)) / Screen.height) * canvasRectTfm.sizeDelta.y;
          
         if ( _isSmooth)
         {

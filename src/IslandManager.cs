@@ -74,8 +74,7 @@ public class IslandManager : MonoBehaviour
 
     public Island GetIsland(int _islandID)
     {
-        Island searchIsland = m_createIslandList.Find(a => a.m_islandInfo.m_isLandID == _islandID);
-        return searchIsland;
+        return m_createIslandList.Find(a => a.m_islandInfo.m_isLandID == _islandID);
     }
 
     public Island GetDemoIsland()
@@ -146,10 +145,10 @@ public class IslandManager : MonoBehaviour
         Island nowIsland = GetPlayerIsland();
         // IsNearCenterObject and IsNearSwordStone are treated as 0 when the player is on no
         // island, so neither branch below runs.
-        int isNearCOllect = (null == nowIsland) ? 0 : nowIsland.IsNearCenterObject();
+        int isNearCenter = (null == nowIsland) ? 0 : nowIsland.IsNearCenterObject();
         int isNearSwordStone = (null == nowIsland) ? 0 : nowIsland.IsNearSwordStone();
 
-        if (isNearCOllect == 1)
+        if (isNearCenter == 1)
         {
             // 特定の位置に近づいた場合に行う処理
             if(!nowIsland.m_islandInfo.m_isDoneSpecial && nowIsland.m_islandInfo.m_isLandID != OpeningScene.IDX_START_ISLAND)
@@ -179,7 +178,7 @@ public class IslandManager : MonoBehaviour
                 }
             }
         }
-        if(isNearSwordStone == 2)
+        if(isNearSwordStone == (int)SwordStone.NEAR_SWORD_STATE.IN)
         {
             // 必要な位置ピッタシで乗りは２
             if (!GameCommonManager.GetInstance().GetButtonManager().m_swordInButton.activeSelf)
@@ -196,9 +195,9 @@ public class IslandManager : MonoBehaviour
             {
                 // Scaling to zero leaves the button at scale zero. Boyon is expected to restore
                 // the scale the next time the button is shown.
-                var da = DOTween.Sequence();
-                da.Append(GameCommonManager.GetInstance().GetButtonManager().m_swordInButton.transform.DOScale(Vector3.zero, 0.2f));
-                da.AppendCallback(() => {
+                var hideSeq = DOTween.Sequence();
+                hideSeq.Append(GameCommonManager.GetInstance().GetButtonManager().m_swordInButton.transform.DOScale(Vector3.zero, 0.2f));
+                hideSeq.AppendCallback(() => {
                     GameCommonManager.GetInstance().GetButtonManager().m_swordInButton.SetActive(false);
                     });
             }
@@ -310,16 +309,16 @@ public class IslandManager : MonoBehaviour
         // different templates can sit at slightly different spacing. With ISLAND_SIZE 100, a zero
         // size offset and ID 7, x is 200 plus both X offsets.
         Vector3 pos = new Vector3((ISLAND_SIZE+ sizeOffset.x) * x + OFFSET_ISLANDPOS.x+ posOffset.x, ISLAND_POS_Y, (ISLAND_SIZE+ sizeOffset.y) * y + OFFSET_ISLANDPOS.y+ posOffset.y);
-        GameObject apple = Instantiate(baseObj, pos, Quaternion.identity);
+        GameObject islandObj = Instantiate(baseObj, pos, Quaternion.identity);
         // The template's rotation and scale are copied onto the clone so the island keeps the
         // prefab's orientation.
-        apple.transform.localEulerAngles = baseObj.transform.localEulerAngles;
-        apple.transform.localScale = baseObj.transform.localScale;
+        islandObj.transform.localEulerAngles = baseObj.transform.localEulerAngles;
+        islandObj.transform.localScale = baseObj.transform.localScale;
 
         //オブジェクト表示
-        apple.SetActive(true);
+        islandObj.SetActive(true);
 
-        Island island = apple.GetComponent<Island>();
+        Island island = islandObj.GetComponent<Island>();
         island.m_islandInfo = _islandInfo;
 
         //-------START----SwordStone生成
@@ -340,8 +339,8 @@ public class IslandManager : MonoBehaviour
         // re-registered every time the home island is instantiated.
         if(_islandInfo.m_isLandID == OpeningScene.IDX_START_ISLAND)
         {
-            var parent = island.transform.Find("House_01");
-            GameCommonManager.GetInstance().m_homeManager = parent.GetComponent<HomeManager>();
+            var house = island.transform.Find("House_01");
+            GameCommonManager.GetInstance().m_homeManager = house.GetComponent<HomeManager>();
         }
 
         WarpSystem[] warpSystemList = island.GetComponentsInChildren<WarpSystem>();
@@ -457,9 +456,9 @@ public class IslandManager : MonoBehaviour
     {
         // This raises the player island's enemy cap permanently for this day. A negative _addNum
         // lowers it, with no floor.
-        int playerIsland = GetPlayerIsland().m_islandInfo.m_maxEnemyNum + _addNum;
-        GetPlayerIsland().m_islandInfo.m_maxEnemyNum = playerIsland;
-        UpdateIslandEnemyNumText(playerIsland);
+        int newMaxEnemyNum = GetPlayerIsland().m_islandInfo.m_maxEnemyNum + _addNum;
+        GetPlayerIsland().m_islandInfo.m_maxEnemyNum = newMaxEnemyNum;
+        UpdateIslandEnemyNumText(newMaxEnemyNum);
         GameUtility.ShowPopupNoneBtnAtConstPos(1, GameUtility.SearchNormalText(88), 3.5f);
     }
 
@@ -516,7 +515,7 @@ public class IslandManager : MonoBehaviour
                 }
 
                 // The event roll overrides the type roll: 4% become a monster house and 4% an
-                // apple land, whatever type was rolled above.
+                // islandObj land, whatever type was rolled above.
                 int randEvent = Random.Range(0, 100);
                 if (randEvent < 4)
                 {

@@ -73,9 +73,9 @@ public class IslandUIInfo : MonoBehaviour
         
     }
 
-    public void Setup(int _enemyLevel, int _enemyNum, string _weaponName, string _masterName, bool _isYou, ISLAND_TEXTURE_ID _islandID)
+    public void Setup(int _enemyLevel, int _enemyNum, string _weaponName, string _masterName, bool _isYou, ISLAND_TEXTURE_ID _islandTexID)
     {
-        SetIslandTex(_islandID);
+        SetIslandTex(_islandTexID);
         m_enemyLevelText.text = _enemyLevel.ToString();
         m_enemyNumText.text = _enemyNum.ToString();
         m_weaponName.text = _weaponName;

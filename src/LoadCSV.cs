@@ -61,8 +61,7 @@ public class LoadCSV
         //==============================================
         // CSVテキストをカンマで分ける
         //==============================================
-        string[] lines = textstring.Split(',');
-        int setlangage = (int)GameCommonManager.s_settedLang;
+        string[] fields = textstring.Split(',');
         //==============================================
         // 全ての行でループ
         //==============================================
@@ -70,7 +69,7 @@ public class LoadCSV
         {
             // The whole file is split on commas alone, so each record is five consecutive fields
             // and a comma inside a text breaks the alignment of every later record.
-            for (int i = 0; i < lines.Length; i += NUM_MEMBER) //NUM_MEMBER個読み取っていく
+            for (int i = 0; i < fields.Length; i += NUM_MEMBER) //NUM_MEMBER個読み取っていく
             {
                  //==============================================
                  // ０行目はID名なので飛ばす
@@ -88,18 +87,18 @@ public class LoadCSV
 
                 // Record boundaries have no comma, so the line break lands at the start of the
                 // level field and is stripped here; an empty level or pattern ends loading.
-                string levelStr = lines[i].Replace("\n", string.Empty);
+                string levelStr = fields[i].Replace("\n", string.Empty);
                 if (string.IsNullOrEmpty(levelStr)) break;
                 columnInfo.level = int.Parse(levelStr);
 
-                string patternStr = lines[i + 1].Replace("\n", string.Empty);
+                string patternStr = fields[i + 1].Replace("\n", string.Empty);
                 if (string.IsNullOrEmpty(patternStr)) break;
                 columnInfo.pattern = int.Parse(patternStr);
-                columnInfo.text[(int)LOCALIZE_TYPE.JAPANESE] = lines[i + 2];
-                columnInfo.text[(int)LOCALIZE_TYPE.ENGLISH] = lines[i + 3];
+                columnInfo.text[(int)LOCALIZE_TYPE.JAPANESE] = fields[i + 2];
+                columnInfo.text[(int)LOCALIZE_TYPE.ENGLISH] = fields[i + 3];
                 // A trailing record with fewer than five fields throws here; the catch logs it,
                 // pauses the editor, and keeps the records read so far.
-                columnInfo.text[(int)LOCALIZE_TYPE.CHINESE] = lines[i + 4];
+                columnInfo.text[(int)LOCALIZE_TYPE.CHINESE] = fields[i + 4];
                
                 for (int l = 0; l < columnInfo.text.Length; ++l)
                 {

@@ -84,27 +84,26 @@ public class SwordStone : MonoBehaviour
         }
 
 
-        GameObject apple = null;
+        GameObject newSwordObj = null;
         //剣が入れ替わったので、剣を創ってアニメーションさせる
         if (!object.ReferenceEquals(null, _holySword))
         {
-            apple = GameCommonManager.GetInstance().m_itemManager.CreateWeaponObj(_holySword.m_holyResID, m_defaultSwordPos + new Vector3(0f, 10f, 0f));
+            newSwordObj = GameCommonManager.GetInstance().m_itemManager.CreateWeaponObj(_holySword.m_holyResID, m_defaultSwordPos + new Vector3(0f, 10f, 0f));
         }
-        if (apple != null)
+        if (newSwordObj != null)
         {
-            apple.transform.localEulerAngles = new Vector3(0f, 0f, 90f);
-            apple.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
-            apple.transform.parent = transform;
+            newSwordObj.transform.localEulerAngles = new Vector3(0f, 0f, 90f);
+            newSwordObj.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
+            newSwordObj.transform.parent = transform;
 
             float fallTime = 0.2f;
-            apple.transform.DOMove(m_defaultSwordPos, fallTime).SetEase(Ease.InSine);
+            newSwordObj.transform.DOMove(m_defaultSwordPos, fallTime).SetEase(Ease.InSine);
             yield return new WaitForSeconds(fallTime);
 
             //ズボオオオオオン　と刺さったSE
             GameCommonManager.GetInstance().m_audioManager.PlaySE(GameCommonManager.GetInstance().GetMainCamera().transform.position, AudioManager.ID_SE.PAAAAN, 1f, 0.5f);
          
-            string str = _holySword.m_swordExplainText;
-            SetExplainText(str);
+            SetExplainText(_holySword.m_swordExplainText);
 
             SetTotalScoreText(_holySword.GetTotalScore());
 
@@ -138,7 +137,7 @@ public class SwordStone : MonoBehaviour
             // m_swordObj must point at the new sword only after PorottoSword's sequence has
             // started on the old one; that sequence captured the old object by field, so its
             // callback will see the new one if it runs later.
-            m_swordObj = apple;
+            m_swordObj = newSwordObj;
             // A copy is stored, so later changes to the caller's item do not reach the island
             // record.
             m_island.m_islandInfo.m_holySword = new Item(_holySword);
@@ -277,18 +276,17 @@ public class SwordStone : MonoBehaviour
             m_swordObj = null;
         }
         //剣が入れ替わったので、剣を創ってアニメーションさせる
-        GameObject apple = GameCommonManager.GetInstance().m_itemManager.CreateWeaponObj(_holySword.m_holyResID, m_defaultSwordPos + new Vector3(0f, 10f, 0f));
-        apple.transform.localEulerAngles = new Vector3(0f, 0f, 90f);
-        apple.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
-        apple.transform.parent = transform;
+        GameObject newSwordObj = GameCommonManager.GetInstance().m_itemManager.CreateWeaponObj(_holySword.m_holyResID, m_defaultSwordPos + new Vector3(0f, 10f, 0f));
+        newSwordObj.transform.localEulerAngles = new Vector3(0f, 0f, 90f);
+        newSwordObj.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
+        newSwordObj.transform.parent = transform;
 
         float fallTime = 0.2f;
-        apple.transform.DOMove(m_defaultSwordPos, fallTime).SetEase(Ease.InSine);
+        newSwordObj.transform.DOMove(m_defaultSwordPos, fallTime).SetEase(Ease.InSine);
 
-        string str = _holySword.m_swordExplainText;
-        SetExplainText(str);
+        SetExplainText(_holySword.m_swordExplainText);
 
-        m_swordObj = apple;
+        m_swordObj = newSwordObj;
 
         m_island.m_islandInfo.m_holySword = new Item(_holySword);
 
@@ -360,26 +358,25 @@ public class SwordStone : MonoBehaviour
             yield break;
         }
         //剣が入れ替わったので、剣を創ってアニメーションさせる
-        GameObject apple = null;
+        GameObject newSwordObj = null;
         if (!object.ReferenceEquals(null, _holySword))
         {
-            apple = GameCommonManager.GetInstance().m_itemManager.CreateWeaponObj(_holySword.m_holyResID, m_defaultSwordPos + new Vector3(0f, 10f, 0f));
+            newSwordObj = GameCommonManager.GetInstance().m_itemManager.CreateWeaponObj(_holySword.m_holyResID, m_defaultSwordPos + new Vector3(0f, 10f, 0f));
         }
-        if (apple != null)
+        if (newSwordObj != null)
         {
-            apple.transform.localEulerAngles = new Vector3(0f, 0f, 90f);
-            apple.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
-            apple.transform.parent = transform;
+            newSwordObj.transform.localEulerAngles = new Vector3(0f, 0f, 90f);
+            newSwordObj.transform.localScale = new Vector3(0.7f, 0.7f, 0.7f);
+            newSwordObj.transform.parent = transform;
 
             float fallTime = 0.2f;
-            apple.transform.DOMove(m_defaultSwordPos, fallTime).SetEase(Ease.InSine);
+            newSwordObj.transform.DOMove(m_defaultSwordPos, fallTime).SetEase(Ease.InSine);
             yield return new WaitForSeconds(fallTime);
 
             //ズボオオオオオン　と刺さったSE
             GameCommonManager.GetInstance().m_audioManager.PlaySE(GameCommonManager.GetInstance().GetMainCamera().transform.position, AudioManager.ID_SE.PAAAAN, 1f, 0.5f);
 
-            string str = _holySword.m_swordExplainText;
-            SetExplainText(str);
+            SetExplainText(_holySword.m_swordExplainText);
 
             SetTotalScoreText(_holySword.GetTotalScore());
 
