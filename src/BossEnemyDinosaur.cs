@@ -58,9 +58,7 @@ public class BossEnemyDinosaur : EnemyAI
     {
         // When the base update reports false, the running attack sequence is killed without
         // completing, so its later callbacks never fire.
-        bool _res = base.Update();
-
-        if (!_res)
+        if (!base.Update())
         {
             m_atkSeq.Kill(false);
             return false;

@@ -741,7 +741,7 @@ public class CharaBase : ObjectBase
             {
                 // Killing with the holy sword records a saved weapon id per enemy type; a later
                 // kill of the same type overwrites the earlier entry.
-                _enableWeaponId = SaveLoad.SaveWeaponInfo(_eqitem, 2, "");
+                _enableWeaponId = SaveLoad.SaveWeaponInfo(_eqitem, SaveLoad.SAVE_MODE_RECORD, "");
 
                 int _killIndex = (int)_enemyAI.m_enemyType;
                 if (SaveLoad.m_saveInfo_killEnemyList.ContainsKey(_killIndex))

@@ -6,7 +6,7 @@ public class ColorMarkInfo : MonoBehaviour
     [SerializeField]
     private Text m_colorText = null;
     [SerializeField]
-    private GameObject[] m_colorMarkImg = new GameObject[8];
+    private GameObject[] m_colorMarkImg = new GameObject[(int)Weapon.COLOR.NUM];
 
     // Use this for initialization
     private void Start()

@@ -144,7 +144,7 @@ public class CraftManager : MonoBehaviour
 
 
         // 0に詰められたら1って感じで判定
-        int jj = (int)GameCommonManager.ID_PUT.PUT_1;
+        int putIdx = (int)GameCommonManager.ID_PUT.PUT_1;
         // The first slot that the craft layer reports as empty is filled. If none is empty, PUT_1
         // is used.
         bool[] settedList = GameCommonManager.GetInstance().GetCraftLayer().GetSettedPosList();
@@ -152,19 +152,19 @@ public class CraftManager : MonoBehaviour
         {
             if (!settedList[i])
             {
-                jj = i;
+                putIdx = i;
                 break;
             }
         }
 
         // アイテム入れる
-        m_margeItems[jj] = _item;
+        m_margeItems[putIdx] = _item;
 
         putNum++;
         Dump();
 
-        GameCommonManager.GetInstance().GetCraftLayer().UpdateCraftTexture(jj);
-        GameCommonManager.GetInstance().GetCraftLayer().UpdatePotentialText(jj);
+        GameCommonManager.GetInstance().GetCraftLayer().UpdateCraftTexture(putIdx);
+        GameCommonManager.GetInstance().GetCraftLayer().UpdatePotentialText(putIdx);
 
         // 2つ置いてあったら新しいアイテム情報表示
         if (MAX_MARGE_NUM <= putNum)
@@ -178,7 +178,7 @@ public class CraftManager : MonoBehaviour
             bool isMagnet = !(0 == (Item.TYPE_ITEM.MAGNET & m_margeItems[1].GetItemType()));
             // The warning is shown only when the second slot is filled last and a new holy sword
             // was drawn.
-            if (m_isDiffHolySword && jj == (int)GameCommonManager.ID_PUT.PUT_2)
+            if (m_isDiffHolySword && putIdx == (int)GameCommonManager.ID_PUT.PUT_2)
             {
 
                 if (isHome || isMagnet)
@@ -198,7 +198,7 @@ public class CraftManager : MonoBehaviour
         GameObject card = GameCommonManager.GetInstance().GetItemLayer().SearchItemCardObj(_item);
         if (card)
         {
-            if (jj == (int)GameCommonManager.ID_PUT.PUT_1)
+            if (putIdx == (int)GameCommonManager.ID_PUT.PUT_1)
             {
                 card.GetComponent<ItemUIInfo>().m_selectMark1.SetActive(true);
             }
@@ -333,9 +333,8 @@ public class CraftManager : MonoBehaviour
             // only from the level and potentials worked out in GetMargeItemInfo.
             default:
                 // どっかと融合すれば勝手にアップグレード
-                Item itemFrame = _item1;
-                _outType = itemFrame.GetItemType();
-                _outWeapon = itemFrame.m_weaponType;
+                _outType = _item1.GetItemType();
+                _outWeapon = _item1.m_weaponType;
                 break;
         }
 
@@ -629,7 +628,7 @@ public class CraftManager : MonoBehaviour
             // The holy name is written to the owned copy and saved under the new unique id.
             GameCommonManager.GetInstance().m_itemManager.SearchAndChangeWeaponName(m_itemComp.m_itemUniqID, name);
             m_itemComp.m_name = name;
-            SaveLoad.SaveWeaponInfo(m_itemComp, 1);
+            SaveLoad.SaveWeaponInfo(m_itemComp, SaveLoad.SAVE_MODE_LIST);
 
             // 攻撃力高いから付けちゃう
             int weaponID;
@@ -831,7 +830,7 @@ public class CraftManager : MonoBehaviour
                 saveItem.m_name = _targetItem.m_name;
             }
 
-            SaveLoad.SaveWeaponInfo(_targetItem, 1);
+            SaveLoad.SaveWeaponInfo(_targetItem, SaveLoad.SAVE_MODE_LIST);
         }
 
         // サヨナラパーティクルを止める
@@ -925,7 +924,7 @@ public class CraftManager : MonoBehaviour
         // a high item with a low one loses levels.
         int itemLevel = Mathf.Min(m_margeItems[0].m_level, m_margeItems[1].m_level) + 1;
 
-        int decideHolyIdol = -1;
+        int decideHolyResID = -1;
         string defaultName = string.Empty;
         string defaultExpText = string.Empty;
         if (weapon == Item.TYPE_WEAPON.SWORD_HOLY_001
@@ -946,9 +945,9 @@ public class CraftManager : MonoBehaviour
                 // inscription are kept.
                 if (isHome || isMagnet || m_margeItems[0].m_holyResID == -1)
                 {
-                    decideHolyIdol = GameUtility.GetWeaponRandIDByColor(GameCommonManager.NUM_HOLY_SWORD, specialInfo.color);
+                    decideHolyResID = GameUtility.GetWeaponRandIDByColor(GameCommonManager.NUM_HOLY_SWORD, specialInfo.color);
 
-                    Debug.Log("抽選したholyId = " + decideHolyIdol);
+                    Debug.Log("抽選したholyId = " + decideHolyResID);
                     m_isDiffHolySword = true;
 
                     // 聖剣の時名前かえとく
@@ -963,7 +962,7 @@ public class CraftManager : MonoBehaviour
             }
         }
         // If no new holy id was drawn, the base item's id is carried over unchanged, including -1.
-        decideHolyIdol = (decideHolyIdol == -1) ? m_margeItems[0].m_holyResID : decideHolyIdol;
+        decideHolyResID = (decideHolyResID == -1) ? m_margeItems[0].m_holyResID : decideHolyResID;
 
 
         if (_isShowUI)
@@ -976,7 +975,7 @@ public class CraftManager : MonoBehaviour
         // identity.
         result.m_itemUniqID = m_margeItems[0].m_itemUniqID;
         result.Setup(type, weapon);
-        result.m_holyResID = decideHolyIdol;
+        result.m_holyResID = decideHolyResID;
         result.m_swordExplainText = defaultExpText;
         result.AttachPotential(_allPotential, itemLevel);
         if (!String.IsNullOrEmpty(defaultName))
@@ -1003,11 +1002,11 @@ public class CraftManager : MonoBehaviour
             yield break;
         }
 
-        GameObject explainTextObj = m_nowPopupItemUIInfo.m_objects[1];
+        GameObject explainButtonObj = m_nowPopupItemUIInfo.m_objects[1];
         Text explainText = m_nowPopupItemUIInfo.m_objects[2].GetComponent<Text>();
         explainText.text = string.Empty;
-        explainTextObj.SetActive(true);
-        explainTextObj.GetComponent<CanvasGroup>().DOFade(1f, 0.2f);
+        explainButtonObj.SetActive(true);
+        explainButtonObj.GetComponent<CanvasGroup>().DOFade(1f, 0.2f);
         yield return new WaitForSeconds(1.0f);
 
         var sb = new System.Text.StringBuilder();
@@ -1062,13 +1061,13 @@ public class CraftManager : MonoBehaviour
             return;
         }
 
-        GameObject explainTextObj = m_nowPopupItemUIInfo.m_objects[0];
+        GameObject explainButtonObj = m_nowPopupItemUIInfo.m_objects[0];
 
-        if (null == explainTextObj)
+        if (null == explainButtonObj)
         {
             return;
         }
-        GameUtility.Boyon(explainTextObj, 0.2f, 1.2f);
+        GameUtility.Boyon(explainButtonObj, 0.2f, 1.2f);
     }
 
     /// <summary>
@@ -1118,7 +1117,7 @@ public class CraftManager : MonoBehaviour
         {
             saveItem.m_swordExplainText = expString;
         }
-        SaveLoad.SaveWeaponInfo(_targetItem, 1);
+        SaveLoad.SaveWeaponInfo(_targetItem, SaveLoad.SAVE_MODE_LIST);
 
         m_isWaiting = false;
     }
@@ -1152,7 +1151,7 @@ public class CraftManager : MonoBehaviour
         if (_isShowUI)
         {
             string texPath = Weapon.COLOR_TEXTURE[(int)specialInfo.color];
-            colorVec = Weapon.COLOR_TEXT[7];
+            colorVec = Weapon.COLOR_TEXT[(int)Weapon.COLOR.YELLOW];
             Texture2D texture = GameCommonManager.GetInstance().m_resManager.GetResource<Texture2D>(texPath);
             GameObject resObj = GameCommonManager.GetInstance().m_resManager.GetResource<GameObject>(
                 "Prefab/UI/OreImage");
@@ -1386,8 +1385,8 @@ public class CraftManager : MonoBehaviour
             obj.transform.localEulerAngles = new Vector3(0, 0, 0);
             obj.transform.localPosition = new Vector3(0, 0, 0);
             obj.transform.localScale = popup_LevelUP.transform.localScale;
-            Popup late = obj.gameObject.GetComponent<Popup>();
-            late.ShowPopup(mergeStr.ToString(), "合成了Lv." + targetLevel.ToString() + "的道具！",
+            Popup popup = obj.gameObject.GetComponent<Popup>();
+            popup.ShowPopup(mergeStr.ToString(), "合成了Lv." + targetLevel.ToString() + "的道具！",
                 delegate ()
                 {
                     GameUtility.CloseBlackBG(GameCommonManager.ID_BLOCK_BG.BLOCK_BG_2000);

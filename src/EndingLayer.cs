@@ -36,8 +36,7 @@ public class EndingLayer : MonoBehaviour
 		GameUtility.DestroyAllPopup();
 		ClearUIInfo ();
 
-		AudioManager.ID_BGM bgm = AudioManager.ID_BGM.BGM5;
-		bgm = AudioManager.ID_BGM.BGM10;
+		AudioManager.ID_BGM bgm = AudioManager.ID_BGM.BGM10;
 		GameCommonManager.GetInstance().m_audioManager.PlayBGMwithFadeOut(bgm, 0.5f, 0.3f);
 		// Ending 4 skips the continue offer and sends the player home; other endings offer to keep
 		// playing.

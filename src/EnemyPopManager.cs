@@ -117,7 +117,7 @@ public class EnemyPopManager : MonoBehaviour
         }
         
 
-        var enemyInfo = EnemyAI.ENEMY_STRINFO_DIC[(EnemyAI.TYPE_ENEMY)type];
+        var enemyInfo = EnemyAI.ENEMY_STRINFO_DIC[type];
         string resPath = enemyInfo.resPath;
 
         Vector3 pos = _island.GetPosition();

@@ -137,21 +137,21 @@ public class Island : MonoBehaviour
         {
             // Codes: 3 means no stone, 2 within about 4.47 units (squared 20), 1 within 10 units
             // (squared 100), 0 farther.
-            return 3;
+            return (int)SwordStone.NEAR_SWORD_STATE.NONE;
         }
         float distance = (m_swordStone.m_defaultSwordPos -
             GameCommonManager.GetInstance().GetPlayer().transform.position).sqrMagnitude;
 
         if (distance < 20.0f)
         {
-            return 2;
+            return (int)SwordStone.NEAR_SWORD_STATE.IN;
         }
         else if (distance < 100.0f)
         {
-            return 1;
+            return (int)SwordStone.NEAR_SWORD_STATE.NEAR;
         }
 
-        return 0;
+        return (int)SwordStone.NEAR_SWORD_STATE.FAR;
     }
 
     /// <summary>

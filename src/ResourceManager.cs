@@ -203,14 +203,14 @@ public class ResourceManager : MonoBehaviour
 	/// Loads one asset and stores it under _filePath; types other than GameObject or Texture2D end
 	/// at once without touching the count or the dictionaries.
 	/// </summary>
-	public IEnumerator LoadAsync<Type>(string _filePath)
+	public IEnumerator LoadAsync<T>(string _filePath)
 	{
 		ResourceRequest request;
-		if(typeof(GameObject) == typeof(Type))
+		if(typeof(GameObject) == typeof(T))
 		{
 			request = Resources.LoadAsync<GameObject>(_filePath);
 		}
-		else if(typeof(Texture2D) == typeof(Type))
+		else if(typeof(Texture2D) == typeof(T))
 		{
 			request = Resources.LoadAsync<Texture2D>(_filePath);
 		}
@@ -230,13 +230,13 @@ public class ResourceManager : MonoBehaviour
 		// while the dictionary entry is added just after.
 		m_loadingNum--;
 		
-		if(typeof(GameObject) == typeof(Type))
+		if(typeof(GameObject) == typeof(T))
 		{
 			// Add throws on a duplicate path, so loading the same path twice fails on the second
 			// completion; a missing asset is stored as null.
 			m_objResources.Add(_filePath, (GameObject)request.asset);
 		}
-		else if(typeof(Texture2D) == typeof(Type))
+		else if(typeof(Texture2D) == typeof(T))
 		{
 			m_texResources.Add(_filePath, (Texture2D)request.asset);
 		}
@@ -246,13 +246,13 @@ public class ResourceManager : MonoBehaviour
 	/// Synchronous variant; like LoadAsync it throws on a path already stored and ignores
 	/// unsupported types without a count change.
 	/// </summary>
-	public void Load<Type>(string _filePath)
+	public void Load<T>(string _filePath)
 	{
-		if(typeof(GameObject) == typeof(Type))
+		if(typeof(GameObject) == typeof(T))
 		{
 			m_objResources.Add(_filePath, Resources.Load(_filePath) as GameObject);
 		}
-		else if(typeof(Texture2D) == typeof(Type))
+		else if(typeof(Texture2D) == typeof(T))
 		{
 			m_texResources.Add(_filePath, Resources.Load(_filePath) as Texture2D);
 		}

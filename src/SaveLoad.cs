@@ -87,9 +87,9 @@ public static class SaveLoad
 	}
 
 	//SaveWeaponInfo's modes
-	private const int SAVE_MODE_DELETE = 0;		//take the sword with the given network id out of the list
-	private const int SAVE_MODE_LIST = 1;		//save the sword into the list
-	private const int SAVE_MODE_RECORD = 2;		//keep a record only, outside the list
+	public const int SAVE_MODE_DELETE = 0;		//take the sword with the given network id out of the list
+	public const int SAVE_MODE_LIST = 1;		//save the sword into the list
+	public const int SAVE_MODE_RECORD = 2;		//keep a record only, outside the list
 
 	private const char WEAPON_STR_SEPARATOR = '\t';
 	private const string SHOW_LIST_ON = "1";

@@ -589,7 +589,7 @@ public class WeaponListLayer : MonoBehaviour {
 		Item item = m_selectNode.GetComponent<Item>();
 
 		//武器情報をまとめたリストをセーブする
-		SaveLoad.SaveWeaponInfo( item, 0, m_selectNetSwordUniqID.ToString() );
+		SaveLoad.SaveWeaponInfo( item, SaveLoad.SAVE_MODE_DELETE, m_selectNetSwordUniqID.ToString() );
 
 		///削除武器を	リストから消す
 		m_itemNodeList.Remove( m_selectNode );

@@ -191,7 +191,6 @@ public class WordCreateLayer : BaseLayer
         if (nextPosID != -1)
         {
             var nextPosObj = m_setPos[nextPosID];
-            var len = Vector3.SqrMagnitude(nextPosObj.transform.localPosition - m_selectedWordObj.transform.localPosition);
 
             
 
