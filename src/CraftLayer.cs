@@ -40,7 +40,7 @@ public class CraftLayer : MonoBehaviour
     /// Placement flags for the two merge slots, index 0 and 1; OnClick_cancelPut1 and
     /// OnClick_cancelPut2 map to these.
     /// </summary>
-    private bool[] m_isSettedItem = new bool[2];
+    private bool[] m_isSettedItem = new bool[CraftManager.MAX_MARGE_NUM];
 
     [SerializeField]
     private GameObject m_mergeRouletteButton = null;
@@ -271,8 +271,6 @@ public class CraftLayer : MonoBehaviour
             return;
         }
 
-        var go = m_craftItemObj[_pos];
-
         var item = m_craftManager.GetMargeItemList()[_pos];
 
         // m_potentialText and m_levelText share _pos, so both need at least as many entries as
@@ -355,14 +353,10 @@ public class CraftLayer : MonoBehaviour
     // 錬金後の説明Textを初期化する.
     public void ResetMargePotentialText()
     {
-        var cnt = 0;
-
         foreach( var toggle in m_toggle )
         {
           Text label = toggle.transform.Find( "Label" ).GetComponent<Text>();
           Text value = toggle.transform.Find( "Text_value" ).GetComponent<Text>();
-
-          cnt++;
 
           label.text = string.Empty;
           value.text = string.Empty;

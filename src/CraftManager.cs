@@ -11,7 +11,7 @@ public class CraftManager : MonoBehaviour
 {
 
     // アイテムが２個までしか合成しない
-    private const int MAX_MARGE_NUM = 2;
+    public const int MAX_MARGE_NUM = 2;
 
     // ルーレットの間隔時間
     private const float TIME_ROULETTE = 0.14f;

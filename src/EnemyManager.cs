@@ -72,7 +72,7 @@ public class EnemyManager : MonoBehaviour {
 	/// </summary>
 	public EnemyAI GetMostNearEnemy(Vector3 _pos,ref float _dir){
 		float maxValue = float.MaxValue;
-		EnemyAI Obj = null;
+		EnemyAI nearestEnemy = null;
 
 		int nowPlayerIslandID = GameCommonManager.GetInstance ().GetPlayer ().status.IslandID;
 		foreach (EnemyAI enemy in m_enemyList) {
@@ -86,12 +86,12 @@ public class EnemyManager : MonoBehaviour {
 			float dis = (_pos - enemy.transform.position).sqrMagnitude;
 			if (dis < maxValue) {
 				maxValue = dis;
-				Obj = enemy;
+				nearestEnemy = enemy;
 			}
 		}
 		_dir= maxValue;
 
-		return Obj;
+		return nearestEnemy;
 	}
 
 	//プレイヤーがいる島のモブを表示して・いない島のモブを表示しないようにする処理

@@ -173,7 +173,7 @@ public class Item : MonoBehaviour
             {
                 // m_holyResID starts at -1 from Init, so it must be set before a holy sword's
                 // texture path is used.
-                return this.m_baseTexPath + GameUtility.CreateNumStr(this.m_holyResID, 1, -1); ;
+                return this.m_baseTexPath + GameUtility.CreateNumStr(this.m_holyResID, 1, -1);
             }
             return this.m_baseTexPath;
         }
@@ -201,13 +201,13 @@ public class Item : MonoBehaviour
     public int CheckHolyIdxWithoutZero(bool _isSkipStrong)
     {
         int result = 0;
-        int resultIdx = 0;
+        int keyIdx = 0;
         foreach (KeyValuePair<string, int> pair in this.m_potential)
         {
             // The check runs before the value filter, so the result counts positive stats that
             // come before m_holySaveIdx. If m_holySaveIdx is 2 and power and attackSpeed are both
             // positive, this returns 2. If the index is -1 or past the last key, it returns -1.
-            if (resultIdx++ == this.m_holySaveIdx)
+            if (keyIdx++ == this.m_holySaveIdx)
             {
                 return result;
             }
@@ -348,7 +348,7 @@ public class Item : MonoBehaviour
 
         // Order matters: a broken item (strong 0 or less) gets the 0.5 penalty before the bonus is
         // checked, so a broken weapon never gets the 1.5 bonus even on its saved bonus stat.
-        if (this.m_potential["strong"] <= 0.0f)
+        if (this.m_potential["strong"] <= 0)
         {
             // 壊れている
             adjust = 0.5f;
@@ -449,7 +449,7 @@ public class Item : MonoBehaviour
     {
         // The upper bound is exclusive, so colors 0 to 7 can be rolled. The ore cases below
         // replace this with a fixed color and count 2.
-        this.m_itemSpecialInfoOne = new ColorSet((Weapon.COLOR)UnityEngine.Random.Range(0, 8), 1);
+        this.m_itemSpecialInfoOne = new ColorSet((Weapon.COLOR)UnityEngine.Random.Range(0, (int)Weapon.COLOR.NUM), 1);
         // 0なら色変更するために色を入手することはできないので0に指定(苦肉の策)
         if (this.m_itemSpecialInfoOne.color == Weapon.COLOR.NONE)
         {
@@ -727,14 +727,14 @@ public class Item : MonoBehaviour
     {
         // Text for saving uses the Japanese table. The chosen table must hold every stat key, or
         // the lookup throws.
-        Dictionary<string, string> p = null;
+        Dictionary<string, string> potentialTexts = null;
         if (_forSave)
         {
-            p = m_potentioalJapanese;
+            potentialTexts = m_potentioalJapanese;
         }
         else
         {
-            p = m_potentioalTexts;
+            potentialTexts = m_potentioalTexts;
         }
 
         if (_isHolyValue)
@@ -772,31 +772,29 @@ public class Item : MonoBehaviour
                 }
             }
 
-            if ("strong" == pair.Key.ToString())
+            if ("strong" == pair.Key)
             {
                 continue;
             }
-            result += p[pair.Key.ToString()] + " " + pair.Value.ToString() + " " + useHolyText + "\n";
+            result += potentialTexts[pair.Key] + " " + pair.Value.ToString() + " " + useHolyText + "\n";
         }
         // Durability is always printed last without a multiplier, even when it is 0 and zeros are
         // hidden.
-        result += p["strong"] + " " + this.m_potential["strong"].ToString() + "\n";
+        result += potentialTexts["strong"] + " " + this.m_potential["strong"].ToString() + "\n";
 
         return result;
     }
 
     public string GetPotentialTextOnlyStr(bool _isZeroNone = false)
     {
-        int idx = 0;
         StringBuilder builder = new StringBuilder();
         foreach (KeyValuePair<string, int> pair in this.m_potential)
         {
-            idx++;
             if (_isZeroNone && pair.Value == 0)
             {
                 continue;
             }
-            builder.Append(m_potentioalTexts[pair.Key.ToString()]);
+            builder.Append(m_potentioalTexts[pair.Key]);
             builder.Append("\n");
         }
         return builder.ToString();
@@ -836,8 +834,7 @@ public class Item : MonoBehaviour
             string displayAddValue = string.Empty;
             if ((null != _addPoteDic) && _addPoteDic.ContainsKey(pair.Key))
             {
-                string adeStr = _addPoteDic[pair.Key].ToString();
-                displayAddValue = "(↑" + adeStr + ")";
+                displayAddValue = "(↑" + _addPoteDic[pair.Key].ToString() + ")";
             }
 
             builder.Append(pair.Value.ToString() + " ");
@@ -894,10 +891,8 @@ public class Item : MonoBehaviour
 
     public void SubWeaponDurability(int _subValue)
     {
-        float lastStrong = this.m_potential["strong"];
-
         // 壊れている
-        if (lastStrong <= 0.0f)
+        if (this.m_potential["strong"] <= 0)
         {
             return;
         }
@@ -934,7 +929,7 @@ public class Item : MonoBehaviour
         foreach (KeyValuePair<int, string> pair in SaveLoad.m_saveInfo_weaponList)
         {
             // Only saved weapons whose show-list flag is the string "1" are counted.
-            bool isShowList = ("1" == SaveLoad.GetWeaponInfo(pair.Key, SaveLoad.WEAPON_STR_KEY.IS_SHOW_LIST));
+            bool isShowList = (SaveLoad.SHOW_LIST_ON == SaveLoad.GetWeaponInfo(pair.Key, SaveLoad.WEAPON_STR_KEY.IS_SHOW_LIST));
             if (false == isShowList)
             {
                 continue;

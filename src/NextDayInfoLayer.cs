@@ -126,7 +126,7 @@ public class NextDayInfoLayer : MonoBehaviour
 
 	private IEnumerator ShowLayerCol()
 	{
-		// Same pattern: a running layer only costs one frame here, and the body still runs again.
+		// As in ChangeDayDataCol, a running layer only costs one frame here, and the body still runs again.
 		if (m_isShowLayer) yield return null;
 		m_isShowLayer = true;
 
@@ -191,15 +191,15 @@ public class NextDayInfoLayer : MonoBehaviour
 			var nowScore = SaveLoad.GetTotalPoint(GameCommonManager.GetInstance().m_weaponScoreWeaponID);
 			sb.Append(nowScore.ToString());
 
-			var prevScore = SaveLoad.Load<int>(SaveLoad.SAVE_KEY.MY_BEST_WEAPON_ID_SCORE_ATTACK);
+			var bestWeaponID = SaveLoad.Load<int>(SaveLoad.SAVE_KEY.MY_BEST_WEAPON_ID_SCORE_ATTACK);
 			// A stored best ID of 0 means there is no best record yet, and the best-score line is
 			// left out.
-			if (0 != prevScore)
+			if (0 != bestWeaponID)
 			{
 				sb.Append("\n");
 				sb.AppendFormat(GameUtility.SearchNormalText(112));
 
-				var bestScore = SaveLoad.GetTotalPoint(prevScore);
+				var bestScore = SaveLoad.GetTotalPoint(bestWeaponID);
 				sb.Append(bestScore.ToString());
 			}
 			showStr = sb.ToString();
@@ -340,7 +340,7 @@ public class NextDayInfoLayer : MonoBehaviour
 		}
         else
         {
-			GameCommonManager.GetInstance().m_enemyPopManager.m_monster_field_level = (int)(GameCommonManager.GetInstance().m_passDay / 2);
+			GameCommonManager.GetInstance().m_enemyPopManager.m_monster_field_level = GameCommonManager.GetInstance().m_passDay / 2;
 		}
 		
 		GameCommonManager.GetInstance().m_homeManager.m_canSleep = false;
@@ -359,12 +359,12 @@ public class NextDayInfoLayer : MonoBehaviour
 		GameCommonManager.GetInstance().m_ItemPopManager.PopAllItems();
 		
 		GameCommonManager.GetInstance().m_miniWorldMap.UpdateIslandInfoSymple(GameCommonManager.GetInstance().GetPlayer().GetCharaStatus().IslandID);
-		GameCommonManager.GetInstance().m_miniWorldMap.UpdateIslandArrowIcon(12);
+		GameCommonManager.GetInstance().m_miniWorldMap.UpdateIslandArrowIcon(OpeningScene.IDX_START_ISLAND);
 		//日替わり処理
 		GameCommonManager.GetInstance().m_text_age.text = GameCommonManager.GetInstance().m_passDay.ToString();
 		// The large negative amount empties the tired value whatever it was; the gauge is then set
 		// to 0 to match.
-		float rate = GameCommonManager.GetInstance().GetPlayer().status.AddTired(-999f);
+		GameCommonManager.GetInstance().GetPlayer().status.AddTired(-999f);
 		GameCommonManager.GetInstance().m_gageManager.GetTiredGage().SetGageRate(0f);
 		if (!GameCommonManager.GetInstance().m_gageManager.IsNeedRedFlash())
 		{

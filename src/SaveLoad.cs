@@ -92,7 +92,7 @@ public static class SaveLoad
 	public const int SAVE_MODE_RECORD = 2;		//keep a record only, outside the list
 
 	private const char WEAPON_STR_SEPARATOR = '\t';
-	private const string SHOW_LIST_ON = "1";
+	public const string SHOW_LIST_ON = "1";
 	private const string SHOW_LIST_OFF = "0";
 
 	//保存している聖剣。キーは武器ID（1から）

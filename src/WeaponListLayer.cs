@@ -163,21 +163,20 @@ public class WeaponListLayer : MonoBehaviour {
 			return;
 		}
 
-		int m = SaveLoad.CalcWeaponNum();
+		int savedWeaponNum = SaveLoad.CalcWeaponNum();
 		// From game over every saved sword is shown even past the slot count, so the extra ones
 		// can be marked.
-		if( _openByGameOver && have_num_stone < m )
+		if( _openByGameOver && have_num_stone < savedWeaponNum )
 		{
-			have_num_stone = m;
+			have_num_stone = savedWeaponNum;
 		}
 		//武器の数ぶん、ノードを作成
-		Dictionary<int, string> dic = SaveLoad.m_saveInfo_weaponList;
 		int count = 0;
 
-		foreach (var saveItemInfo in dic)
+		foreach (var saveItemInfo in SaveLoad.m_saveInfo_weaponList)
 		{
 			//表示武器リストに表示するものなら
-			if ( "1" != SaveLoad.GetWeaponInfo( saveItemInfo.Key, SaveLoad.WEAPON_STR_KEY.IS_SHOW_LIST ) )
+			if ( SaveLoad.SHOW_LIST_ON != SaveLoad.GetWeaponInfo( saveItemInfo.Key, SaveLoad.WEAPON_STR_KEY.IS_SHOW_LIST ) )
 			{
 				continue;
 			}
@@ -227,8 +226,7 @@ public class WeaponListLayer : MonoBehaviour {
 			if( _openByGameOver && 
 				( sum + NUM_DEFAULT_STONE_NUM ) < count )
 			{
-				GameObject saveInfo = iinfo.m_objects[ 0 ];
-				saveInfo.SetActive( true );
+				iinfo.m_objects[ 0 ].SetActive( true );
 			}
 
 			// Outside game over the list stops once every owned slot is filled.
