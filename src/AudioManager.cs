@@ -210,8 +210,7 @@ public class AudioManager : MonoBehaviour
         // ファイル再生
         audioSourceBGM.clip = Resources.Load("Sound/BGM/" + m_BGMfileName[(int)_bgmId]) as AudioClip;
         
-        float _setting_bgm = _volume *  GameCommonManager.s_volume_bgm;
-        audioSourceBGM.volume = _setting_bgm;
+        audioSourceBGM.volume = _volume *  GameCommonManager.s_volume_bgm;
 
         audioSourceBGM.loop = true;
         audioSourceBGM.Play();

@@ -144,9 +144,9 @@ public class DebugManager : MonoBehaviour
 	public void OnClick_enemyAllKill()
 	{
 		// A copy, as each death takes the enemy out of the list.
-		foreach (EnemyAI obj in GameCommonManager.GetInstance().m_enemyManager.GetEnemyList().ToArray())
+		foreach (EnemyAI enemy in GameCommonManager.GetInstance().m_enemyManager.GetEnemyList().ToArray())
 		{
-			obj.m_myCharaBase.Die();
+			enemy.m_myCharaBase.Die();
 		}
 	}
 

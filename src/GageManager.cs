@@ -44,24 +44,21 @@ public class GageManager : MonoBehaviour
         
         // Fatigue adds up to 8 to a base of 1.5, so the factor runs from 1.5 at rate 0 to 9.5 at
         // rate 1. Example: rate 0.5 gives 5.5.
-        float val1 = rate_tired * 8f;
-        result = val1 + 1.5f;
+        result = rate_tired * 8f + 1.5f;
 
         //日付からスピードを決める
         if (GameCommonManager.s_gameMode == GameCommonManager.GAME_MODE.DAYS_LIMIT)
         {
             // In days-limit mode the days survived are ignored and the rate comes from the doubled
             // base times the master-data score-attack rate.
-            float val2 = STA_SUB_RATE * 2f * Network.s_masterData.subSTARate_scoreAttack;
-            result *= val2;
+            result *= STA_SUB_RATE * 2f * Network.s_masterData.subSTARate_scoreAttack;
         }
         else
         {
             // Days count only up to 20, so the day factor tops out at 3x STA_SUB_RATE. Example:
             // day 10 gives 2x, and day 30 still gives 3x.
-            int dayMax_31 = Mathf.Min(GameCommonManager.GetInstance().m_passDay, 20);
-            float val3 = STA_SUB_RATE * (1f + (dayMax_31 * 0.1f));
-            result *= val3;
+            int cappedDays = Mathf.Min(GameCommonManager.GetInstance().m_passDay, 20);
+            result *= STA_SUB_RATE * (1f + (cappedDays * 0.1f));
         }
 
         return result;

@@ -473,7 +473,7 @@ public class GameCommonManager : MonoBehaviour
 		// in 0.5 s shows 60.
 		if (0.5 <= deltaTime)
 		{
-			m_debugManager.m_FPS.text = "fps " + (float)frameCount / deltaTime; //文字列のFPSの表示を切り替え
+			m_debugManager.m_FPS.text = "fps " + frameCount / deltaTime; //文字列のFPSの表示を切り替え
 			frameCount = 0;
 			prevTime = Time.realtimeSinceStartup;
 		}
@@ -679,17 +679,17 @@ public class GameCommonManager : MonoBehaviour
 
 		// With no weapon recorded yet the current best counts as 0, so any weapon with a positive
 		// total wins; ties keep the earlier weapon.
-		int point_0 = 0;
+		int currentBestPoint = 0;
 		if (0 < m_weaponScoreWeaponID)
 		{
-			point_0 = SaveLoad.GetTotalPoint(m_weaponScoreWeaponID);
+			currentBestPoint = SaveLoad.GetTotalPoint(m_weaponScoreWeaponID);
 		}
 
 		
-		int point_1 = SaveLoad.GetTotalPoint(_weaponID);
+		int newPoint = SaveLoad.GetTotalPoint(_weaponID);
 
 		//ハイスコア武器報告
-		if (point_0 < point_1)
+		if (currentBestPoint < newPoint)
 		{
 			m_weaponScoreWeaponID = _weaponID;
 		}
@@ -726,8 +726,8 @@ public class GameCommonManager : MonoBehaviour
 
 		GetInstance().m_buttonManager.OnClick_exitHome();
 
-		// ID 3 is left playing instead of being replaced by the day's music.
-		if( m_audioManager.GetPlayBGMID() != 3 )//３は最後の個火の夜
+		// BGM4 (ID 3) is left playing instead of being replaced by the day's music.
+		if( m_audioManager.GetPlayBGMID() != (int)AudioManager.ID_BGM.BGM4 )//３は最後の個火の夜
 		{
 			PlayBGMbyDay();
 		}
@@ -864,11 +864,9 @@ public class GameCommonManager : MonoBehaviour
             {
                 continue;
             }
-            float n;
             // Mirroring x on each direct child of the parent moves the whole button layout to the
             // other side.
-            n = n = -t_obj.transform.localPosition.x;
-            t_obj.transform.localPosition = new Vector3(n, t_obj.transform.localPosition.y, t_obj.transform.localPosition.z);
+            t_obj.transform.localPosition = new Vector3(-t_obj.transform.localPosition.x, t_obj.transform.localPosition.y, t_obj.transform.localPosition.z);
         }
     }
 
@@ -889,13 +887,13 @@ public class GameCommonManager : MonoBehaviour
 
 
         //ゲーム開始時に解像度を半分にする
-        float silce = 1332f / OpeningScene.SIZE_DEFAULT_HEIGHT;
-        if (silce > 1)
+        float resolutionScale = 1332f / OpeningScene.SIZE_DEFAULT_HEIGHT;
+        if (resolutionScale > 1)
         {
-            silce = 1;
+            resolutionScale = 1;
         }
-        int width = (int)( OpeningScene.SIZE_DEFAULT_WIDTH * silce );
-        int height = (int)( OpeningScene.SIZE_DEFAULT_HEIGHT * silce );
+        int width = (int)( OpeningScene.SIZE_DEFAULT_WIDTH * resolutionScale );
+        int height = (int)( OpeningScene.SIZE_DEFAULT_HEIGHT * resolutionScale );
         Screen.SetResolution(width, height, true, 15);
 
         GoogleAdmob.HideBanner();
@@ -950,8 +948,8 @@ public class GameCommonManager : MonoBehaviour
         m_homeManager.Init();
         ChangeButtonsPos();//左右ボタンの入れ替えをする
 
-        int posRand = OpeningScene.IDX_START_ISLAND;//ユニーク座標から出現する
-        Island island = m_islandManager.GetIsland(posRand);
+        int startIslandIdx = OpeningScene.IDX_START_ISLAND;//ユニーク座標から出現する
+        Island island = m_islandManager.GetIsland(startIslandIdx);
 
 
         PlayerController playerCtrl = GetPlayer().GetComponent<PlayerController>();
@@ -994,8 +992,8 @@ public class GameCommonManager : MonoBehaviour
         m_ItemPopManager.PopAllItems();
 
 		//島情報を初期化
-		m_miniWorldMap.UpdateIslandInfoSymple( posRand );
-		m_miniWorldMap.UpdateIslandArrowIcon( posRand );
+		m_miniWorldMap.UpdateIslandInfoSymple( startIslandIdx );
+		m_miniWorldMap.UpdateIslandArrowIcon( startIslandIdx );
         m_islandManager.UpdateIslandUIInfo(island);
 
         loadingSlider.value = 0.5f;
@@ -1201,7 +1199,7 @@ public class GameCommonManager : MonoBehaviour
 				Item weapon = GetInstance().m_itemManager.SearchHaveItem(equipID);
 				if (!object.ReferenceEquals(null, weapon))
 				{
-					GetPlayer().status.IslandID = 12;
+					GetPlayer().status.IslandID = OpeningScene.IDX_START_ISLAND;
 					yield return StartCoroutine(GetInstance().m_itemManager.EquipWeapon(weapon));
 				}
 			}

@@ -486,8 +486,8 @@ public class PlayerController : ObjectBase
 
         m_gageManager.GetSTAGage().AddGageRate(_per);
 
-        float hel = m_charaStatusRef.StaHealPer(_per);
-        m_isStaZero = (0.0f < hel) ? false : true;
+        float remainingSta = m_charaStatusRef.StaHealPer(_per);
+        m_isStaZero = (0.0f < remainingSta) ? false : true;
     }
 
     //疲労を変更させる

@@ -36,9 +36,7 @@ public class SkyboxManager : MonoBehaviour {
 				if(_morningFlash == true)
 				{
 					m_light.intensity = 1.9f;// 明るく
-					var light = m_light;
-					var endValue = endIntensity;
-					DG.Tweening.Sequence append = seq.Append(DG.Tweening.DOTween.To(()=>light.intensity, (intensity)=>light.intensity=intensity, endValue, 4f));
+					seq.Append(DG.Tweening.DOTween.To(()=>m_light.intensity, (intensity)=>m_light.intensity=intensity, endIntensity, 4f));
 				}
 				break;
 			case 1:
@@ -53,16 +51,13 @@ public class SkyboxManager : MonoBehaviour {
 		}
 		const float duration = 5f;
 
-		var light2 = m_light;
 		// The colour tween has no id, so the kill above does not stop a colour tween still running
 		// from a previous call.
-		DG.Tweening.DOTween.To(()=>light2.color, (color)=>light2.color=color, endColor, duration);
+		DG.Tweening.DOTween.To(()=>m_light.color, (color)=>m_light.color=color, endColor, duration);
 		// Skipped with the flash because case 0 already appended its own intensity tween.
 		if(_morningFlash == false)
 		{
-			var light3 = m_light;
-			var endValue = endIntensity;
-			seq.Append(DG.Tweening.DOTween.To(()=>light3.intensity, (intensity)=>light3.intensity=intensity, endValue, duration));
+			seq.Append(DG.Tweening.DOTween.To(()=>m_light.intensity, (intensity)=>m_light.intensity=intensity, endIntensity, duration));
 		}
 	}
 }
